@@ -1,0 +1,7 @@
+using ScenarioEngine;
+using Obnedor;
+using UnityEngine;
+
+public class CCallUnOpenPopup : AliceBasePopup
+{
+}

@@ -1,0 +1,8 @@
+using Obnedor;
+
+public class DebugTool
+{
+	public DebugTool ()
+	{
+	}
+}

@@ -1,0 +1,100 @@
+using UnityEngine;
+
+namespace ScenarioEngine
+{
+    public class FadeIn_op3 : FadeInBase
+    {
+        [SerializeField]
+        UISprite tex;
+        GameObject texSample;
+
+        [SerializeField]
+        float[] speed;
+
+        float twtTime = 0.1f;
+
+        override protected void OnAwake()
+        {
+            // レイヤー作成
+            Layer layer = Layer.CreateLayer<Layer>();
+            tex = layer.gameObject.AddComponent<UISprite>();
+            layer.gameObject.transform.parent = transform;
+            Utility.AddWhiteAtlas(tex);
+            tex.pivot = UIWidget.Pivot.TopLeft;
+            tex.width = 16;
+            tex.height = 1138;
+
+            speed = new float[]{0.5f, 1f, 2f};
+
+            texSample = tex.gameObject;
+        }
+
+        // Actionの処理
+        override protected void action()
+        {
+            tex.depth = depth;
+
+            for (int i = 0; i < 1040; i += tex.width)
+            {
+                MakeCopy(i, twtTime);
+            }
+
+            if (Skip)
+            {
+                Destroy(gameObject);
+            }
+            else
+            {
+                mActor.StartWaitLoop(twtTime);
+                // ディレイ開始
+                Utility.DelayUpdate(twtTime, () =>
+                {
+                    Destroy(gameObject);
+                });
+            }
+
+            Destroy(texSample);
+        }
+
+        // コピー
+        void MakeCopy(int x, float Duration)
+        {
+            GameObject _tex_Add = UnityEngine.Object.Instantiate(texSample) as GameObject;
+            _tex_Add.transform.parent = transform;
+            _tex_Add.transform.localRotation = Quaternion.identity;
+            _tex_Add.transform.localScale = new Vector3(1, 1, 1);
+            _tex_Add.transform.localPosition = new Vector3(x, 0, 0);
+            if (Skip)
+            {
+                _tex_Add.transform.localScale = new Vector3(0, 1, 1);
+            }
+            else
+            {
+                TweenScale _TWTScale = TweenScale.Begin(_tex_Add, Duration, new Vector3(0, 1, 1));
+                _TWTScale.ignoreTimeScale = false;
+            }
+        }
+
+        // 初期化パラメータの設定
+        override protected void initParam(Actor act)
+        {
+            transform.localPosition = new Vector3(-(Width - 640) / 2, (Height - 960) / 2, transform.localPosition.z);
+        }
+
+        // 色を反映
+        override protected void setColor(ScriptsParameter.Col col)
+        {
+            tex.color = sp.GetColor(col);
+        }
+
+        // 速度を反映
+        override protected void setSpeed(int idx)
+        {
+            if (idx < 0 || idx >= speed.Length)
+                return;
+
+            twtTime = speed[idx];
+            return;
+        }
+    }
+}
