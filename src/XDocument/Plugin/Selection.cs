@@ -13,7 +13,7 @@ namespace ScenarioEngine.Plugin
 		private List<Item> items = new List<Item>();
 		private Layer frontLayer = null;
 		private Setting.Selection selectionInfo = null;
-		private Actor.SystemOption sysOpt = null;
+		private Actor.SystemOption sysOpt = default;
 		
 		
 		public Selection(Actor actor) : base(actor)
@@ -142,7 +142,7 @@ namespace ScenarioEngine.Plugin
 			}
 			
 			string prefabName = selectionInfo.prefabName;
-			item.selection = Utility.InstantiatePrefabFromResource<ScenarioEngine.Selection>(prefabName, frontLayer.gameObject);
+			item.selection = Utility.InstantiatePrefabFromResource<global::ScenarioEngine.Selection>(prefabName, frontLayer.gameObject);
 			items.Add(item);
 			frontLayer.AddChild(item.selection);
 			
@@ -247,7 +247,7 @@ namespace ScenarioEngine.Plugin
 				get; set;
 			}
 			
-			public ScenarioEngine.Selection selection
+			public global::ScenarioEngine.Selection selection
 			{
 				get; set;
 			}

@@ -147,7 +147,7 @@ public class GalleryPopup : AliceBasePopup {
 
 		leftArrowTP.tweenFactor = 0f;
 		leftArrowTP.PlayForward();
-		if(onLeftArrowTap != null) onLeftArrowTap(index, view);
+		if(onLeftArrowTap != null) onLeftArrowTap(new object[]{index, view});
 	}
 
 	public void OnRightArrow(){
@@ -155,7 +155,7 @@ public class GalleryPopup : AliceBasePopup {
 
 		rightArrowTP.tweenFactor = 0f;
 		rightArrowTP.PlayForward();
-		if(onRightArrowTap != null) onRightArrowTap(index, view);
+		if(onRightArrowTap != null) onRightArrowTap(new object[]{index, view});
 	}
 
 	private void setLeftArrowEnable(bool enable){

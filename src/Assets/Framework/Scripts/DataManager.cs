@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Obnedor.UniLib;
 using MiniJSON;
-using Mopup;
 
 /*
  * データ保存を行う

@@ -3,7 +3,7 @@ using UnityEngine;
 using Obnedor;
 using Obnedor.UniLib;
 
-public class TitleSceneManager : AliceSceneBase
+public partial class TitleSceneManager : AliceSceneBase
 {
 	[Serializable]
 	public class animationSkip

@@ -110,7 +110,7 @@ public class AliceSceneBase : SceneManagerBase
 	private IEnumerator RestoreData()
 	{
 		// リストア用情報検索処理実行（リストア検索完了までなんもしない）
-		RestorePopup RP = RestorePopup.Create(gameObject);
+		RestorePopup RP = RestorePopup.Create(gameObject, false, true, false);
 		while (!RP.isFinish())
 		{
 			yield return null;

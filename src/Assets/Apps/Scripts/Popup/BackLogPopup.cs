@@ -1,5 +1,4 @@
 using System;
-using DownLoadData;
 using ScenarioEngine;
 using UnityEngine;
 

@@ -18,7 +18,7 @@ namespace Obnedor
 		public override bool Equals(object obj)
 		{
 			var format = obj as MFResponseCode;
-			if (format != null) {
+			if ((object)format != null) {
 				return format.code == code;
 			}
 			var str = obj as string;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using ScenarioEngine.Plugin;
-using Parser;
+using static ScenarioEngine.Parser;
 using ScenarioEngine;
 
 namespace ScenarioEngine.Plugin{

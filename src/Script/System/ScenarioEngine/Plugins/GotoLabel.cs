@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Parser;
+using static ScenarioEngine.Parser;
 
 namespace ScenarioEngine.Plugin
 {

@@ -1,0 +1,7 @@
+/// <summary>
+/// CommonManager のフェードの種類
+/// </summary>
+public enum FadeType
+{
+	Normal,
+}

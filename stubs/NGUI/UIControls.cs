@@ -1,0 +1,83 @@
+// Stand-in for NGUI (Tasharen's UI library for Unity): UIGrid, UIScrollView, UIDragScrollView, UIPopupList, UISlider, UIEventTrigger, UILocalize, UIInput.
+using System.Collections.Generic;
+using UnityEngine;
+
+// Lays its children out in cells, row by row (Horizontal) or column by column (Vertical).
+public class UIGrid : MonoBehaviour
+{
+	public enum Arrangement { Horizontal, Vertical }
+
+	public Arrangement arrangement = Arrangement.Horizontal;
+	public int maxPerLine = 0;
+	public float cellWidth = 200f;
+	public float cellHeight = 200f;
+
+	public void Reposition()
+	{
+		int x = 0, y = 0;
+		Transform t = transform;
+		for (int i = 0; i < t.childCount; i++)
+		{
+			Transform child = t.GetChild(i);
+			float z = child.localPosition.z;
+			child.localPosition = (arrangement == Arrangement.Horizontal)
+				? new Vector3(cellWidth * x, -cellHeight * y, z)
+				: new Vector3(cellWidth * y, -cellHeight * x, z);
+			if (++x >= maxPerLine && maxPerLine > 0) { x = 0; ++y; }
+		}
+	}
+}
+
+public class UIScrollView : MonoBehaviour
+{
+	// The stand-in has no scroll bars to update.
+	public void UpdateScrollbars() { }
+}
+
+public class UIDragScrollView : MonoBehaviour
+{
+	public UIScrollView scrollView;
+}
+
+public class UIPopupList : MonoBehaviour
+{
+	public List<string> items = new List<string>();
+	public string value;
+}
+
+public class UISlider : MonoBehaviour
+{
+	[SerializeField] float mValue = 1f;
+
+	public float value { get { return mValue; } set { mValue = Mathf.Clamp01(value); } }
+}
+
+// Runs its onClick list when the object is clicked (the host sends it "OnClick").
+public class UIEventTrigger : MonoBehaviour
+{
+	public List<EventDelegate> onClick = new List<EventDelegate>();
+
+	public void OnClick() { EventDelegate.Execute(onClick); }
+}
+
+// Puts the localized text of its key on the label of its object.
+public class UILocalize : MonoBehaviour
+{
+	public string key;
+
+	bool mStarted = false;
+
+	protected void Start() { mStarted = true; OnLocalize(); }
+	protected void OnEnable() { if (mStarted) OnLocalize(); }
+
+	void OnLocalize()
+	{
+		UILabel label = GetComponent<UILabel>();
+		if (label != null && !string.IsNullOrEmpty(key)) label.text = Localization.Get(key);
+	}
+}
+
+public class UIInput : MonoBehaviour
+{
+	public string value = "";
+}

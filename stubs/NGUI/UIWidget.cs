@@ -1,0 +1,118 @@
+// Stand-in for NGUI (Tasharen's UI library for Unity): widgets (UIWidget, UILabel, UISprite, UITexture) and the atlas/font data holders.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIWidget : MonoBehaviour
+{
+	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+
+	public Color color = new Color(1f, 1f, 1f, 1f);
+	public Pivot pivot = Pivot.Center;
+	public int depth = 0;
+	public int width = 100;
+	public int height = 100;
+	[SerializeField] protected Material mMat;
+
+	public float alpha
+	{
+		get { return color.a; }
+		set { Color c = color; c.a = value; color = c; }
+	}
+
+	public Material material { get { return mMat; } set { mMat = value; } }
+
+	// NGUI rebuilds its draw calls here; the stand-in draws nothing, so there is nothing to rebuild.
+	public void MarkAsChanged() { }
+	public void ParentHasChanged() { }
+	// No physics in the stand-in (Physics.Raycast hits nothing): the collider keeps its size.
+	public void ResizeCollider() { }
+
+	public virtual void MakePixelPerfect() { }
+}
+
+public class UILabel : UIWidget
+{
+	public enum Overflow { ShrinkContent, ClampContent, ResizeFreely }
+	public enum Effect { None, Outline8 }
+
+	[SerializeField] string mText = "";
+	[SerializeField] int mFontSize = 16;
+	[SerializeField] Overflow mOverflow = Overflow.ShrinkContent;
+
+	public FontStyle fontStyle;
+	public Font trueTypeFont;
+	public Effect effectStyle = Effect.None;
+	public Color effectColor = new Color(0f, 0f, 0f, 1f);
+	public Vector2 effectDistance = new Vector2(1f, 1f);
+
+	public string text { get { return mText; } set { mText = value ?? ""; Resize(); } }
+	public int fontSize { get { return mFontSize; } set { mFontSize = value; Resize(); } }
+	public Overflow overflowMethod { get { return mOverflow; } set { mOverflow = value; Resize(); } }
+
+	// Without glyph data every character counts as one em of fontSize.
+	void Resize()
+	{
+		if (mOverflow != Overflow.ResizeFreely) return;
+		string[] lines = mText.Split('\n');
+		int longest = 0;
+		foreach (string line in lines) longest = Math.Max(longest, line.Length);
+		width = Math.Max(2, longest * mFontSize);
+		height = Math.Max(2, lines.Length * mFontSize);
+	}
+}
+
+public class UISprite : UIWidget
+{
+	public UIAtlas atlas;
+	public string spriteName;
+
+	public override void MakePixelPerfect()
+	{
+		UISpriteData sp = atlas != null ? atlas.GetSprite(spriteName) : null;
+		if (sp == null) return;
+		width = sp.width;
+		height = sp.height;
+	}
+}
+
+public class UITexture : UIWidget
+{
+	[SerializeField] Texture mTexture;
+
+	public Texture mainTexture { get { return mTexture; } set { mTexture = value; } }
+
+	public Shader shader { get { return mMat != null ? mMat.shader : null; } }
+
+	public override void MakePixelPerfect()
+	{
+		if (mTexture == null) return;
+		width = mTexture.width;
+		height = mTexture.height;
+	}
+}
+
+public class UISpriteData
+{
+	public string name;
+	public int width;
+	public int height;
+}
+
+// Holds the sprites of an atlas (name and size).
+public class UIAtlas : MonoBehaviour
+{
+	public List<UISpriteData> spriteList = new List<UISpriteData>();
+
+	public UISpriteData GetSprite(string name)
+	{
+		foreach (UISpriteData sp in spriteList)
+			if (sp.name == name) return sp;
+		return null;
+	}
+}
+
+// Bitmap font asset: the project only keeps a reference to one.
+public class UIFont : MonoBehaviour
+{
+}
