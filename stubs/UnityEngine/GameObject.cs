@@ -65,7 +65,7 @@ namespace UnityEngine
 			return c;
 		}
 
-		Component GetComponentNoPlaceholder(Type type)
+		internal Component GetComponentNoPlaceholder(Type type)
 		{
 			foreach (Component c in components)
 				if (type.IsInstanceOfType(c) && !c.destroyed) return c;

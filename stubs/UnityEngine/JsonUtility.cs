@@ -144,7 +144,7 @@ namespace UnityEngine
 			if (children != null)
 				foreach (JsonNode n in children)
 					if (n is JsonObject) MakePrefab("GameObject", (JsonObject)n, go.transform);
-			foreach (var p in pending) Fill(p.Key, p.Value, 0);
+			foreach (var p in pending) { Fill(p.Key, p.Value, 0); Placeholders.FillNullFields(p.Key); }
 			return go;
 		}
 	}

@@ -204,6 +204,12 @@ namespace UnityEngine
 		{
 			TextAsset inspector = Resources.Load("Inspector/" + c.GetType().Name, typeof(TextAsset)) as TextAsset;
 			if (inspector != null) JsonUtility.FromJsonOverwrite(inspector.text, c);
+			FillNullFields(c);
+		}
+
+		/// <summary>Null object fields (content not here) get placeholder children.</summary>
+		internal static void FillNullFields(Component c)
+		{
 			GameObject go = c.gameObject;
 			if (go.placeholderDepth >= MaxFillDepth) return;
 			foreach (FieldInfo f in Serial.Fields(c.GetType()))
@@ -211,6 +217,8 @@ namespace UnityEngine
 				Type t = f.FieldType;
 				if (t != typeof(GameObject) && !(typeof(Component).IsAssignableFrom(t) && (t == typeof(Transform) || CanAdd(t)))) continue;
 				if ((f.GetValue(c) as Object) != null) continue;
+				Component own = t != typeof(GameObject) && t != typeof(Transform) ? go.GetComponentNoPlaceholder(t) : null;
+				if (own != null && own != c) { f.SetValue(c, own); continue; }   // a prefab's own component of that type
 				var child = new GameObject(f.Name, go.isAsset);
 				child.isPlaceholder = true;
 				child.placeholderDepth = go.placeholderDepth + 1;

@@ -61,8 +61,9 @@ namespace UnityEngine
 		}
 
 		public string url { get; private set; }
-		public bool isDone { get { return task.IsCompleted; } }
-		bool IWaitable.keepWaiting { get { return !task.IsCompleted; } }
+		// the host's frames run faster than real time: a request asked about finishes within that frame, so runs repeat
+		public bool isDone { get { task.Wait(30000); return task.IsCompleted; } }
+		bool IWaitable.keepWaiting { get { return !isDone; } }
 		public string error { get { return isDone ? err : null; } }
 		public byte[] bytes { get { return isDone ? result : new byte[0]; } }
 		public string text { get { return isDone ? new TextAsset("", result).text : ""; } }

@@ -145,7 +145,7 @@ namespace Obnedor{
 		/// </summary>
 		void ReadFromFile () {
 			string path = Application.persistentDataPath + SaveDataPath;
-			if(File.Exists(path)){
+			if(readTextFromBinaryFile(path) != null){
 				var save_str = readTextFromBinaryFile(path);
 				var JSON_dic = Json.Deserialize(save_str) as Dictionary<string,object>;
 				if(JSON_dic.ContainsKey("systemSaveData")){
@@ -169,7 +169,7 @@ namespace Obnedor{
 				}
 			}
 			path = Application.persistentDataPath + ContinueDataPath;
-			if(File.Exists(path)){
+			if(readTextFromBinaryFile(path) != null){
 				var save_str = readTextFromBinaryFile(path);
 				var JSON_dic = Json.Deserialize(save_str) as Dictionary<string,object>;
 				if(JSON_dic.ContainsKey("autoSaveData")){

@@ -2,12 +2,9 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Obnedor;
-using Obnedor.IO;
 using Obnedor.UniLib;
-using System.Ext;
 using System;
 
-using ScenarioEngine.Resource;
 
 /// <summary>
 /// デバッグシーンの処理

@@ -2,10 +2,6 @@ using ScenarioEngine;
 using System.Security.Cryptography;
 using Obnedor;
 using UnityEngine;
-using ScenarioEngine.Global;
-using ScenarioEngine.Data;
-using ScenarioEngine.UI;
-using ScenarioEngine.Script;
 using System.Collections.Generic;
 using Obnedor.UniLib;
 

@@ -32,7 +32,7 @@ public class SceneLoader : MonoBehaviour
 	}
 
 	/// <summary>
-	/// 読み込み用のオブジェクトを作り、次のフレームでシーンを切り替える
+	/// 読み込み用のオブジェクトを作り、次のフレームでシーンを切り替えてフェードインする
 	/// </summary>
 	public static void Create(string next_scene, LoadType type)
 	{
@@ -58,6 +58,7 @@ public class SceneLoader : MonoBehaviour
 		DontDestroyOnLoad(gameObject);
 		Application.LoadLevel(nextScene);
 		yield return null;
+		yield return StartCoroutine(FadeManager.FadeIn());
 		Destroy(gameObject);
 	}
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using MiniJSON;
 using ScenarioEngine;
-using System.Ext;
 using Obnedor;
 using Obnedor.UniLib;
 using System.Collections.Generic;
