@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Example
 {
-	public static class SceneTable
+	public static partial class SceneTable
 	{
 		public static readonly Dictionary<string, Type> managers = new Dictionary<string, Type>
 		{
@@ -29,8 +29,10 @@ namespace Example
 				return false;
 			}
 			Component scene = Host.CreateSceneObject(name, manager);
-			if (scene is TitleSceneManager) {
-				WireTitle((TitleSceneManager)scene);
+			// the scene's own wiring, where it has some: a method Wire<ManagerClass> of this class
+			MethodInfo wire = typeof(SceneTable).GetMethod("Wire" + manager.Name, BindingFlags.NonPublic | BindingFlags.Static);
+			if (wire != null) {
+				wire.Invoke(null, new object[] { scene });
 			}
 			return true;
 		}
@@ -45,7 +47,7 @@ namespace Example
 		public const string TouchArea = "TouchArea";
 
 		// Title: the touch on the screen goes to OnDisplay; the intro animation's end starts the light and allows the touch.
-		static void WireTitle(TitleSceneManager title)
+		static void WireTitleSceneManager(TitleSceneManager title)
 		{
 			AddTouchArea(title).onClick.Add(new EventDelegate(title.OnDisplay));
 			var animation = new GameObject("TitleAnimation");
@@ -58,7 +60,7 @@ namespace Example
 			SetField(title, "animationObjects", new[] { animation });
 		}
 
-		static void SetField(object target, string field, object value)
+		internal static void SetField(object target, string field, object value)
 		{
 			target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(target, value);
 		}
