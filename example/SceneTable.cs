@@ -18,7 +18,8 @@ namespace Example
 			{ "Flowchart", typeof(FlowchartSceneManager) },
 			{ "Endlist", typeof(EndlistSceneManager) },
 			{ "DebugScene", typeof(DebugSceneManager) },
-			{ "Debug", typeof(DebugSceneManager2) },
+			{ "Debug", typeof(DebugSceneManager) },
+			{ "DebugResourcesScene", typeof(DebugSceneManager2) },
 		};
 
 		/// <summary>Host.SceneBuilder: builds the named scene; false for a scene the game has no manager for.</summary>

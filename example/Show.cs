@@ -11,7 +11,13 @@ namespace Example
 			var sb = new StringBuilder();
 			sb.AppendLine("scene: " + Application.loadedLevelName);
 			foreach (GameObject root in Host.ActiveRoots()) {
+				foreach (ScenarioEngine.Layer layer in root.GetComponentsInChildren<ScenarioEngine.Layer>()) {
+					Engine(sb, layer);
+				}
 				foreach (UIWidget w in root.GetComponentsInChildren<UIWidget>()) {
+					if (InEngine(w.transform)) {
+						continue;
+					}
 					var label = w as UILabel;
 					var sprite = w as UISprite;
 					var texture = w as UITexture;
@@ -28,6 +34,40 @@ namespace Example
 				}
 			}
 			return sb.ToString();
+		}
+
+		// a layer of the scenario engine: the text its characters show, or its texture
+		static void Engine(StringBuilder sb, ScenarioEngine.Layer layer)
+		{
+			if (layer.transform.parent == null || layer.transform.parent.name != "RootLayer"
+				|| !ScenarioEngine.Setting.layer.Exists(l => l.name == layer.name)) {
+				return;
+			}
+			var text = new StringBuilder();
+			float? y = null;
+			foreach (ScenarioEngine.Character c in layer.GetComponentsInChildren<ScenarioEngine.Character>()) {
+				if (!c.gameObject.activeInHierarchy) {
+					continue;
+				}
+				if (y != null && y != c.transform.localPosition.y) {
+					text.Append("\\n");
+				}
+				y = c.transform.localPosition.y;
+				text.Append(c.chara);
+			}
+			if (text.Length > 0) {
+				sb.AppendLine("  layer " + layer.name + ": " + text);
+			}
+		}
+
+		static bool InEngine(Transform t)
+		{
+			for (; t != null; t = t.parent) {
+				if (t.name == "RootLayer") {
+					return true;
+				}
+			}
+			return false;
 		}
 
 		static string Path(Transform t)

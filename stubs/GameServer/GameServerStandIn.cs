@@ -26,6 +26,7 @@ namespace GameServer
 	/// Answers {BaseURL}/index.php?f=CODE with the envelope
 	/// {"request":CODE,"response":"2000","data":DATA,"member_id":"1","app_version_result":"ok","app_resource_result":"ok","message":"","maintenance":{"mode":0,"message":""}}
 	/// where DATA is DIR/CODE.json when present, else {}. DIR/CODE.envelope.json, when present, replaces envelope fields.
+	/// Any other path is a file under DIR (404 when there is none).
 	/// </summary>
 	public class GameServerStandIn
 	{
@@ -113,7 +114,18 @@ namespace GameServer
 			HttpListenerRequest req = context.Request;
 			string code = req.QueryString["f"];
 			if (!req.Url.AbsolutePath.EndsWith("/index.php") || string.IsNullOrEmpty(code)) {
-				Respond(context.Response, 404, "not found");
+				// other paths are files the server hosts (e.g. galleryinfo/NAME): DIR/path
+				string root = Path.GetFullPath(Directory) + Path.DirectorySeparatorChar;
+				string file = Path.GetFullPath(Path.Combine(root, Uri.UnescapeDataString(req.Url.AbsolutePath).TrimStart('/')));
+				if (!file.StartsWith(root, StringComparison.Ordinal) || !File.Exists(file)) {
+					Respond(context.Response, 404, "not found");
+					return;
+				}
+				byte[] bytes = File.ReadAllBytes(file);
+				context.Response.StatusCode = 200;
+				context.Response.ContentLength64 = bytes.Length;
+				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				context.Response.OutputStream.Close();
 				return;
 			}
 

@@ -68,7 +68,8 @@ namespace UnityEngine
 		internal static object NewInstance(Type t)
 		{
 			try { return Activator.CreateInstance(t, true); }
-			catch (MissingMethodException) { return null; }
+			// like Unity's serializer, a class with no parameterless constructor is made without one
+			catch (MissingMethodException) { return t.IsClass && !t.IsAbstract ? System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t) : null; }
 		}
 
 		/// <summary>Gives null strings, arrays, lists and serializable classes the empty values Unity's serializer gives.</summary>

@@ -277,7 +277,7 @@ public class AliceSceneBase : SceneManagerBase
 						//エラーポップアップ表示
 						PopupUtil.OpenConnectionErrorPopup(result, () =>
 						{
-							SendHandoverCode();
+							SendHandoverRegist(handoverCode, isNewUser);
 						});
 					}
 				}

@@ -193,7 +193,7 @@ namespace ScenarioEngine
 
         public static ScenarioEngine.OnDestroyDelegate GetScenarioEngineDestroyDelegate()
         {
-            return new ScenarioEngine.OnDestroyDelegate(FontmapDestroy);
+            return new ScenarioEngine.OnDestroyDelegate(FontmapDestroy) + Terminate;
         }
 
         static public void CreateFontmap(int fontsize, string characters)

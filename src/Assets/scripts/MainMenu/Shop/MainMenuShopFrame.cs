@@ -17,6 +17,15 @@ public class MainMenuShopFrame : MonoBehaviour
 	private void OnBuyButton()
 	{
 		var shopObject = FindObjectOfType<ShopObject>();
-		shopObject.BuyItem(Shop.productID, () => { }, () => { }, string.Empty);
+		shopObject.Shop = Shop;
+		shopObject.BuyItem(Shop.productID, OnBought, () => { }, string.Empty);
+	}
+
+	/// <summary>
+	/// 購入完了：付与された商品を main_status で受け取る
+	/// </summary>
+	private void OnBought()
+	{
+		StartCoroutine(gameObject.AddComponent<APICallMainStatus>().Call());
 	}
 }

@@ -1,0 +1,54 @@
+// Option scene: its buttons, the member-ID frame and the text-settings panel (ConfigPopup) the scene held.
+using UnityEngine;
+
+namespace Example
+{
+	public static partial class SceneTable
+	{
+		static void WireOptionSceneManager(OptionSceneManager option)
+		{
+			// the member-ID label sits in its own frame, which Start hides
+			var frame = new GameObject("MemberIDFrame");
+			frame.transform.parent = option.transform;
+			var memberId = new GameObject("MemberIDLabel");
+			memberId.transform.parent = frame.transform;
+			SetField(option, "MemberIDLabel", memberId.AddComponent<UILabel>());
+
+			AddButton(option, "OperationButton", option.OnOperationButton);
+			AddButton(option, "SerialCodeButton", option.OnInputSerialCodeButton);
+			AddButton(option, "HandoverButton", option.OnHandoverButton);
+			AddButton(option, "InquiryButton", option.OnInquiryButton);
+			AddButton(option, "RestoreItemButton", option.OnRestoreItemButton);
+			AddButton(option, "AgreementButton", option.OnAgreementButton);
+			AddButton(option, "OfficialSiteButton", option.OnOfficialSiteButton);
+
+			// text settings: two sliders, a preview text layer on its background, a close button
+			var panel = new GameObject("ConfigPopup");
+			panel.SetActive(false);
+			panel.transform.parent = option.transform;
+			var config = panel.AddComponent<Obnedor.ConfigPopup>();
+			var sizeSlider = AddChild(panel, "FontSizeSlider").AddComponent<UISlider>();
+			var intervalSlider = AddChild(panel, "FontIntervalSlider").AddComponent<UISlider>();
+			var background = AddChild(panel, "TextBg").AddComponent<UISprite>();
+			background.height = 160;
+			var textLayer = AddChild(background.gameObject, "TextLayer").AddComponent<ScenarioEngine.ContinuousTextLayer>();
+			SetField(config, "FontSizeSlider", sizeSlider);
+			SetField(config, "FontIntervalSlider", intervalSlider);
+			SetField(config, "textLayer", textLayer);
+			AddButton(config, "ConfigCloseButton", config.OnClose);
+			panel.SetActive(true);
+		}
+
+		static GameObject AddChild(GameObject parent, string name)
+		{
+			var child = new GameObject(name);
+			child.transform.parent = parent.transform;
+			return child;
+		}
+
+		static void AddButton(Component parent, string name, EventDelegate.Callback onClick)
+		{
+			AddChild(parent.gameObject, name).AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(onClick));
+		}
+	}
+}

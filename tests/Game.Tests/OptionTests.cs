@@ -1,0 +1,247 @@
+using System.Linq;
+using Obnedor;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The Option scene (serial code, inquiry, restore, links, text settings) and the handover flows.</summary>
+	public class OptionTests
+	{
+		const string Campaigns = "{\"0\":{\"campaign_id\":\"c1\",\"campaign_name\":\"冬\",\"campaign_image\":\"\",\"enable_flg\":1,"
+			+ "\"regist_time\":\"20261201000000\",\"start_time\":\"20261201000000\",\"end_time\":\"20261231000000\"}}";
+
+		static T Popup<T>() where T : PopupBase
+		{
+			return Object.FindObjectsOfType(typeof(T)).Cast<T>().LastOrDefault(p => p.GetType() == typeof(T));
+		}
+
+		static string[] Requests(GameServer.GameServerStandIn server)
+		{
+			return server.Requests.Select(r => r.Code).ToArray();
+		}
+
+		static string Param(GameServer.GameServerStandIn server, string code, string name)
+		{
+			var r = server.Requests.Last(q => q.Code == code);
+			string v;
+			return r.Form != null && r.Form.TryGetValue(name, out v) ? v : r.Query[name];
+		}
+
+		static void Click(string name, int frames = 60)
+		{
+			Assert.True(Host.Click(name), name);
+			Host.Frames(frames);
+		}
+
+		static World Option(out GameServer.GameServerStandIn server, params string[] files)
+		{
+			var world = new World();
+			server = world.Server(new[] { "main_status.json", TitleTests.MainStatus }.Concat(files).ToArray());
+			world.Load("Option", 60);
+			return world;
+		}
+
+		[Fact]
+		public void PublishingAHandoverCodeSavesAndShowsIt()
+		{
+			GameServer.GameServerStandIn server;
+			using (var world = Option(out server, "handover_code.json", "{\"handover_code\":\"1234-5678\"}")) {
+				Click("HandoverButton");
+				Popup<HandOverPopup>().OnPublishButton();
+				Host.Frames(120);
+
+				Assert.Equal(new[] { "main_status", "handover_code" }, Requests(server));
+				var popup = Popup<HandOveringPopup>();
+				Assert.Equal("1234-5678", popup.GetComponentsInChildren<UILabel>().Single(l => l.name == "codeLabel").text);
+
+				Host.Reset(null);
+				world.Load("Option", 2);
+				var saved = DataManager.GetDataManager().systemSaveData;
+				Assert.True(saved.HandoverLock);
+				Assert.Equal("1234-5678", saved.HandoverCode);
+			}
+		}
+
+		/// <summary>Title for a new player: the tap opens the first handover input popup; the code is typed and sent.</summary>
+		static HandOverInputFirstPopup EnterCode(World world, string code)
+		{
+			world.Load("Title");
+			Click("TouchArea");
+			var input = Popup<HandOverInputFirstPopup>();
+			input.GetComponentInChildren<UIInput>().value = code;
+			input.OnTwoButton();
+			Host.Frames(120);
+			return input;
+		}
+
+		[Fact]
+		public void EnteringAHandoverCodeWipesLocalDataAndReturnsToTitle()
+		{
+			using (var world = new World()) {
+				var server = world.Server("main_status.json", TitleTests.MainStatus, "handover_regist.json", TitleTests.MainStatus);
+				world.Load("Title", 2);
+				DataManager.GetDataManager().systemSaveData.SetFontNumOfLine(20);
+				var title = world.Find<TitleSceneManager>();
+				EnterCode(world, "1111-2222");
+
+				Assert.Equal("1111-2222", Param(server, "handover_regist", "handover_code"));
+				var data = DataManager.GetDataManager();
+				Assert.Equal(18, data.systemSaveData.FontNumOfLine);
+				Assert.True(data.nextSceneParam.ContainsKey("IsContinueGame"));
+				var finish = Popup<AliceBasePopup>();
+				Assert.Equal("handover", finish.Title);
+				finish.OnClose();
+				Host.Frames(600);
+				Assert.Equal("Title", Application.loadedLevelName);
+				Assert.NotSame(title, world.Find<TitleSceneManager>());
+				Assert.NotNull(world.Find<TitleSceneManager>());
+			}
+		}
+
+		[Fact]
+		public void AnUnknownHandoverCodeReopensTheInputAndAConnectionErrorResendsTheSameCode()
+		{
+			using (var world = new World()) {
+				var server = world.Server("main_status.json", TitleTests.MainStatus,
+					"handover_regist.envelope.json", "{\"response\":\"4141\",\"data\":\"no such code\"}");
+				EnterCode(world, "0000-0000");
+				var error = Popup<AliceBasePopup>();
+				Assert.Equal("error", error.Title);
+				Assert.Null(Popup<HandOverInputFirstPopup>());
+				error.OnClose();
+				Host.Frames(60);
+				Assert.NotNull(Popup<HandOverInputFirstPopup>());
+
+				world.Write("server/handover_regist.envelope.json", "{\"response\":\"5000\",\"data\":\"busy\"}");
+				Popup<HandOverInputFirstPopup>().GetComponentInChildren<UIInput>().value = "3333-4444";
+				Popup<HandOverInputFirstPopup>().OnTwoButton();
+				Host.Frames(120);
+				var retry = Popup<AliceBasePopup>();
+				Assert.Equal("connection_error", retry.Title);
+				world.Write("server/handover_regist.envelope.json", "{}");
+				world.Write("server/handover_regist.json", TitleTests.MainStatus);
+				retry.OnTwoButton();
+				Host.Frames(120);
+				Assert.Equal(new[] { "handover_regist", "handover_regist", "handover_regist" }, Requests(server).Where(c => c.StartsWith("handover")).ToArray());
+				Assert.Equal("3333-4444", Param(server, "handover_regist", "handover_code"));
+				Assert.Equal("handover", Popup<AliceBasePopup>().Title);
+			}
+		}
+
+		[Fact]
+		public void ASerialCodeIsRegisteredForTheOpenCampaignAndItsErrorsShowInPlace()
+		{
+			GameServer.GameServerStandIn server;
+			using (var world = Option(out server, "present_campaignlist.json", Campaigns, "present_registcode.json", TitleTests.MainStatus)) {
+				Click("SerialCodeButton", 120);
+				var popup = Popup<SerialCodePopup>();
+				popup.GetComponentInChildren<UIInput>().value = "SERIAL-1";
+				popup.OnTwoButton();
+				Host.Frames(60);
+				Assert.Equal("{\"campaign\":\"c1\",\"code\":\"SERIAL-1\"}", Param(server, "present_registcode", "presentcode"));
+				Assert.Equal("popup_success_present_code_title", Popup<AliceBasePopup>().Title);
+				Popup<AliceBasePopup>().OnClose();
+				Host.Frames(60);
+
+				world.Write("server/present_registcode.envelope.json", "{\"response\":\"4163\",\"data\":\"used\"}");
+				Click("SerialCodeButton", 120);
+				Popup<SerialCodePopup>().OnTwoButton();
+				Host.Frames(60);
+				Assert.Equal("error", Popup<AliceBasePopup>().Title);
+				Assert.Equal("Option", Application.loadedLevelName);
+				Assert.Equal(new[] { "present_campaignlist", "present_registcode", "present_campaignlist", "present_registcode" }, Requests(server));
+			}
+		}
+
+		[Fact]
+		public void TheInquiryCodeOpensTheHelpPageAndLinksOpenTheirPages()
+		{
+			GameServer.GameServerStandIn server;
+			using (Option(out server, "user_inquirycode.json", "{\"inquirycode\":\"Q-77\"}")) {
+				Click("InquiryButton");
+				Click("OperationButton");
+				Click("AgreementButton");
+				Click("OfficialSiteButton");
+				string[] urls = Host.Log.Where(l => l.Contains("OpenURL: ")).ToArray();
+				Assert.Equal(4, urls.Length);
+				Assert.EndsWith("support_usercode=Q-77", urls[0]);
+				Assert.EndsWith("userguide/top.php", urls[1]);
+				Assert.EndsWith("userguide/laws.php", urls[2]);
+				Assert.EndsWith("alicehd/index.php", urls[3]);
+			}
+		}
+
+		[Fact]
+		public void RestoringFindsNothingAndBackGoesToTheMainMenu()
+		{
+			GameServer.GameServerStandIn server;
+			using (var world = Option(out server)) {
+				Click("RestoreItemButton", 120);
+				Assert.Equal("Option", Application.loadedLevelName);
+				Assert.Null(world.Find<RestorePopup>());
+
+				Host.Key(KeyCode.Escape);
+				Host.Frames(600);
+				Assert.Equal("MainMenu", Application.loadedLevelName);
+				Assert.Empty(server.Requests);
+			}
+		}
+
+		[Fact]
+		public void TextSettingsArePreviewedAndSavedForTheGame()
+		{
+			GameServer.GameServerStandIn server;
+			using (var world = Option(out server)) {
+				var config = world.Find<ConfigPopup>();
+				var sliders = config.GetComponentsInChildren<UISlider>();
+				Assert.Equal(7f / 9, sliders[0].value, 3);
+				sliders[0].value = 0f;
+				config.OnFontSizeChange();
+				sliders[1].value = 1f;
+				config.OnFontIntervalChange();
+				Host.Frames(600);
+				Assert.Equal(25, ScenarioEngine.Setting.text.numOfLine);
+				Assert.Equal(0.001f, ScenarioEngine.Setting.text.interval, 4);
+
+				Click("ConfigCloseButton");
+				Host.Reset(null);
+				world.Load("Option", 2);
+				var saved = DataManager.GetDataManager().systemSaveData;
+				Assert.Equal(25, saved.FontNumOfLine);
+				Assert.Equal(0.001f, saved.FontInterval, 4);
+			}
+		}
+
+		[Fact]
+		public void AgreeingAsksForAHandoverCodeAndDisagreeingWarnsThenAsksAgain()
+		{
+			using (var world = new World()) {
+				world.Server("main_status.json", TitleTests.MainStatus);
+				world.Load("Title");
+				world.Find<TitleSceneManager>().SendMessage("OpenAgreementPopup");
+				Host.Frames(60);
+				Popup<AgreementPopup>().OnTwoButton();
+				Host.Frames(60);
+				Assert.True(DataManager.GetDataManager().systemSaveData.IsContinueGame);
+				Assert.NotNull(Popup<HandOverInputFirstPopup>());
+
+				world.Find<TitleSceneManager>().SendMessage("OpenAgreementPopup");
+				Host.Frames(60);
+				Popup<AgreementPopup>().OnClose();
+				Host.Frames(60);
+				var warning = Popup<AliceBasePopup>();
+				Assert.Equal("warning", warning.Title);
+				warning.OnClose();
+				Host.Frames(60);
+				Assert.NotNull(Popup<AgreementPopup>());
+				Assert.False(Host.quitRequested);
+
+				Popup<AgreementPopup>().OnClose();
+				Host.Frames(60);
+				Popup<AliceBasePopup>().OnTwoButton();
+				Assert.True(Host.quitRequested);
+			}
+		}
+	}
+}
