@@ -2,8 +2,11 @@
 // dotnet run --project example -- --scene NAME [--data DIR] [--server DIR]
 using System;
 using System.IO;
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace Example
 {
@@ -20,13 +23,16 @@ namespace Example
 					default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
 				}
 			}
+			if (server != null) {
+				server = Path.GetFullPath(server);
+			}
 			if (data != null) {
 				Directory.SetCurrentDirectory(data);
 			}
 			Host.Reset(Path.GetFullPath("userdata"));
 			var gameServer = new GameServer.GameServerStandIn();
 			if (server != null) {
-				gameServer.Start(Path.GetFullPath(server), 0);
+				gameServer.Start(server, 0);
 			}
 			SceneTable.Register();
 			Application.LoadLevel(scene);
@@ -46,7 +52,7 @@ namespace Example
 						Host.Frames(2);
 						break;
 					case "click":
-						if (!Host.Click(arg)) Console.WriteLine("no active object named " + arg);
+						if (!Host.Click(arg) && !PressButton(arg)) Console.WriteLine("no active object or button handler named " + arg);
 						Host.Frames(2);
 						break;
 					case "key": Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), arg)); Host.Frames(2); break;
@@ -57,6 +63,25 @@ namespace Example
 			}
 			gameServer.Stop();
 			return 0;
+		}
+
+		/// <summary>
+		/// What a button of a missing prefab or scene would call: the public handler of that name on the open popup
+		/// (the newest), else on the scene's manager.
+		/// </summary>
+		static bool PressButton(string handler)
+		{
+			var popups = Object.FindObjectsOfType(typeof(PopupBase));
+			Object target = popups.Length > 0 ? popups[popups.Length - 1] : Object.FindObjectOfType(typeof(SceneManagerBase));
+			MethodInfo method = target == null ? null : target.GetType().GetMethod(handler, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
+			if (method == null) {
+				return false;
+			}
+			object result = method.Invoke(target, null);
+			if (result is IEnumerator) {
+				((MonoBehaviour)target).StartCoroutine((IEnumerator)result);
+			}
+			return true;
 		}
 	}
 }

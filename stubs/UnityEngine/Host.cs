@@ -33,7 +33,6 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
 		static string pendingLevel;
 		static readonly HashSet<KeyCode> keysNext = new HashSet<KeyCode>();
-		static bool tapNext;
 
 		internal sealed class Invocation
 		{
@@ -52,7 +51,7 @@ namespace UnityEngine
 			foreach (GameObject go in roots.ToArray()) DestroyNow(go);
 			roots.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 			pendingLevel = null;
-			keysNext.Clear(); tapNext = false; Input.Clear();
+			keysNext.Clear(); Input.Clear();
 			if (dataPath != null) Host.dataPath = dataPath;
 			PlayerPrefs.ClearCache();
 			Resources.ClearCache();
@@ -67,8 +66,8 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.Advance(1f / fps);
-			Input.NextFrame(keysNext, tapNext);
-			keysNext.Clear(); tapNext = false;
+			Input.NextFrame(keysNext);
+			keysNext.Clear();
 
 			List<MonoBehaviour> live = LiveBehaviours();
 			foreach (MonoBehaviour mb in live)
@@ -111,8 +110,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		/// <summary>A touch/click at the screen centre in the next frame (mouse button 0 down, released the frame after).</summary>
-		public static void Tap() { tapNext = true; }
 		/// <summary>A key pressed in the next frame.</summary>
 		public static void Key(KeyCode key) { keysNext.Add(key); }
 
