@@ -210,6 +210,12 @@ namespace Game.Tests
 				var saved = DataManager.GetDataManager().systemSaveData;
 				Assert.Equal(25, saved.FontNumOfLine);
 				Assert.Equal(0.001f, saved.FontInterval, 4);
+
+				world.Write("jp/scripts/cp1/0000.txt", "<p>文<cr>");
+				Host.Reset(null);
+				world.Load("GameMain");
+				Assert.Equal(25, ScenarioEngine.Setting.text.numOfLine);
+				Assert.Equal(0.001f, ScenarioEngine.Setting.text.interval, 4);
 			}
 		}
 
