@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -52,7 +53,7 @@ namespace Example
 						Host.Frames(2);
 						break;
 					case "click":
-						if (!Host.Click(arg) && !PressButton(arg)) Console.WriteLine("no active object or button handler named " + arg);
+						if (!Click(arg)) Console.WriteLine("no active object or button handler named " + arg);
 						Host.Frames(2);
 						break;
 					case "key": Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), arg)); Host.Frames(2); break;
@@ -63,6 +64,29 @@ namespace Example
 			}
 			gameServer.Stop();
 			return 0;
+		}
+
+		/// <summary>`click NAME [N]`: the object NAME (the N-th of that name, a prefab's copy too), else a button handler.</summary>
+		public static bool Click(string arg)
+		{
+			string[] words = arg.Split(' ');
+			int n;
+			if (words.Length == 2 && int.TryParse(words[1], out n)) {
+				var found = new List<GameObject>();
+				foreach (GameObject root in Host.ActiveRoots()) {
+					foreach (Transform t in root.GetComponentsInChildren<Transform>()) {
+						if (t.gameObject.activeInHierarchy && (t.name == words[0] || t.name == words[0] + "(Clone)")) {
+							found.Add(t.gameObject);
+						}
+					}
+				}
+				if (n < 1 || n > found.Count) {
+					return false;
+				}
+				found[n - 1].SendMessage("OnClick");
+				return true;
+			}
+			return Host.Click(arg) || Host.Click(arg + "(Clone)") || PressButton(arg);
 		}
 
 		/// <summary>

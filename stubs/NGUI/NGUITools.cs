@@ -36,7 +36,7 @@ public static class NGUITools
 	public static T AddChild<T>(GameObject parent) where T : Component
 	{
 		GameObject go = AddChild(parent);
-		go.name = typeof(T).Name;
+		go.name = typeof(T).Name.StartsWith("UI") ? typeof(T).Name.Substring(2) : typeof(T).Name;
 		return go.AddComponent<T>();
 	}
 

@@ -124,7 +124,7 @@ public abstract class UITweener : MonoBehaviour
 	}
 }
 
-// Fades the widget (or else the panel) on its object.
+// Fades the widget (or else the panel) on its object; on an object with neither, the first widget below it.
 public class TweenAlpha : UITweener
 {
 	public float from = 1f;
@@ -137,14 +137,18 @@ public class TweenAlpha : UITweener
 			UIWidget w = GetComponent<UIWidget>();
 			if (w != null) return w.alpha;
 			UIPanel p = GetComponent<UIPanel>();
-			return p != null ? p.alpha : 1f;
+			if (p != null) return p.alpha;
+			w = GetComponentInChildren<UIWidget>();
+			return w != null ? w.alpha : 1f;
 		}
 		set
 		{
 			UIWidget w = GetComponent<UIWidget>();
 			if (w != null) { w.alpha = value; return; }
 			UIPanel p = GetComponent<UIPanel>();
-			if (p != null) p.alpha = value;
+			if (p != null) { p.alpha = value; return; }
+			w = GetComponentInChildren<UIWidget>();
+			if (w != null) w.alpha = value;
 		}
 	}
 

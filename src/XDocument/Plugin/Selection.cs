@@ -218,6 +218,7 @@ namespace ScenarioEngine.Plugin
 				skipOption["sourceCommand"] = "go";
 				GotoLabel goto_label = new GotoLabel(actor);
 				goto_label.Do(skipOption, sysOpt);
+				actor.StartAnalyzeWithTouch();
 				return;
 			}
 			

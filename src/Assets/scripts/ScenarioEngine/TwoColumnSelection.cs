@@ -5,6 +5,7 @@ public class TwoColumnSelection : ScenarioEngine.Selection
 {
 	[SerializeField] UITexture Texture;
 	[SerializeField] UILabel label;
+	Action callback;
 
 	public override void OnStartSelection (ScenarioEngine.Layer parent, string text, Color color, Action callback, int maxSelection, int index)
 	{
@@ -12,6 +13,12 @@ public class TwoColumnSelection : ScenarioEngine.Selection
 
 		label.text = text;
 		label.color = color;
+		this.callback = callback;
+	}
+
+	void OnClick ()
+	{
+		callback ();
 	}
 
 	public override void OnEndSelection ()

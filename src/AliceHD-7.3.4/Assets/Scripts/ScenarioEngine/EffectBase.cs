@@ -27,6 +27,8 @@ namespace ScenarioEngine
 		/// </summary>
 		public virtual void Finish()
 		{
+			// 消えるまでのこのフレームのUpdateで動かさない
+			enabled = false;
 			if (destroyObjects != null)
 			{
 				foreach (GameObject obj in destroyObjects)
