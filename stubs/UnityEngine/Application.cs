@@ -26,7 +26,6 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return Host.platform; } }
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
-		public static SystemLanguage systemLanguage { get { return Host.systemLanguage; } }
 		public static NetworkReachability internetReachability { get { return Host.internetReachability; } }
 		public static int targetFrameRate { get { return frameRate; } set { frameRate = value; } }
 		public static string persistentDataPath { get { return Host.PersistentPath(); } }

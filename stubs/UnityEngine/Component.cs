@@ -136,28 +136,8 @@ namespace UnityEngine
 			co.Step();
 			return co;
 		}
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			IEnumerator e = Messages.CallForEnumerator(this, methodName, value);
-			if (e == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			if (go == null || !go.Live) return StartCoroutine(e);
-			var co = new Coroutine(this, e, methodName);
-			Host.coroutines.Add(co);
-			co.Step();
-			return co;
-		}
-		public void StopCoroutine(string methodName)
-		{
-			foreach (Coroutine c in Host.coroutines.ToArray()) if (c.owner == this && c.methodName == methodName) c.Stop();
-		}
 		public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.Stop(); }
-		public void StopAllCoroutines() { Host.StopCoroutinesOf(this); }
 
-		public void Invoke(string methodName, float time) { Host.invokes.Add(new Host.Invocation(this, methodName, Time.time + time)); }
-		public void CancelInvoke() { Host.invokes.RemoveAll(i => i.owner == this); }
-		public void CancelInvoke(string methodName) { Host.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-		public bool IsInvoking(string methodName) { return Host.invokes.Exists(i => i.owner == this && i.method == methodName); }
 	}
 
 	public class ScriptableObject : Object

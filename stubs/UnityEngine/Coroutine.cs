@@ -159,13 +159,5 @@ namespace UnityEngine
 			if (r is IEnumerator && target.gameObject.Live) target.StartCoroutine((IEnumerator)r);
 			return true;
 		}
-
-		internal static IEnumerator CallForEnumerator(MonoBehaviour target, string name, object value)
-		{
-			MethodInfo m = Pick(Find(target.GetType(), name), value, value != null);
-			if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType)) return null;
-			bool ok;
-			return Invoke(target, m, value, out ok) as IEnumerator;
-		}
 	}
 }

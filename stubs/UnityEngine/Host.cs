@@ -17,7 +17,6 @@ namespace UnityEngine
 		/// <summary>Set by Application.Quit.</summary>
 		public static bool quitRequested;
 		public static RuntimePlatform platform = RuntimePlatform.WindowsPlayer;
-		public static SystemLanguage systemLanguage = SystemLanguage.Japanese;
 		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static int screenWidth = 1280, screenHeight = 720;
 		/// <summary>Folder of persistentDataPath (temporaryCachePath is its "cache" subfolder).</summary>
@@ -29,19 +28,9 @@ namespace UnityEngine
 
 		internal static readonly List<GameObject> roots = new List<GameObject>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
 		static string pendingLevel;
 		static readonly HashSet<KeyCode> keysNext = new HashSet<KeyCode>();
-
-		internal sealed class Invocation
-		{
-			internal readonly MonoBehaviour owner;
-			internal readonly string method;
-			internal readonly float due;
-			internal readonly int frame;
-			internal Invocation(MonoBehaviour owner, string method, float due) { this.owner = owner; this.method = method; this.due = due; frame = Time.frameCount; }
-		}
 
 		// ---------------- host API ----------------
 
@@ -49,7 +38,7 @@ namespace UnityEngine
 		public static void Reset(string dataPath)
 		{
 			foreach (GameObject go in roots.ToArray()) DestroyNow(go);
-			roots.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
+			roots.Clear(); coroutines.Clear(); destroyQueue.Clear();
 			pendingLevel = null;
 			keysNext.Clear(); Input.Clear();
 			if (dataPath != null) Host.dataPath = dataPath;
@@ -74,13 +63,6 @@ namespace UnityEngine
 				if (!mb.started && mb.isActiveAndEnabled) { mb.started = true; Messages.Call(mb, "Start"); }
 			foreach (MonoBehaviour mb in live)
 				if (mb.started && mb.isActiveAndEnabled) Messages.Call(mb, "Update");
-			foreach (Invocation inv in invokes.ToArray())
-			{
-				if (inv.owner == null) { invokes.Remove(inv); continue; }
-				if (Time.time < inv.due || Time.frameCount <= inv.frame || !inv.owner.gameObject.Live) continue;
-				invokes.Remove(inv);
-				Messages.Call(inv.owner, inv.method);
-			}
 			foreach (Coroutine co in coroutines.ToArray())
 				if (!co.done && co.Ready(false)) co.Step();
 			foreach (MonoBehaviour mb in LiveBehaviours())
@@ -256,7 +238,6 @@ namespace UnityEngine
 				{
 					if (mb.onEnabled) { mb.onEnabled = false; Messages.Call(mb, "OnDisable"); }
 					StopCoroutinesOf(mb);
-					invokes.RemoveAll(i => i.owner == (object)mb);
 					if (mb.awoken) Messages.Call(mb, "OnDestroy");
 				}
 				c.destroyed = true;
@@ -274,7 +255,6 @@ namespace UnityEngine
 				if (mb != null)
 				{
 					StopCoroutinesOf(mb);
-					invokes.RemoveAll(i => i.owner == (object)mb);
 					if (mb.awoken && !mb.destroyed) Messages.Call(mb, "OnDestroy");
 				}
 				c.destroyed = true;
