@@ -173,18 +173,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void RestoringFindsNothingAndBackGoesToTheMainMenu()
+		public void RestoringPurchasesAndBackReturnToTheMainMenu()
 		{
 			GameServer.GameServerStandIn server;
 			using (var world = Option(out server)) {
-				Click("RestoreItemButton", 120);
-				Assert.Equal("Option", Application.loadedLevelName);
-				Assert.Null(world.Find<RestorePopup>());
+				Click("RestoreItemButton", 600);
+				Assert.Equal("MainMenu", Application.loadedLevelName);
+				Assert.Empty(server.Requests);
 
+				world.Load("Option", 60);
 				Host.Key(KeyCode.Escape);
 				Host.Frames(600);
 				Assert.Equal("MainMenu", Application.loadedLevelName);
-				Assert.Empty(server.Requests);
 			}
 		}
 

@@ -160,12 +160,12 @@ namespace Game.Tests
 			using (var world = new World()) {
 				var server = ShopServer(world);
 				ShopObject shop = OpenShop(world);
-				bool restored = false, notRestored = false;
-				shop.gameObject.AddComponent<ShopRestoreController>().StartRestoreStoreKit(() => restored = true, () => notRestored = true);
+				bool finished = false, error = false;
+				shop.gameObject.AddComponent<ShopRestoreController>().StartRestoreStoreKit(() => finished = true, () => error = true);
 				Host.Frames(60);
 
-				Assert.True(notRestored);
-				Assert.False(restored);
+				Assert.True(finished);
+				Assert.False(error);
 				Assert.Equal(PaymentManager.State.Initialized, shop.GetComponent<PaymentManager>().state);
 				Assert.Equal(new[] { "main_status", "main_news", "shop_list" }, Codes(server));
 				Assert.Equal(2, DataManager.GetDataManager().limiterItems.StockFeatherNum);

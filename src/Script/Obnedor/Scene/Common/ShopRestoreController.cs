@@ -12,14 +12,14 @@ namespace Obnedor {
 		/// <summary>
 		/// 復元を始める
 		/// </summary>
-		/// <param name="onRestored">復元できた時</param>
-		/// <param name="onNotRestored">復元しなかった・できなかった時</param>
-		public void StartRestoreStoreKit(Action onRestored, Action onNotRestored)
+		/// <param name="onFinished">復元が終わった時（復元するものが無かった時も）</param>
+		/// <param name="onError">エラーで復元できなかった時</param>
+		public void StartRestoreStoreKit(Action onFinished, Action onError)
 		{
-			StartCoroutine(RestoreStoreKit(onRestored, onNotRestored));
+			StartCoroutine(RestoreStoreKit(onFinished, onError));
 		}
 
-		private IEnumerator RestoreStoreKit(Action onRestored, Action onNotRestored)
+		private IEnumerator RestoreStoreKit(Action onFinished, Action onError)
 		{
 			RestorePopup RP = RestorePopup.Create(gameObject, false, false, false);
 			while (!RP.isFinish())
@@ -30,13 +30,13 @@ namespace Obnedor {
 			var status = RP.status;
 			RP.DestroyObject();
 
-			if (status == RestorePopup.Status.RestoreSuccess)
+			if (status == RestorePopup.Status.Non || status == RestorePopup.Status.NotNeedRestore || status == RestorePopup.Status.RestoreSuccess)
 			{
-				onRestored();
+				onFinished();
 			}
 			else
 			{
-				onNotRestored();
+				onError();
 			}
 		}
 	}
