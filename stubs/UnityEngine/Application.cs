@@ -69,7 +69,6 @@ namespace UnityEngine
 			string line = prefix + message;
 			Host.Log.Add(line);
 			if (Host.echoLog) Console.Error.WriteLine(line.Replace("\r", "").Replace("\n", "\\n"));
-			if (Host.echoLog && type == LogType.Exception) Console.Error.WriteLine(stackTrace);
 			Application.CallLogCallbacks(message, stackTrace, type);
 		}
 		static string Text(object message) { return message == null ? "Null" : message.ToString(); }
