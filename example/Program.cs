@@ -66,44 +66,47 @@ namespace Example
 			return 0;
 		}
 
-		/// <summary>`click NAME [N]`: the object NAME (the N-th of that name, a prefab's copy too), else a button handler.</summary>
+		/// <summary>
+		/// `click NAME [N]`: the object NAME (the N-th of that name, a prefab's copy too); else NAME is what a button of a
+		/// missing prefab or scene would call: the public handler of that name on the open popup (the newest), else on the
+		/// N-th object that has it (the scene's manager, a list's item).
+		/// </summary>
 		public static bool Click(string arg)
 		{
 			string[] words = arg.Split(' ');
-			int n;
-			if (words.Length == 2 && int.TryParse(words[1], out n)) {
-				var found = new List<GameObject>();
-				foreach (GameObject root in Host.ActiveRoots()) {
-					foreach (Transform t in root.GetComponentsInChildren<Transform>()) {
-						if (t.gameObject.activeInHierarchy && (t.name == words[0] || t.name == words[0] + "(Clone)")) {
-							found.Add(t.gameObject);
-						}
-					}
-				}
-				if (n < 1 || n > found.Count) {
-					return false;
-				}
-				found[n - 1].SendMessage("OnClick");
-				return true;
-			}
-			return Host.Click(arg) || Host.Click(arg + "(Clone)") || PressButton(arg);
-		}
-
-		/// <summary>
-		/// What a button of a missing prefab or scene would call: the public handler of that name on the open popup
-		/// (the newest), else on the scene's manager.
-		/// </summary>
-		static bool PressButton(string handler)
-		{
-			var popups = Object.FindObjectsOfType(typeof(PopupBase));
-			Object target = popups.Length > 0 ? popups[popups.Length - 1] : Object.FindObjectOfType(typeof(SceneManagerBase));
-			MethodInfo method = target == null ? null : target.GetType().GetMethod(handler, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
-			if (method == null) {
+			int n = 0;
+			if (words.Length == 2 && !int.TryParse(words[1], out n)) {
 				return false;
 			}
-			object result = method.Invoke(target, null);
+			var objects = new List<GameObject>();
+			var handlers = new List<MonoBehaviour>();
+			foreach (GameObject root in Host.ActiveRoots()) {
+				foreach (Transform t in root.GetComponentsInChildren<Transform>()) {
+					if (t.name == words[0] || t.name == words[0] + "(Clone)") {
+						objects.Add(t.gameObject);
+					}
+				}
+				foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>()) {
+					if (mb.GetType().GetMethod(words[0], BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null) != null) {
+						handlers.Add(mb);
+					}
+				}
+			}
+			if (objects.Count > 0) {
+				if (n > objects.Count) {
+					return false;
+				}
+				(n > 0 ? objects[n - 1] : objects[objects.Count - 1]).SendMessage("OnClick");
+				return true;
+			}
+			MonoBehaviour popup = handlers.LastOrDefault(h => h is PopupBase);
+			MonoBehaviour target = n > 0 ? (n <= handlers.Count ? handlers[n - 1] : null) : popup ?? handlers.FirstOrDefault();
+			if (target == null) {
+				return false;
+			}
+			object result = target.GetType().GetMethod(words[0], Type.EmptyTypes).Invoke(target, null);
 			if (result is IEnumerator) {
-				((MonoBehaviour)target).StartCoroutine((IEnumerator)result);
+				target.StartCoroutine((IEnumerator)result);
 			}
 			return true;
 		}

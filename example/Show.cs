@@ -32,7 +32,8 @@ namespace Example
 					} else if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) {
 						sb.AppendLine("  sprite " + Path(w.transform) + ": " + sprite.spriteName);
 					} else if (texture != null && texture.mainTexture != null) {
-						sb.AppendLine("  texture " + Path(w.transform) + ": " + texture.mainTexture.name);
+						Texture t = texture.mainTexture;
+						sb.AppendLine("  texture " + Path(w.transform) + ": " + (t.name != "" ? t.name : t.width + "x" + t.height));
 					}
 				}
 				foreach (PopupBase popup in root.GetComponentsInChildren<PopupBase>()) {
