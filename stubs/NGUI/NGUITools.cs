@@ -5,22 +5,16 @@ public static class NGUITools
 {
 	public static GameObject AddChild(GameObject parent)
 	{
-		GameObject go = new GameObject();
-		if (parent != null)
-		{
-			Transform t = go.transform;
-			t.parent = parent.transform;
-			t.localPosition = Vector3.zero;
-			t.localRotation = Quaternion.identity;
-			t.localScale = Vector3.one;
-			go.layer = parent.layer;
-		}
-		return go;
+		return Place(new GameObject(), parent);
 	}
 
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
-		GameObject go = Object.Instantiate(prefab) as GameObject;
+		return Place(Object.Instantiate(prefab) as GameObject, parent);
+	}
+
+	static GameObject Place(GameObject go, GameObject parent)
+	{
 		if (go != null && parent != null)
 		{
 			Transform t = go.transform;
