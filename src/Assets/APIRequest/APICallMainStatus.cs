@@ -36,7 +36,7 @@ public class APICallMainStatus : APICall
 	}
 		
 	// 復帰用セーブデータの追加
-	protected string AddSaveDataParam(string parm_string)
+	protected virtual string AddSaveDataParam(string parm_string)
 	{
 		// JSON化
 		string json_str = Obnedor.EtcFunctions.JSON_serializeD (dataManager.CreateRestoreSaveDataDictionay());
