@@ -1,126 +1,83 @@
-// Stand-in for NGUI (Tasharen's UI library for Unity): UITweener and TweenAlpha/TweenPosition/TweenScale, advanced each frame by Time.deltaTime.
-using System;
+// Stand-in for NGUI (Tasharen's UI library for Unity): UITweener and TweenAlpha/TweenPosition/TweenScale.
+// A tween runs once: after `delay` seconds it moves its value from `from` to `to` (or back) over `duration` seconds,
+// a step of Time.deltaTime each frame, then turns itself off and runs onFinished.
 using System.Collections.Generic;
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
 	public enum Method { Linear, EaseIn, EaseOut }
-	public enum Style { Once, Loop, PingPong }
+	public enum Style { Once }
 
 	public Method method = Method.Linear;
 	public Style style = Style.Once;
-	public AnimationCurve animationCurve;
+	public AnimationCurve animationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));	// a straight line: no change
 	public bool ignoreTimeScale = true;
 	public float delay = 0f;
 	public float duration = 1f;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
-	bool mStarted = false;
-	float mWait = 0f;
-	float mDuration = 0f;
-	float mAmountPerDelta = 1000f;
-	float mFactor = 0f;
+	float position;		// 0 at `from`, 1 at `to`
+	bool backwards;		// played in reverse: towards 0
+	float waited;		// seconds of the delay gone by since the run began
 
-	// Factor change per second; its sign is the play direction.
-	float amountPerDelta
-	{
-		get
-		{
-			if (mDuration != duration)
-			{
-				mDuration = duration;
-				mAmountPerDelta = Math.Abs(duration > 0f ? 1f / duration : 1000f) * Math.Sign(mAmountPerDelta);
-			}
-			return mAmountPerDelta;
-		}
-	}
-
-	public float tweenFactor { get { return mFactor; } set { mFactor = Math.Clamp(value, 0f, 1f); } }
+	public float tweenFactor { get { return position; } set { position = Mathf.Clamp01(value); } }
 
 	protected void Update()
 	{
-		float delta = Time.deltaTime;
-		if (!mStarted) { mStarted = true; mWait = delay; }
-		if (mWait > 0f) { mWait -= delta; return; }
-
-		mFactor += amountPerDelta * delta;
-		if (style == Style.Loop)
-		{
-			if (mFactor > 1f) mFactor -= (float)Math.Floor(mFactor);
-		}
-		else if (style == Style.PingPong)
-		{
-			if (mFactor > 1f) { mFactor = 1f - (mFactor - (float)Math.Floor(mFactor)); mAmountPerDelta = -mAmountPerDelta; }
-			else if (mFactor < 0f) { mFactor = -mFactor; mFactor -= (float)Math.Floor(mFactor); mAmountPerDelta = -mAmountPerDelta; }
-		}
-
-		if (style == Style.Once && (duration == 0f || mFactor > 1f || mFactor < 0f))
-		{
-			mFactor = Math.Clamp(mFactor, 0f, 1f);
-			Sample(mFactor, true);
-			enabled = false;
-			EventDelegate.Execute(onFinished);
-		}
-		else Sample(mFactor, false);
+		if (waited < delay) { waited += Time.deltaTime; return; }
+		float step = duration > 0f ? Time.deltaTime / duration : 1f;
+		position = Mathf.Clamp01(position + (backwards ? -step : step));
+		bool atEnd = position == (backwards ? 0f : 1f);
+		Sample(position, atEnd);
+		if (!atEnd) return;
+		enabled = false;
+		EventDelegate.Execute(onFinished);
 	}
 
+	// Puts the value where the given point of the run has it, eased by the method and the curve.
 	public void Sample(float factor, bool isFinished)
 	{
-		float val = Math.Clamp(factor, 0f, 1f);
-		if (method == Method.EaseIn) val = 1f - (float)Math.Sin(0.5 * Math.PI * (1f - val));
-		else if (method == Method.EaseOut) val = (float)Math.Sin(0.5 * Math.PI * val);
-		if (animationCurve != null) val = animationCurve.Evaluate(val);
-		OnUpdate(val, isFinished);
+		float t = Mathf.Clamp01(factor);
+		if (method == Method.EaseIn) t = t * t;
+		else if (method == Method.EaseOut) t = t * (2f - t);
+		if (animationCurve != null) t = animationCurve.Evaluate(t);
+		OnUpdate(t, isFinished);
 	}
 
-	public void Play(bool forward)
-	{
-		mAmountPerDelta = Math.Abs(amountPerDelta);
-		if (!forward) mAmountPerDelta = -mAmountPerDelta;
-		enabled = true;
-		Update();
-	}
-
+	// Starts the run towards the end (or back towards the start), taking its first step at once.
+	public void Play(bool forward) { backwards = !forward; enabled = true; Update(); }
 	public void PlayForward() { Play(true); }
 	public void PlayReverse() { Play(false); }
 
+	// Back to the start of the run in the current direction; the delay begins anew.
 	public void ResetToBeginning()
 	{
-		mStarted = false;
-		mFactor = (amountPerDelta < 0f) ? 1f : 0f;
-		Sample(mFactor, false);
+		waited = 0f;
+		position = backwards ? 1f : 0f;
+		Sample(position, false);
 	}
 
 	protected abstract void OnUpdate(float factor, bool isFinished);
 
-	// Gets or adds the tween on the object and starts it from the beginning, once, over the duration.
+	// The object's tween of that type (added if it has none), set to run forward from the start over the duration.
 	public static T Begin<T>(GameObject go, float duration) where T : UITweener
 	{
-		T comp = go.GetComponent<T>();
-		if (comp == null) comp = go.AddComponent<T>();
-		comp.mStarted = false;
-		comp.duration = duration;
-		comp.mFactor = 0f;
-		comp.mAmountPerDelta = Math.Abs(comp.amountPerDelta);
-		comp.style = Style.Once;
-		comp.animationCurve = null;
-		comp.enabled = true;
-		return comp;
+		T tween = go.GetComponent<T>();
+		if (tween == null) tween = go.AddComponent<T>();
+		tween.duration = duration;
+		tween.backwards = false;
+		tween.waited = 0f;
+		tween.position = 0f;
+		tween.enabled = true;
+		return tween;
 	}
 
-	protected static float Lerp(float a, float b, float t) { return a + (b - a) * Math.Clamp(t, 0f, 1f); }
-
-	protected static Vector3 Lerp(Vector3 a, Vector3 b, float t)
+	// A tween begun with no duration is at its end at once and stays off.
+	protected T EndIfInstant<T>() where T : UITweener
 	{
-		return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-	}
-
-	protected void Finish(float duration)
-	{
-		if (duration > 0f) return;
-		Sample(1f, true);
-		enabled = false;
+		if (duration <= 0f) { Sample(1f, true); enabled = false; }
+		return (T)this;
 	}
 }
 
@@ -135,32 +92,29 @@ public class TweenAlpha : UITweener
 		get
 		{
 			UIWidget w = GetComponent<UIWidget>();
-			if (w != null) return w.alpha;
-			UIPanel p = GetComponent<UIPanel>();
+			UIPanel p = w == null ? GetComponent<UIPanel>() : null;
 			if (p != null) return p.alpha;
-			w = GetComponentInChildren<UIWidget>();
+			if (w == null) w = GetComponentInChildren<UIWidget>();
 			return w != null ? w.alpha : 1f;
 		}
 		set
 		{
 			UIWidget w = GetComponent<UIWidget>();
-			if (w != null) { w.alpha = value; return; }
-			UIPanel p = GetComponent<UIPanel>();
+			UIPanel p = w == null ? GetComponent<UIPanel>() : null;
 			if (p != null) { p.alpha = value; return; }
-			w = GetComponentInChildren<UIWidget>();
+			if (w == null) w = GetComponentInChildren<UIWidget>();
 			if (w != null) w.alpha = value;
 		}
 	}
 
-	protected override void OnUpdate(float factor, bool isFinished) { value = Lerp(from, to, factor); }
+	protected override void OnUpdate(float factor, bool isFinished) { value = Mathf.Lerp(from, to, factor); }
 
 	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
 	{
-		TweenAlpha comp = UITweener.Begin<TweenAlpha>(go, duration);
-		comp.from = comp.value;
-		comp.to = alpha;
-		comp.Finish(duration);
-		return comp;
+		TweenAlpha tween = Begin<TweenAlpha>(go, duration);
+		tween.from = tween.value;
+		tween.to = alpha;
+		return tween.EndIfInstant<TweenAlpha>();
 	}
 }
 
@@ -169,31 +123,29 @@ public class TweenPosition : UITweener
 	public Vector3 from;
 	public Vector3 to;
 
-	protected override void OnUpdate(float factor, bool isFinished) { transform.localPosition = Lerp(from, to, factor); }
+	protected override void OnUpdate(float factor, bool isFinished) { transform.localPosition = from + (to - from) * factor; }
 
 	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
 	{
-		TweenPosition comp = UITweener.Begin<TweenPosition>(go, duration);
-		comp.from = comp.transform.localPosition;
-		comp.to = pos;
-		comp.Finish(duration);
-		return comp;
+		TweenPosition tween = Begin<TweenPosition>(go, duration);
+		tween.from = tween.transform.localPosition;
+		tween.to = pos;
+		return tween.EndIfInstant<TweenPosition>();
 	}
 }
 
 public class TweenScale : UITweener
 {
-	public Vector3 from = new Vector3(1f, 1f, 1f);
-	public Vector3 to = new Vector3(1f, 1f, 1f);
+	public Vector3 from = Vector3.one;
+	public Vector3 to = Vector3.one;
 
-	protected override void OnUpdate(float factor, bool isFinished) { transform.localScale = Lerp(from, to, factor); }
+	protected override void OnUpdate(float factor, bool isFinished) { transform.localScale = from + (to - from) * factor; }
 
 	public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
 	{
-		TweenScale comp = UITweener.Begin<TweenScale>(go, duration);
-		comp.from = comp.transform.localScale;
-		comp.to = scale;
-		comp.Finish(duration);
-		return comp;
+		TweenScale tween = Begin<TweenScale>(go, duration);
+		tween.from = tween.transform.localScale;
+		tween.to = scale;
+		return tween.EndIfInstant<TweenScale>();
 	}
 }
