@@ -30,7 +30,7 @@ public static class NGUITools
 	public static T AddChild<T>(GameObject parent) where T : Component
 	{
 		GameObject go = AddChild(parent);
-		go.name = typeof(T).Name.StartsWith("UI") ? typeof(T).Name.Substring(2) : typeof(T).Name;
+		go.name = typeof(T) == typeof(UITexture) ? "Texture" : typeof(T).Name;	// effects find a layer's picture as "Texture"
 		return go.AddComponent<T>();
 	}
 

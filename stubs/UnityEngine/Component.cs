@@ -128,7 +128,7 @@ namespace UnityEngine
 			if (routine == null) return null;
 			if (go == null || !go.Live)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				Debug.LogError("StartCoroutine on " + name + ": the object is not active, nothing runs");
 				return null;
 			}
 			var co = new Coroutine(this, routine, null);

@@ -124,7 +124,7 @@ namespace UnityEngine
 			bool found = false;
 			foreach (Component c in components.ToArray())
 				if (c is MonoBehaviour && !c.destroyed && Messages.Send((MonoBehaviour)c, methodName, value)) found = true;
-			if (!found) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+			if (!found) Debug.LogError(name + ": no component of it takes the message " + methodName);
 		}
 
 		// ---- find ----
