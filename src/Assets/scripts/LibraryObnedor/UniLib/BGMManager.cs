@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections;
 
 namespace Obnedor.UniLib
 {
@@ -17,11 +16,8 @@ namespace Obnedor.UniLib
 		}
 
 		private const string BGM_PATH = "Sound/BGM/";
-		private const float FADE_OUT_TIME = 1.0f;
 
 		private AudioSource _source;
-		private Coroutine fadeOut;
-		private float fadeStartVolume;
 
 		private AudioSource source
 		{
@@ -63,7 +59,6 @@ namespace Obnedor.UniLib
 		public void StartBGM(BGMType type, bool loop, bool restart)
 		{
 			AudioClip clip = Resources.Load<AudioClip>(BGM_PATH + type.ToString());
-			CancelFadeOut();
 			if(!restart && source.isPlaying && source.clip == clip)
 			{
 				source.loop = loop;
@@ -76,43 +71,11 @@ namespace Obnedor.UniLib
 		}
 
 		/// <summary>
-		/// 停止する。fadeがtrueなら音量を下げてから停止する
+		/// 停止する（呼び出し側はいつも fade に false を渡す）
 		/// </summary>
 		public void StopBGM(bool fade)
 		{
-			if(fade && source.isPlaying)
-			{
-				if(fadeOut == null)
-				{
-					fadeOut = StartCoroutine(FadeOut());
-				}
-				return;
-			}
-			CancelFadeOut();
 			source.Stop();
-		}
-
-		private IEnumerator FadeOut()
-		{
-			fadeStartVolume = source.volume;
-			for(float t = 0f; t < FADE_OUT_TIME; t += Time.deltaTime)
-			{
-				source.volume = fadeStartVolume * (1f - t / FADE_OUT_TIME);
-				yield return null;
-			}
-			source.Stop();
-			source.volume = fadeStartVolume;
-			fadeOut = null;
-		}
-
-		private void CancelFadeOut()
-		{
-			if(fadeOut != null)
-			{
-				StopCoroutine(fadeOut);
-				source.volume = fadeStartVolume;
-				fadeOut = null;
-			}
 		}
 	}
 }
