@@ -2,28 +2,18 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Lays its children out in cells, row by row (Horizontal) or column by column (Vertical).
+// Lays its children out in one row, a cell's width apart.
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
-
-	public Arrangement arrangement = Arrangement.Horizontal;
-	public int maxPerLine = 0;
 	public float cellWidth = 200f;
-	public float cellHeight = 200f;
 
 	public void Reposition()
 	{
-		int x = 0, y = 0;
 		Transform t = transform;
 		for (int i = 0; i < t.childCount; i++)
 		{
 			Transform child = t.GetChild(i);
-			float z = child.localPosition.z;
-			child.localPosition = (arrangement == Arrangement.Horizontal)
-				? new Vector3(cellWidth * x, -cellHeight * y, z)
-				: new Vector3(cellWidth * y, -cellHeight * x, z);
-			if (++x >= maxPerLine && maxPerLine > 0) { x = 0; ++y; }
+			child.localPosition = new Vector3(cellWidth * i, 0f, child.localPosition.z);
 		}
 	}
 }

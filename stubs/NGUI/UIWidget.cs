@@ -1,6 +1,5 @@
 // Stand-in for NGUI (Tasharen's UI library for Unity): widgets (UIWidget, UILabel, UISprite, UITexture) and the atlas/font data holders.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIWidget : MonoBehaviour
@@ -66,14 +65,6 @@ public class UISprite : UIWidget
 {
 	public UIAtlas atlas;
 	public string spriteName;
-
-	public override void MakePixelPerfect()
-	{
-		UISpriteData sp = atlas != null ? atlas.GetSprite(spriteName) : null;
-		if (sp == null) return;
-		width = sp.width;
-		height = sp.height;
-	}
 }
 
 public class UITexture : UIWidget
@@ -92,24 +83,9 @@ public class UITexture : UIWidget
 	}
 }
 
-public class UISpriteData
-{
-	public string name;
-	public int width;
-	public int height;
-}
-
-// Holds the sprites of an atlas (name and size).
+// A sprite atlas asset: the project only keeps references to one.
 public class UIAtlas : MonoBehaviour
 {
-	public List<UISpriteData> spriteList = new List<UISpriteData>();
-
-	public UISpriteData GetSprite(string name)
-	{
-		foreach (UISpriteData sp in spriteList)
-			if (sp.name == name) return sp;
-		return null;
-	}
 }
 
 // Bitmap font asset: the project only keeps a reference to one.

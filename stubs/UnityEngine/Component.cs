@@ -131,7 +131,7 @@ namespace UnityEngine
 				Debug.LogError("StartCoroutine on " + name + ": the object is not active, nothing runs");
 				return null;
 			}
-			var co = new Coroutine(this, routine, null);
+			var co = new Coroutine(this, routine);
 			Host.coroutines.Add(co);
 			co.Step();
 			return co;

@@ -14,15 +14,12 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
 	/// <summary>Something a coroutine waits on until it is done (WWW).</summary>
 	internal interface IWaitable { bool keepWaiting { get; } }
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour owner;
-		internal readonly string methodName;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		readonly List<Coroutine> waiters = new List<Coroutine>();
 		internal object waitOn;
@@ -30,19 +27,16 @@ namespace UnityEngine
 		internal float waitUntil;
 		internal bool done;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			this.owner = owner;
-			this.methodName = methodName;
 			stack.Push(routine);
 		}
 
-		/// <summary>Whether the thing waited on lets the coroutine go on now (frame pass).</summary>
-		internal bool Ready(bool endOfFrame)
+		/// <summary>Whether the thing waited on lets the coroutine go on now.</summary>
+		internal bool Ready()
 		{
-			if (waitOn is Coroutine) return false;
-			if (waitOn is WaitForEndOfFrame) return endOfFrame;
-			if (endOfFrame || Time.frameCount <= waitFrame) return false;
+			if (waitOn is Coroutine || Time.frameCount <= waitFrame) return false;
 			if (waitOn is WaitForSeconds) return Time.time >= waitUntil;
 			if (waitOn is IWaitable) return !((IWaitable)waitOn).keepWaiting;
 			return true;

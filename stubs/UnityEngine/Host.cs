@@ -64,11 +64,9 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in live)
 				if (mb.started && mb.isActiveAndEnabled) Messages.Call(mb, "Update");
 			foreach (Coroutine co in coroutines.ToArray())
-				if (!co.done && co.Ready(false)) co.Step();
+				if (!co.done && co.Ready()) co.Step();
 			foreach (MonoBehaviour mb in LiveBehaviours())
 				if (mb.started && mb.isActiveAndEnabled) Messages.Call(mb, "LateUpdate");
-			foreach (Coroutine co in coroutines.ToArray())
-				if (!co.done && co.Ready(true)) co.Step();
 
 			foreach (var item in destroyQueue.ToArray())
 				if (Time.time >= item.Value) { destroyQueue.Remove(item); DestroyNow(item.Key); }
