@@ -16,9 +16,9 @@ namespace Obnedor
 		/// Without it the store knows every product asked for, with empty price/title/description.</summary>
 		public const string ProductsResource = "MobaFrameworkProducts";
 
-		/// <summary>For tests only: when true, PaymentProduct answers purchased instead of cancelled.
+		/// <summary>For tests only (internal, visible to Game.Tests alone): when true, PaymentProduct answers purchased instead of cancelled.
 		/// Nothing but a test's own code may set it.</summary>
-		public static bool TestPurchaseSucceeds;
+		internal static bool TestPurchaseSucceeds;
 
 		const string UUIDKey = "MobaFramework.UUID";
 
