@@ -45,14 +45,13 @@ namespace UnityEngine
 		public bool loop { get; set; }
 		public bool mute { get; set; }
 
-		/// <summary>Playing from Play until the clip's length has passed (loops keep playing).</summary>
+		/// <summary>Playing from Play until the clip's length has passed (loops keep playing); with no clip nothing plays.</summary>
 		public bool isPlaying
 		{
 			get
 			{
-				if (!playing || paused) return false;
-				if (loop || Time.frameCount == playFrame) return true;
-				return clip != null && Time.time - startTime < clip.length;
+				if (!playing || paused || clip == null) return false;
+				return loop || Time.frameCount == playFrame || Time.time - startTime < clip.length;
 			}
 		}
 		public float time
