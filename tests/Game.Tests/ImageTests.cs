@@ -97,12 +97,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SetImageListShowsTexturesInDepthOrderAndItsClosingTagHidesThem()
+		public void ElAndE2ShowTexturesInDepthOrderWhereThePositionsSayAndTheirClosingTagsHideThem()
 		{
-			using (Play("<p><el=chara/a1.png,chara/a2.png l=EffectEmit p=10,20>並べ<cr><p></el l=EffectEmit>消す<cr>")) {
+			using (Play("<p><el=chara/a1.png,chara/a2.png l=EffectEmit p=10,20><e2=chara/a1.png,chara/a2.png p=1/4,b l=CharaL>並べ<cr>"
+				+ "<p></el l=EffectEmit></e2 l=CharaL>消す<cr>")) {
 				Assert.Equal(new[] { "chara/a1.png 300x600 at 10,-20 depth 16 alpha 1", "chara/a2.png 100x100 at 10,-20 depth 17 alpha 1" }, Lines("EffectEmit"));
+				Assert.Equal(new[] { "chara/a1.png 300x600 at 170,-120 depth 11 alpha 1", "chara/a2.png 100x100 at 170,-120 depth 12 alpha 1" }, Lines("CharaL"));
 				Tap();
 				Assert.Empty(Lines("EffectEmit"));
+				Assert.Empty(Lines("CharaL"));
 				Assert.Equal("消す", Line("Text"));
 			}
 		}
@@ -232,6 +235,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheSecondFadePairRunsOnItsOwnLayers()
+		{
+			using (Play("<p><g1 op=3 m=0 c=1 s=2 l=2>閉<cr><p><g2 op=3 m=0 c=1 s=2 l=2>開<cr>", 300)) {
+				Assert.NotEmpty(Lines("FadeOut2"));
+				Assert.Equal("閉", Line("Text"));
+				Tap(300);
+				Assert.Empty(Lines("FadeOut2"));
+				Assert.Empty(Lines("FadeIn2"));
+				Assert.Equal("開", Line("Text"));
+			}
+		}
+
+		[Fact]
 		public void ACoverInFrontOfTheNameGoesAboveItAndOperationSevenOnlyClearsCovers()
 		{
 			using (Play("<p><g1 op=0 m=1 c=4 s=0>一<cr><p><g1 op=7 m=0 c=0 s=0>二<cr>")) {
@@ -266,6 +282,22 @@ namespace Game.Tests
 				Application.LoadLevel("GameMain");
 				Host.Frames(300);
 				Assert.Equal(five, Show.Scene());
+			}
+		}
+
+		[Fact]
+		public void AResumeAfterAMoveWithoutAFileKeepsTheImageWhereItMoved()
+		{
+			using (Play("<p><g=bg/room.png l=BackGround p=30,40>一<cr><p><g l=BackGround p=0,0>二<cr><p>三<cr>")) {
+				Tap();
+				Tap();
+				Host.Reset(null);
+				Host.Frames(1);
+				SceneTable.Register();
+				Application.LoadLevel("GameMain");
+				Host.Frames(300);
+				Assert.StartsWith("bg/room.png 1280x720 at 0,0 ", Line("BackGround"));
+				Assert.Equal("三", Line("Text"));
 			}
 		}
 	}

@@ -27,7 +27,7 @@ namespace Game.Tests
 					"@ALICE<p>こんにちは、<r>世界<cr>// comment\n</*>未使用<na=x><*/>"
 					+ "<e2=stands/a.png p=1/4,b l=\"Chara L\"><wt=5><zzz=1><bgm=\"a b.ogg\" fade></bgm>");
 
-				Assert.Equal(new[] { "SetName", "PageClear", "Text", "LineBreak", "Text", "TouchController", "SetImage", "BGM", "BGM", "" },
+				Assert.Equal(new[] { "SetName", "PageClear", "Text", "LineBreak", "Text", "TouchController", "SetImageList", "BGM", "BGM", "" },
 					tokens.Select(t => t.className).ToArray());
 				Assert.Equal("アリス", tokens[0].option["def"]);
 				Assert.Equal("na", tokens[0].option["sourceCommand"]);
@@ -52,7 +52,7 @@ namespace Game.Tests
 				var tokens = new OreParser().Analyze("<キャラ左=アリス_笑>\nアリス「やあ@元気」\n<音楽=なし>\n");
 				var classes = tokens.Select(t => t.className).ToList();
 
-				var chara = tokens.First(t => t.className == "SetImage" && t.option["sourceCommand"] == "e2").option;
+				var chara = tokens.First(t => t.className == "SetImageList" && t.option["sourceCommand"] == "e2").option;
 				Assert.Equal("stands/alice.png,stands/alice_smile.png", chara["def"]);
 				Assert.Equal("CharaL", chara["l"]);
 				var name = tokens.First(t => t.className == "SetName").option;
@@ -62,6 +62,15 @@ namespace Game.Tests
 				Assert.Contains(tokens, t => t.className == "BGM" && t.option["sourceCommand"] == "/bgm");
 				Assert.Contains(tokens, t => t.className == "ChapterController" && t.option["auto"] == "filename");
 				Assert.Equal(Parser.TokenType.End, tokens.Last().type);
+			}
+		}
+
+		[Fact]
+		public void SampleParserReadsItsOwnTable()
+		{
+			using (var world = new World()) {
+				LoadDefines(world, "");
+				Assert.Equal(new[] { "PageClear", "Text", "SetImage", "" }, new SampleParser().Analyze("<PageClear>やあ<SetImage=a.png>").Select(t => t.className));
 			}
 		}
 	}

@@ -73,7 +73,7 @@ namespace ScenarioEngine.Plugin
 				layername = option["l"];;
 			}
 			
-			if (string.IsNullOrEmpty(option["def"]) || option["def"].Length == 1) {
+			if (!option.ContainsKey("def") || string.IsNullOrEmpty(option["def"]) || option["def"].Length == 1) {
 				skipExItems[layername] = option;
 				if (active) {
 					SkipHelper.ActivateTexture(layername);
