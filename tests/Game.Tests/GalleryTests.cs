@@ -13,15 +13,6 @@ namespace Game.Tests
 			+ "\"1\":{\"gallery_id\":\"2\",\"thumbnail_file\":\"thumb/g2.png\",\"sample_file\":\"sample/g2.png\",\"openflg\":\"badend_01\",\"dlflg\":\"0\",\"url\":\"u2\",\"title\":\"森\",\"text\":\"t2\",\"opentext\":\"o2\"},"
 			+ "\"2\":{\"gallery_id\":\"3\",\"thumbnail_file\":\"thumb/g3.png\",\"sample_file\":\"sample/g3.png\",\"openflg\":\"galleryflg001\",\"dlflg\":\"0\",\"url\":\"u3\",\"title\":\"目覚め\",\"text\":\"t3\",\"opentext\":\"o3\"}}";
 
-		/// <summary>A PNG header of the given size (the engine stand-in reads the size from it).</summary>
-		static byte[] Png(int w, int h)
-		{
-			var b = new byte[33];
-			new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52 }.CopyTo(b, 0);
-			b[19] = (byte)w; b[23] = (byte)h; b[24] = 8; b[25] = 6;
-			return b;
-		}
-
 		static GalleryButtonFrame[] Buttons()
 		{
 			return Object.FindObjectsOfType(typeof(GalleryButtonFrame)).Cast<GalleryButtonFrame>().OrderBy(b => b.name.Length).ThenBy(b => b.GetInstanceID()).ToArray();
@@ -48,10 +39,8 @@ namespace Game.Tests
 			using (var world = new World()) {
 				var server = world.Server("gallery_list.json", List);
 				for (int i = 1; i <= 3; i++) {
-					Directory.CreateDirectory(Path.Combine(world.dir, "server/galleryinfo/thumb"));
-					Directory.CreateDirectory(Path.Combine(world.dir, "server/galleryinfo/sample"));
-					File.WriteAllBytes(Path.Combine(world.dir, "server/galleryinfo/thumb/g" + i + ".png"), Png(10 * i, 5));
-					File.WriteAllBytes(Path.Combine(world.dir, "server/galleryinfo/sample/g" + i + ".png"), Png(20 * i, 5));
+					world.Png("server/galleryinfo/thumb/g" + i + ".png", 10 * i, 5);
+					world.Png("server/galleryinfo/sample/g" + i + ".png", 20 * i, 5);
 				}
 				StartGallery(world, "badend_01");
 

@@ -3,6 +3,7 @@ using Example;
 using ScenarioEngine;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.World;
 using Object = UnityEngine.Object;
 
 namespace Game.Tests
@@ -10,21 +11,6 @@ namespace Game.Tests
 	public class GameMainTests
 	{
 		const string Script = "<p><na=アリス>こんにちは。<tc=255,0,0>赤い<tc>文字。<cr><p><na=>二ページ<r>目です。<cr><p>おわり<cr>";
-
-		static World Play(string script)
-		{
-			var world = new World();
-			world.Server("main_status.json", TitleTests.MainStatus);
-			world.Write("jp/scripts/cp1/0000.txt", script);
-			world.Load("GameMain");
-			return world;
-		}
-
-		static void Tap()
-		{
-			Host.Click(SceneTable.TouchArea);
-			Host.Frames(120);
-		}
 
 		static Character[] Shown(string layer)
 		{
@@ -60,11 +46,7 @@ namespace Game.Tests
 				Tap();
 				Assert.Equal("cp1/0000.txt", Obnedor.DataManager.GetDataManager().autoSaveData.Filename);
 
-				Host.Reset(null);
-				Host.Frames(1);
-				Example.SceneTable.Register();
-				Application.LoadLevel("GameMain");
-				Host.Frames(200);
+				Restart();
 				Assert.Contains("layer Text: 二ページ\\n目です。", Show.Scene());
 				Tap();
 				Assert.Contains("layer Text: おわり", Show.Scene());
@@ -85,11 +67,7 @@ namespace Game.Tests
 				Assert.NotNull(backlog);
 				Assert.Contains(Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>(), l => l.text.Contains("アリス:\nこんにちは。赤い文字。"));
 
-				Host.Reset(null);
-				Host.Frames(1);
-				Example.SceneTable.Register();
-				Application.LoadLevel("GameMain");
-				Host.Frames(200);
+				Restart();
 				Assert.Contains(ScenarioEngine.ScenarioEngine.instance.history.items, i => i.text == "こんにちは。赤い文字。");
 			}
 		}

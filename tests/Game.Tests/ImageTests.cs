@@ -1,44 +1,23 @@
 using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using Example;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.World;
 
 namespace Game.Tests
 {
 	/// <summary>Images, layers, fades and screen effects in GameMain scripts, read through the host's `show`.</summary>
 	public class ImageTests
 	{
-		static World Play(string script, int frames = 200)
+		static void Pictures(World world)
 		{
-			var world = new World();
-			world.Server("main_status.json", TitleTests.MainStatus);
-			Png(world, "bg/room.png", 1280, 720);
-			Png(world, "chara/alice.png", 400, 700);
-			Png(world, "chara/small/alice_s.png", 150, 300);
-			Png(world, "chara/a1.png", 300, 600);
-			Png(world, "chara/a2.png", 100, 100);
-			world.Write("jp/scripts/cp1/0000.txt", script);
-			world.Load("GameMain", frames);
-			return world;
-		}
-
-		// a placeholder image: the PNG signature and IHDR with its size
-		static void Png(World world, string name, int width, int height)
-		{
-			string path = Path.Combine(world.dir, "common/images", name);
-			Directory.CreateDirectory(Path.GetDirectoryName(path));
-			var png = new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R',
-				(byte)(width >> 24), (byte)(width >> 16), (byte)(width >> 8), (byte)width, (byte)(height >> 24), (byte)(height >> 16), (byte)(height >> 8), (byte)height };
-			File.WriteAllBytes(path, png);
-		}
-
-		static void Tap(int frames = 120)
-		{
-			Host.Click(SceneTable.TouchArea);
-			Host.Frames(frames);
+			world.Png("common/images/bg/room.png", 1280, 720);
+			world.Png("common/images/chara/alice.png", 400, 700);
+			world.Png("common/images/chara/small/alice_s.png", 150, 300);
+			world.Png("common/images/chara/a1.png", 300, 600);
+			world.Png("common/images/chara/a2.png", 100, 100);
 		}
 
 		/// <summary>The `show` lines of one engine layer, without the "  layer NAME: " head.</summary>
@@ -68,7 +47,7 @@ namespace Game.Tests
 		public void SetImageShowsABackgroundByFileColourNameAndHexAndACharacterFadingInAndOut()
 		{
 			using (Play("<p><e=bg/room.png>一<cr><p><e=black>二<cr><p><e=#336699>三<cr>"
-				+ "<p><e=chara/alice.png p=100,50 op=2>四<cr><p></e=2>五<cr><p><e=chara/alice.png l=CharaC p=c,0 size=1>六<cr>")) {
+				+ "<p><e=chara/alice.png p=100,50 op=2>四<cr><p></e=2>五<cr><p><e=chara/alice.png l=CharaC p=c,0 size=1>六<cr>", Pictures)) {
 				Assert.Equal("bg/room.png 1280x720 at 0,0 depth 1 alpha 1", Line("BackGround"));
 				Tap();
 				Assert.Equal("black #000000 1280x720 at 0,0 depth 1 alpha 1", Line("BackGround"));
@@ -100,7 +79,7 @@ namespace Game.Tests
 		public void ElAndE2ShowTexturesInDepthOrderWhereThePositionsSayAndTheirClosingTagsHideThem()
 		{
 			using (Play("<p><el=chara/a1.png,chara/a2.png l=EffectEmit p=10,20><e2=chara/a1.png,chara/a2.png p=1/4,b l=CharaL>並べ<cr>"
-				+ "<p></el l=EffectEmit></e2 l=CharaL>消す<cr>")) {
+				+ "<p></el l=EffectEmit></e2 l=CharaL>消す<cr>", Pictures)) {
 				Assert.Equal(new[] { "chara/a1.png 300x600 at 10,-20 depth 16 alpha 1", "chara/a2.png 100x100 at 10,-20 depth 17 alpha 1" }, Lines("EffectEmit"));
 				Assert.Equal(new[] { "chara/a1.png 300x600 at 170,-120 depth 11 alpha 1", "chara/a2.png 100x100 at 170,-120 depth 12 alpha 1" }, Lines("CharaL"));
 				Tap();
@@ -114,7 +93,7 @@ namespace Game.Tests
 		public void LayerControllerCreatesALayerAndSetsItsDepthSortAndPosition()
 		{
 			using (Play("<p><e=chara/alice.png p=0,0><lc c=New t=Texture><e=bg/room.png l=New><lc=New dp=5 p=30,40>作る<cr>"
-				+ "<p><lc=New g=x><lc=Chara g=x><lc=New dp=++>前へ<cr><p><lc=Chara st=1 pd=3>並べ<cr><p><lc=New p=c,n>中央<cr>")) {
+				+ "<p><lc=New g=x><lc=Chara g=x><lc=New dp=++>前へ<cr><p><lc=Chara st=1 pd=3>並べ<cr><p><lc=New p=c,n>中央<cr>", Pictures)) {
 				Assert.Equal("bg/room.png 1280x720 at 30,-40 depth 6 alpha 1", Line("New"));
 				Tap();
 				Assert.Contains("depth 14", Line("New"));
@@ -136,7 +115,7 @@ namespace Game.Tests
 				script += "<p><g1 op=" + op + " m=0 c=" + op % 5 + " s=" + (op == 0 ? 2 : op % 3) + ">閉" + op + "<cr>"
 					+ "<p><g2 op=" + op + " m=0 c=" + op % 5 + " s=1>開" + op + "<cr>";
 			}
-			using (Play(script, 10)) {
+			using (Play(script, frames: 10)) {
 				for (int op = 0; op <= 6; op++) {
 					if (op > 0) {
 						Tap(4);
@@ -166,7 +145,7 @@ namespace Game.Tests
 		public void ShakeFlashFogAndWarpingRunOverTheFramesAndEnd()
 		{
 			using (Play("<p><e=bg/room.png><ef=0 op=2,30>揺れ<cr><p><ef=1 op=1 c=2 a=80>光<cr><p><ef=1 op=1 c=0 w=1>消える光<cr>"
-				+ "<p><ef=0 op=0,20>ずっと<cr><p><ef>止め<cr><p><a=60 c=#804020 t=1000>霧<cr><p><u op=5 s=15>歪み<cr><p></u=1 s=30>戻る<cr>", 10)) {
+				+ "<p><ef=0 op=0,20>ずっと<cr><p><ef>止め<cr><p><a=60 c=#804020 t=1000>霧<cr><p><u op=5 s=15>歪み<cr><p></u=1 s=30>戻る<cr>", Pictures, 10)) {
 				// two loops of 30 frames at the setting's 30 fps: two seconds of shaking while the script waits
 				Host.Frames(20);
 				Assert.NotEqual(0, Y(Line("BackGround")));
@@ -224,7 +203,7 @@ namespace Game.Tests
 			int height = Host.screenHeight;
 			Host.screenHeight = 1080;
 			try {
-				using (Play("<p><e=chara/alice.png l=CharaC p=c,0 size=1>一<cr><p><e=chara/a1.png l=CharaC p=n,70>二<cr>")) {
+				using (Play("<p><e=chara/alice.png l=CharaC p=c,0 size=1>一<cr><p><e=chara/a1.png l=CharaC p=n,70>二<cr>", Pictures)) {
 					Assert.Equal("chara/alice.png 400x700 at 440,0 depth 12 alpha 1", Line("CharaC"));
 					Tap();
 					Assert.Equal("chara/a1.png 300x600 at 440,-70 depth 12 alpha 1", Line("CharaC"));
@@ -237,7 +216,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheSecondFadePairRunsOnItsOwnLayers()
 		{
-			using (Play("<p><g1 op=3 m=0 c=1 s=2 l=2>閉<cr><p><g2 op=3 m=0 c=1 s=2 l=2>開<cr>", 300)) {
+			using (Play("<p><g1 op=3 m=0 c=1 s=2 l=2>閉<cr><p><g2 op=3 m=0 c=1 s=2 l=2>開<cr>", frames: 300)) {
 				Assert.NotEmpty(Lines("FadeOut2"));
 				Assert.Equal("閉", Line("Text"));
 				Tap(300);
@@ -265,7 +244,7 @@ namespace Game.Tests
 				+ "<p><g1 op=0 m=0 c=1 s=1><e=black><e=chara/a1.png p=200,0><g2 op=0 m=0 c=1 s=1>二<cr>"
 				+ "<p><el=chara/a1.png,chara/a2.png l=EffectEmit p=10,20><a=50 c=red><u op=3>三<cr>"
 				+ "<p></e=1><lc=BackGround p=5,6><ef=0 op=1,10></u=0><g1 op=3 m=0 c=2 s=0>四<cr><p>五<cr>";
-			using (Play(Script)) {
+			using (Play(Script, Pictures)) {
 				Tap(200);
 				Tap(200);
 				string three = Show.Scene();
@@ -276,11 +255,7 @@ namespace Game.Tests
 				Assert.Contains("layer Chara: chara/a1.png 300x600 at 200,0 depth 14 alpha 0", five);
 				Assert.Contains("layer BackGround: black #000000 1280x720 at 5,-6", five);
 
-				Host.Reset(null);
-				Host.Frames(1);
-				SceneTable.Register();
-				Application.LoadLevel("GameMain");
-				Host.Frames(300);
+				Restart();
 				Assert.Equal(five, Show.Scene());
 			}
 		}
@@ -288,14 +263,10 @@ namespace Game.Tests
 		[Fact]
 		public void AResumeAfterAMoveWithoutAFileKeepsTheImageWhereItMoved()
 		{
-			using (Play("<p><g=bg/room.png l=BackGround p=30,40>一<cr><p><g l=BackGround p=0,0>二<cr><p>三<cr>")) {
+			using (Play("<p><g=bg/room.png l=BackGround p=30,40>一<cr><p><g l=BackGround p=0,0>二<cr><p>三<cr>", Pictures)) {
 				Tap();
 				Tap();
-				Host.Reset(null);
-				Host.Frames(1);
-				SceneTable.Register();
-				Application.LoadLevel("GameMain");
-				Host.Frames(300);
+				Restart();
 				Assert.StartsWith("bg/room.png 1280x720 at 0,0 ", Line("BackGround"));
 				Assert.Equal("三", Line("Text"));
 			}

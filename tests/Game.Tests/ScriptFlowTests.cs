@@ -4,6 +4,7 @@ using Example;
 using ScenarioEngine;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.World;
 using Object = UnityEngine.Object;
 
 namespace Game.Tests
@@ -11,38 +12,10 @@ namespace Game.Tests
 	/// <summary>Flags, labels, choices and sound in scripts played by GameMain.</summary>
 	public class ScriptFlowTests
 	{
-		static World Play(string script, params string[] moreFiles)
-		{
-			var world = new World();
-			world.Server("main_status.json", TitleTests.MainStatus);
-			world.Write("jp/scripts/cp1/0000.txt", script);
-			for (int i = 0; i + 1 < moreFiles.Length; i += 2) {
-				world.Write(moreFiles[i], moreFiles[i + 1]);
-			}
-			world.Load("GameMain");
-			return world;
-		}
-
-		static void Tap(int frames = 120)
-		{
-			Host.Click(SceneTable.TouchArea);
-			Host.Frames(frames);
-		}
-
 		static void Click(string name)
 		{
 			Assert.True(Example.Program.Click(name), name);
 			Host.Frames(120);
-		}
-
-		/// <summary>The game starts again on the same data folder: it resumes at the autosaved page.</summary>
-		static void Restart()
-		{
-			Host.Reset(null);
-			Host.Frames(1);
-			SceneTable.Register();
-			Application.LoadLevel("GameMain");
-			Host.Frames(200);
 		}
 
 		static string Flags(Dictionary<string, string> flags)
@@ -89,7 +62,7 @@ namespace Game.Tests
 		public void ChoicesWaitForATapThatLoadsTheChosenScriptAndAVisitedOneIsMarked()
 		{
 			using (Play("<p>どうする？<b=2><b txt=行く script=cp1/0001.txt><b txt=残る></go=->残った<cr>",
-				"jp/scripts/cp1/0001.txt", "<p>行った先<ps><cr><p>戻る？<b=1><b txt=戻る script=cp1/0000.txt>")) {
+				w => w.Write("jp/scripts/cp1/0001.txt", "<p>行った先<ps><cr><p>戻る？<b=1><b txt=戻る script=cp1/0000.txt>"))) {
 				Assert.Contains("choice Choice 1: 行く #FFFFFF", Show.Scene());
 				Assert.Contains("choice Choice 2: 残る #FFFFFF", Show.Scene());
 				Host.Frames(300);
@@ -128,7 +101,7 @@ namespace Game.Tests
 		public void BgmStartsCrossFadesAndFadesOut()
 		{
 			using (Play("<p><bgm=bgm01.wav>一<cr><p><bgm=bgm02.wav f=2>二<cr><p></bgm fade>三<cr>",
-				"common/sound/bgm01.wav", "", "common/sound/bgm02.wav", "")) {
+				w => { w.Write("common/sound/bgm01.wav", ""); w.Write("common/sound/bgm02.wav", ""); })) {
 				Assert.Contains("audio BGMPlayer: bgm01 volume 1 loop", Show.Scene());
 				Tap(60);
 				var playing = Playing();
@@ -145,7 +118,7 @@ namespace Game.Tests
 		[Fact]
 		public void SoundOffInTheSettingsMutesMusicAndSoundEffects()
 		{
-			using (Play("<p><bgm=bgm01.wav>一<cr>", "common/sound/bgm01.wav", "")) {
+			using (Play("<p><bgm=bgm01.wav>一<cr>", w => w.Write("common/sound/bgm01.wav", ""))) {
 				Assert.Contains("audio BGMPlayer: bgm01 volume 1 loop\n", Show.Scene().Replace("\r", ""));
 				var dataManager = Obnedor.DataManager.GetDataManager();
 				dataManager.systemSaveData.setSound(false);

@@ -51,6 +51,34 @@ namespace Game.Tests
 			Host.Frames(frames);
 		}
 
+		/// <summary>Plays a script in GameMain (the game starts at cp1/0000.txt), with the files that <paramref name="files"/> writes.</summary>
+		public static World Play(string script, Action<World> files = null, int frames = 200)
+		{
+			var world = new World();
+			world.Server("main_status.json", TitleTests.MainStatus);
+			world.Write("jp/scripts/cp1/0000.txt", script);
+			files?.Invoke(world);
+			world.Load("GameMain", frames);
+			return world;
+		}
+
+		/// <summary>A tap on GameMain's touch area (turns the page).</summary>
+		public static void Tap(int frames = 120)
+		{
+			Host.Click(Example.SceneTable.TouchArea);
+			Host.Frames(frames);
+		}
+
+		/// <summary>The game starts again on the same data folder: it resumes at the autosaved page.</summary>
+		public static void Restart()
+		{
+			Host.Reset(null);
+			Host.Frames(1);
+			Example.SceneTable.Register();
+			Application.LoadLevel("GameMain");
+			Host.Frames(200);
+		}
+
 		public T Find<T>() where T : Object
 		{
 			return Object.FindObjectOfType(typeof(T)) as T;
@@ -61,6 +89,14 @@ namespace Game.Tests
 			string full = Path.Combine(dir, path);
 			Directory.CreateDirectory(Path.GetDirectoryName(full));
 			File.WriteAllText(full, text);
+		}
+
+		/// <summary>A placeholder picture: the PNG signature and IHDR with its size (all the engine stand-in reads).</summary>
+		public void Png(string path, int width, int height)
+		{
+			Write(path, "");
+			File.WriteAllBytes(Path.Combine(dir, path), new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R',
+				(byte)(width >> 24), (byte)(width >> 16), (byte)(width >> 8), (byte)width, (byte)(height >> 24), (byte)(height >> 16), (byte)(height >> 8), (byte)height });
 		}
 
 		public void Dispose()
