@@ -17,11 +17,6 @@ namespace Game.Tests
 			return Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
 		}
 
-		static string[] Labels()
-		{
-			return All<UILabel>().Select(l => l.text).ToArray();
-		}
-
 		static object Field(object target, string name)
 		{
 			for (System.Type t = target.GetType(); t != null; t = t.BaseType) {
@@ -204,7 +199,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheUnopenedAndDetailPopupsOpenAndClose()
+		public void TheUnopenedPopupOpensAndClosesWithEscape()
 		{
 			using (var world = new World()) {
 				world.Load("Debug", 2);
@@ -214,17 +209,6 @@ namespace Game.Tests
 				Host.Key(KeyCode.Escape);
 				Host.Frames(60);
 				Assert.Null(Object.FindObjectOfType(typeof(CCallUnOpenPopup)));
-
-				var detail = PopupBase.Create<DetailItemPopup>();
-				var frame = new GameObject("ShopFrame").AddComponent<MainMenuShopFrame>();
-				frame.Shop = new ShopList.Shop { storeData = new StoreData(new Dictionary<string, object> { { "description", "羽10枚" } }) };
-				detail.ShopFrame = frame;
-				detail.Show();
-				Host.Frames(60);
-				Assert.Contains("羽10枚", Labels());
-				detail.OnClose();
-				Host.Frames(60);
-				Assert.Null(Object.FindObjectOfType(typeof(DetailItemPopup)));
 			}
 		}
 

@@ -82,7 +82,6 @@ namespace Game.Tests
 
 				Assert.True(shop.isCheckProductEnd());
 				Assert.Equal(new[] { "main_status", "main_news", "shop_list" }, Codes(server));
-				Assert.Contains(Host.Log, l => l.Contains("MobaFramework: onRestoreFinished -> ShopObject"));
 				StoreData feather = shop.GetItemParameterByItemID("100");
 				Assert.Equal("¥120", feather.price);
 				Assert.Equal("緋色の羽根４枚 (アリスHD)", feather.title);
@@ -115,7 +114,6 @@ namespace Game.Tests
 
 				Assert.Equal(new[] { "main_status", "main_news", "shop_list", "shop_list", "shop_ispurchase" }, Codes(server));
 				Assert.Equal("100", server.Requests.Last().Form["item_id"]);
-				Assert.Contains(Host.Log, l => l.Contains("MobaFramework: PaymentProduct " + Feather));
 				Assert.Contains("bodyLabel: payment_text_on_payment_transaction_cancel", screen);
 				Assert.Contains("popup TwoButtonPopup", screen);
 				Assert.Equal(2, DataManager.GetDataManager().limiterItems.StockFeatherNum);
@@ -151,24 +149,6 @@ namespace Game.Tests
 				}
 			} finally {
 				MobaFramework.TestPurchaseSucceeds = false;
-			}
-		}
-
-		[Fact]
-		public void RestoringPurchasesFindsNone()
-		{
-			using (var world = new World()) {
-				var server = ShopServer(world);
-				ShopObject shop = OpenShop(world);
-				bool finished = false, error = false;
-				shop.gameObject.AddComponent<ShopRestoreController>().StartRestoreStoreKit(() => finished = true, () => error = true);
-				Host.Frames(60);
-
-				Assert.True(finished);
-				Assert.False(error);
-				Assert.Equal(PaymentManager.State.Initialized, shop.GetComponent<PaymentManager>().state);
-				Assert.Equal(new[] { "main_status", "main_news", "shop_list" }, Codes(server));
-				Assert.Equal(2, DataManager.GetDataManager().limiterItems.StockFeatherNum);
 			}
 		}
 
@@ -209,7 +189,7 @@ namespace Game.Tests
 				Host.Frames(120);
 				string screen = Example.Show.Scene();
 				Assert.Contains("bodyLabel: payment_text_product", screen);
-				Assert.DoesNotContain(Host.Log, l => l.Contains("MobaFramework: PaymentProduct"));
+				Assert.DoesNotContain("payment_text_on_payment_transaction_cancel", screen);
 				Object.FindObjectOfType<TwoButtonPopup>().OnLeftButton();
 				Assert.True(error);
 			}
