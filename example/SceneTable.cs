@@ -12,6 +12,7 @@ namespace Example
 		{
 			{ "Title", typeof(TitleSceneManager) },
 			{ "GameMain", typeof(ScenarioEngine.GameMain) },
+			{ "MainMenu", typeof(MainMenuSceneManager) },
 			{ "Option", typeof(OptionSceneManager) },
 			{ "Gallery", typeof(GallerySceneManager) },
 			{ "Load", typeof(LoadSceneManager) },

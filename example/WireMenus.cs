@@ -1,4 +1,4 @@
-// The menu scenes' wiring that their Unity scenes held: the gallery's thumbnail button, the flowchart's title atlases, the debug scene's buttons.
+// The menu scenes' wiring that their Unity scenes held: the main menu's shop object, the gallery's thumbnail button, the flowchart's title atlases, the debug scene's buttons.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -7,6 +7,14 @@ namespace Example
 {
 	public static partial class SceneTable
 	{
+		// MainMenu: the shop's object (the billing answers find it by its name; ShopObject reads its PaymentManager).
+		static void WireMainMenuSceneManager(MainMenuSceneManager menu)
+		{
+			var shop = new GameObject("ShopObject");
+			shop.AddComponent<Obnedor.PaymentManager>();
+			shop.AddComponent<Obnedor.ShopObject>();
+		}
+
 		// Gallery: the view's first thumbnail button (GalleryView copies it for each picture) in its grid, with its picture, icons and button.
 		static void WireGallerySceneManager(GallerySceneManager gallery)
 		{

@@ -179,7 +179,7 @@ namespace Game.Tests
 			using (var world = Option(out server)) {
 				Click("RestoreItemButton", 600);
 				Assert.Equal("MainMenu", Application.loadedLevelName);
-				Assert.Empty(server.Requests);
+				Assert.All(server.Requests, r => Assert.Equal("shop_list", r.Code));
 
 				world.Load("Option", 60);
 				Host.Key(KeyCode.Escape);

@@ -6,7 +6,7 @@ using Xunit.Abstractions;
 
 namespace Game.Tests
 {
-	/// <summary>The shop of the MainMenu scene (which has no manager): its objects are made as that scene held them.</summary>
+	/// <summary>The shop of the MainMenu scene.</summary>
 	public class ShopTests
 	{
 		const string Feather = "google.jp.co.obtazo.alicehd.feather001";
@@ -29,37 +29,20 @@ namespace Game.Tests
 				"shop_list.json", ShopListAnswer, "shop_ispurchase.json", "{\"is_purchase\":1}");
 		}
 
-		/// <summary>Title (managers, main_status), then the MainMenu scene with its shop object (PaymentManager + ShopObject).</summary>
+		/// <summary>Title (managers, main_status), then the MainMenu scene: its shop object checks the store, its frames list the items.</summary>
 		static ShopObject OpenShop(World world)
 		{
 			world.Load("Title");
-			Application.LoadLevel("MainMenu");
-			Host.Frames(2);
-			var go = new GameObject("ShopObject");
-			go.AddComponent<PaymentManager>();
-			var shop = go.AddComponent<ShopObject>();
-			Host.Frames(120);
-			return shop;
+			world.Load("MainMenu");
+			return world.Find<ShopObject>();
 		}
 
-		/// <summary>The shop's list as the MainMenu builds it (shop_list with the store's items), one frame per offered item.</summary>
-		static MainMenuShopFrame Frame(ShopObject shop, string itemId)
+		/// <summary>A click on an item's frame opens its detail popup.</summary>
+		static DetailItemPopup OpenDetail(World world, string productId)
 		{
-			ShopList list = null;
-			CommunicationUtil.ShopList(result => list = new ShopList(result, shop.GetComponent<PaymentManager>().itemList));
+			Assert.True(Host.Click(productId));
 			Host.Frames(60);
-			var frame = new GameObject("ShopFrame" + itemId).AddComponent<MainMenuShopFrame>();
-			frame.Shop = list.Shops[itemId];
-			return frame;
-		}
-
-		static DetailItemPopup OpenDetail(MainMenuShopFrame frame)
-		{
-			var popup = PopupBase.Create<DetailItemPopup>();
-			popup.ShopFrame = frame;
-			popup.Show();
-			Host.Frames(60);
-			return popup;
+			return world.Find<DetailItemPopup>();
 		}
 
 		static string MainStatus(int pocket, int stock, string consumeQueue = null)
@@ -80,8 +63,8 @@ namespace Game.Tests
 				var server = ShopServer(world);
 				ShopObject shop = OpenShop(world);
 
-				Assert.True(shop.isCheckProductEnd());
-				Assert.Equal(new[] { "main_status", "main_news", "shop_list" }, Codes(server));
+				Assert.Equal(new[] { "main_status", "main_news", "shop_list", "shop_list" }, Codes(server));
+				Assert.Equal(new[] { Feather, Platinum }, Object.FindObjectsOfType(typeof(MainMenuShopFrame)).Select(f => f.name).OrderBy(n => n));
 				StoreData feather = shop.GetItemParameterByItemID("100");
 				Assert.Equal("¥120", feather.price);
 				Assert.Equal("緋色の羽根４枚 (アリスHD)", feather.title);
@@ -89,7 +72,7 @@ namespace Game.Tests
 				Assert.Null(shop.GetItemParameterByItemID("120"));
 				Assert.Null(shop.GetItemParameter(2));
 
-				OpenDetail(Frame(shop, "100"));
+				OpenDetail(world, Feather);
 				string screen = Example.Show.Scene();
 				output.WriteLine(screen);
 				Assert.Contains("nameLabel: ストーリーを進めるのに必要な［緋色の羽根］４枚セット。", screen);
@@ -102,8 +85,8 @@ namespace Game.Tests
 		{
 			using (var world = new World()) {
 				var server = ShopServer(world);
-				ShopObject shop = OpenShop(world);
-				DetailItemPopup detail = OpenDetail(Frame(shop, "100"));
+				OpenShop(world);
+				DetailItemPopup detail = OpenDetail(world, Feather);
 				// had the client asked, the server would now answer 4 more stock feathers
 				world.Server("main_status.json", MainStatus(3, 6));
 
@@ -126,8 +109,8 @@ namespace Game.Tests
 			try {
 				using (var world = new World()) {
 					var server = ShopServer(world);
-					ShopObject shop = OpenShop(world);
-					DetailItemPopup detail = OpenDetail(Frame(shop, "100"));
+					OpenShop(world);
+					DetailItemPopup detail = OpenDetail(world, Feather);
 					MobaFramework.TestPurchaseSucceeds = true;
 					// the store's receipt reached the server: it holds 4 more stock feathers
 					world.Server("main_status.json", MainStatus(3, 6));
@@ -205,8 +188,8 @@ namespace Game.Tests
 				Host.Frames(600);
 
 				Assert.Equal(PaymentManager.State.FailedInitializeNotGetList, shop.GetComponent<PaymentManager>().state);
-				Assert.True(shop.isCheckProductEnd());
-				Assert.Null(shop.GetItemParameter(0));
+				Assert.Empty(Object.FindObjectsOfType(typeof(MainMenuShopFrame)));
+				Assert.Equal("connection_error", world.Find<AliceBasePopup>().Title);
 				Assert.False(shop.BuyItem(Feather, () => { }, () => { }, string.Empty));
 			}
 		}

@@ -68,8 +68,7 @@ namespace Game.Tests
 				Assert.InRange(veil.GetComponent<UITexture>().alpha, 0.1f, 0.9f);
 				Host.Frames(500);
 				Assert.Equal("MainMenu", Application.loadedLevelName);
-				Assert.Null(Object.FindObjectOfType(typeof(AliceSceneBase)));
-				Assert.Contains(Host.Log, l => l.Contains("MainMenu"));
+				Assert.IsType<MainMenuSceneManager>(Object.FindObjectOfType(typeof(AliceSceneBase)));
 				veil = (FadeVeilBase)Object.FindObjectOfType(typeof(FadeVeilBase));
 				Assert.Equal(FadeVeilBase.State.FadeNotStarted, veil.state);
 				Assert.True(veil.GetComponent<UITexture>().alpha < 0.1f);
