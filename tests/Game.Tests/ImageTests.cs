@@ -267,7 +267,7 @@ namespace Game.Tests
 				Tap();
 				Tap();
 				Restart();
-				Assert.StartsWith("bg/room.png 1280x720 at 0,0 ", Line("BackGround"));
+				Assert.StartsWith("bg/room.png 1280x720 at 0,0 depth 1 alpha 1", Line("BackGround"));
 				Assert.Equal("三", Line("Text"));
 			}
 		}

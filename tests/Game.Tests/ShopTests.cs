@@ -11,7 +11,7 @@ namespace Game.Tests
 	{
 		const string Feather = "google.jp.co.obtazo.alicehd.feather001";
 		const string Platinum = "google.jp.co.obtazo.alicehd.platinum001";
-		// item 100 and 110 are in the store's product list (src/Assets/Resources/MobaFrameworkProducts.json), 120 is not
+		// item 100 and 110 are in the store's product list (stubs/MobaFramework/MobaFrameworkProducts.json), 120 is not
 		const string ShopListAnswer = "{"
 			+ "\"0\":{\"item_id\":\"100\",\"item_type\":\"item\",\"product_id\":\"" + Feather + "\",\"name\":\"緋色の羽根４枚\",\"title\":\"緋色の羽根４枚\","
 			+ "\"message\":\"羽根のセット\",\"description\":\"羽根のセット\",\"price\":\"100円\",\"display\":\"0\",\"feathernum\":\"4\",\"freepath\":\"0\",\"curtaincall\":\"0\"},"

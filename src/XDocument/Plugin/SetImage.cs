@@ -159,6 +159,10 @@ namespace ScenarioEngine.Plugin
 					continue;
 				}
 				Set(pair.Value, systemOption);
+				// 表示だけの指定はスキップ後に見えるようにする
+				if (trgt != null) {
+					trgt.alpha = 1.0f;
+				}
 				Debugger.Log("set", pair.Value);
 			}
 		}
