@@ -176,7 +176,7 @@ namespace UnityEngine
 				}
 				if (type == typeof(TextAsset) || (type == typeof(Object) && !image)) return new TextAsset(name, pair.Value);
 			}
-			return null;
+			return type == typeof(GameObject) ? new GameObject(name, true) { isPlaceholder = true } : null;   // a prefab: a placeholder
 		}
 	}
 }

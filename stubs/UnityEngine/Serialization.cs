@@ -218,8 +218,8 @@ namespace UnityEngine
 				Type t = f.FieldType;
 				if (t != typeof(GameObject) && !(typeof(Component).IsAssignableFrom(t) && (t == typeof(Transform) || CanAdd(t)))) continue;
 				if ((f.GetValue(c) as Object) != null) continue;
-				Component own = t != typeof(GameObject) && t != typeof(Transform) ? go.GetComponentNoPlaceholder(t) : null;
-				if (own != null && own != c) { f.SetValue(c, own); continue; }   // a prefab's own component of that type
+				Component own = !go.isPlaceholder && t != typeof(GameObject) && t != typeof(Transform) ? go.GetComponentNoPlaceholder(t) : null;
+				if (own != null && own != c) { f.SetValue(c, own); continue; }   // a prefab file's own component (a placeholder's field gets its own placeholder)
 				var child = new GameObject(f.Name, go.isAsset);
 				child.isPlaceholder = true;
 				child.placeholderDepth = go.placeholderDepth + 1;

@@ -101,6 +101,7 @@ namespace Game.Tests
 				Assert.Equal(4, All<FlowButton>().Length);
 				Assert.Single(All<FlowLine>());
 				Assert.Equal("selected_flowchart_button", Node("cp1_01").GetComponent<UISprite>().spriteName);
+				Assert.Equal("cp1_01", ((UISprite)Field(Node("cp1_01"), "titleSprite")).spriteName);
 				Assert.Equal("selected_nomalend_flowchart_button", Node("cp1_02").GetComponent<UISprite>().spriteName);
 				Assert.Equal("cp_hatena", ((UISprite)Field(Node("cp1_03"), "titleSprite")).spriteName);
 				Assert.Equal(new Vector3(200, 390, 0), Node("cp1_01").transform.localPosition);
