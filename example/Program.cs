@@ -1,5 +1,5 @@
 // The host example: plays Unity's part (paths, scene table, frames, input) for one scene of the game.
-// dotnet run --project example -- --scene NAME [--data DIR] [--server DIR]
+// dotnet run --project example -- --scene NAME [--data DIR] [--server DIR] [--param KEY=VALUE ...]
 using System;
 using System.IO;
 using System.Collections;
@@ -16,11 +16,13 @@ namespace Example
 		public static int Main(string[] args)
 		{
 			string scene = "Title", data = null, server = null;
+			var parameters = new List<string>();
 			for (int i = 0; i + 1 < args.Length; i += 2) {
 				switch (args[i]) {
 					case "--scene": scene = args[i + 1]; break;
 					case "--data": data = args[i + 1]; break;
 					case "--server": server = args[i + 1]; break;
+					case "--param": parameters.Add(args[i + 1]); break;
 					default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
 				}
 			}
@@ -36,6 +38,11 @@ namespace Example
 				gameServer.Start(server, 0);
 			}
 			SceneTable.Register();
+			// what the scene before would have handed on
+			foreach (string parameter in parameters) {
+				string[] pair = parameter.Split(new[] { '=' }, 2);
+				Obnedor.DataManager.GetDataManager().nextSceneParam[pair[0]] = pair.Length > 1 ? pair[1] : "";
+			}
 			Application.LoadLevel(scene);
 			Host.Frames(2);
 
@@ -66,10 +73,13 @@ namespace Example
 			return 0;
 		}
 
+		// the scenes' list items: the gallery's pictures, the save slots, the endings, the flowchart's nodes
+		static readonly Type[] ListItems = { typeof(GalleryButtonFrame), typeof(MainMenuLoadFrame), typeof(MainMenuEndListFrame), typeof(FlowButton) };
+
 		/// <summary>
 		/// `click NAME [N]`: the object NAME (the N-th of that name, a prefab's copy too); else NAME is what a button of a
 		/// missing prefab or scene would call: the public handler of that name on the open popup (the newest), else on the
-		/// N-th object that has it (the scene's manager, a list's item).
+		/// N-th object that has it of the scene's manager and the scene's list items.
 		/// </summary>
 		public static bool Click(string arg)
 		{
@@ -87,7 +97,8 @@ namespace Example
 					}
 				}
 				foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>()) {
-					if (mb.GetType().GetMethod(words[0], BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null) != null) {
+					if ((mb is PopupBase || SceneTable.managers.ContainsValue(mb.GetType()) || ListItems.Contains(mb.GetType()))
+						&& mb.GetType().GetMethod(words[0], BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null) != null) {
 						handlers.Add(mb);
 					}
 				}

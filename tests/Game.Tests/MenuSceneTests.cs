@@ -127,6 +127,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheHostStartsTheFlowchartOnTheGivenChapterWithTheDownloadedAtlasAndClicksANode()
+		{
+			using (var world = new World()) {
+				string bundle = Path.Combine(world.dir, "userdata/cache/GameData/jp/flowchart/flowchart1titleatlas.unity3d");
+				Directory.CreateDirectory(Path.GetDirectoryName(bundle));
+				ZipFile.Open(bundle, ZipArchiveMode.Create).Dispose();
+				System.Console.SetIn(new StringReader("frames 300\n"));
+				Example.Program.Main(new[] { "--scene", "Flowchart", "--param", "chapter_id=0" });
+
+				Assert.Equal("Flowchart", Application.loadedLevelName);
+				Assert.NotNull(world.Find<Flowchart>().TitleAtlas);
+				Assert.Same(world.Find<Flowchart>().TitleAtlas, ((UISprite)Field(Node("cp1_end"), "titleSprite")).atlas);
+
+				// the click fallback reaches a node's handler, not a manager's method
+				Assert.False(Example.Program.Click("initParameters"));
+				Assert.True(Example.Program.Click("OnFrame 1"));
+				Host.Frames(60);
+				Assert.NotNull(world.Find<NoReadScenarioPopup>());
+			}
+		}
+
+		[Fact]
 		public void TheFlowchartWithoutAChapterGoesBack()
 		{
 			using (var world = new World()) {
