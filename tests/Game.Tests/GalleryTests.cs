@@ -85,6 +85,11 @@ namespace Game.Tests
 				buttons[0].OnSelected();
 				Host.Frames(60);
 				Assert.Equal("お茶会", PopupTitle());
+				GalleryPopup.popup.OnCloseButton();
+				Host.Frames(60);
+				Host.Key(KeyCode.Escape);
+				Host.Frames(300);
+				Assert.Equal("MainMenu", Application.loadedLevelName);
 			}
 		}
 

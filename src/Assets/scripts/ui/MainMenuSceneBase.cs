@@ -14,9 +14,9 @@ public class MainMenuSceneBase : AliceSceneBase
 	}
 
 	/// <summary>
-	/// Update
+	/// LateUpdate（シーン側のUpdateに隠されない）
 	/// </summary>
-	private void Update()
+	private void LateUpdate()
 	{
 		// Backキー
 		if (Input.GetKeyDown(KeyCode.Escape) && !PopupBase.GetPopupRoot().GetComponent<PopupPanel>().IsExistPopup())
