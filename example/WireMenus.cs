@@ -49,14 +49,14 @@ namespace Example
 				{ "CCallOpen", debug.OnCCallOpen }, { "Return", debug.OnRetuenButton },
 			};
 			foreach (var button in buttons) {
-				Child(debug.gameObject, button.Key).AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(button.Value));
+				AddButton(debug, button.Key, button.Value);
 			}
 		}
 
 		// Debug (resources check): its return button.
 		static void WireDebugSceneManager2(DebugSceneManager2 debug)
 		{
-			Child(debug.gameObject, "Return").AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(debug.OnReturn));
+			AddButton(debug, "Return", debug.OnReturn);
 		}
 
 		static GameObject Child(GameObject parent, string name)

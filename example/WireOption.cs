@@ -27,11 +27,11 @@ namespace Example
 			panel.SetActive(false);
 			panel.transform.parent = option.transform;
 			var config = panel.AddComponent<Obnedor.ConfigPopup>();
-			var sizeSlider = AddChild(panel, "FontSizeSlider").AddComponent<UISlider>();
-			var intervalSlider = AddChild(panel, "FontIntervalSlider").AddComponent<UISlider>();
-			var background = AddChild(panel, "TextBg").AddComponent<UISprite>();
+			var sizeSlider = Child(panel, "FontSizeSlider").AddComponent<UISlider>();
+			var intervalSlider = Child(panel, "FontIntervalSlider").AddComponent<UISlider>();
+			var background = Child(panel, "TextBg").AddComponent<UISprite>();
 			background.height = 160;
-			var textLayer = AddChild(background.gameObject, "TextLayer").AddComponent<ScenarioEngine.ContinuousTextLayer>();
+			var textLayer = Child(background.gameObject, "TextLayer").AddComponent<ScenarioEngine.ContinuousTextLayer>();
 			SetField(config, "FontSizeSlider", sizeSlider);
 			SetField(config, "FontIntervalSlider", intervalSlider);
 			SetField(config, "textLayer", textLayer);
@@ -39,16 +39,9 @@ namespace Example
 			panel.SetActive(true);
 		}
 
-		static GameObject AddChild(GameObject parent, string name)
-		{
-			var child = new GameObject(name);
-			child.transform.parent = parent.transform;
-			return child;
-		}
-
 		static void AddButton(Component parent, string name, EventDelegate.Callback onClick)
 		{
-			AddChild(parent.gameObject, name).AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(onClick));
+			Child(parent.gameObject, name).AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(onClick));
 		}
 	}
 }
