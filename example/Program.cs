@@ -63,14 +63,41 @@ namespace Example
 						if (!Click(arg)) Console.WriteLine("no active object or button handler named " + arg);
 						Host.Frames(2);
 						break;
+					case "set":
+						if (!Set(arg)) Console.WriteLine("no active input, slider or list item for " + arg);
+						Host.Frames(2);
+						break;
 					case "key": Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), arg)); Host.Frames(2); break;
 					case "show": Console.Write(Show.Scene()); break;
 					case "quit": Host.quitRequested = true; break;
-					default: Console.WriteLine("commands: frames N, tap, click NAME, key NAME, show, quit"); break;
+					default: Console.WriteLine("commands: frames N, tap, click NAME, set NAME VALUE, key NAME, show, quit"); break;
 				}
 			}
 			gameServer.Stop();
 			return 0;
+		}
+
+		/// <summary>
+		/// `set NAME VALUE`: the newest active UIInput, UISlider or UIPopupList named NAME takes VALUE as typing, a drag or a
+		/// pick (of one of its items) would give it.
+		/// </summary>
+		public static bool Set(string arg)
+		{
+			string[] words = arg.Split(new[] { ' ' }, 2);
+			string value = words.Length > 1 ? words[1] : "";
+			MonoBehaviour target = Host.ActiveRoots().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>())
+				.LastOrDefault(mb => mb.name == words[0] && (mb is UIInput || mb is UISlider || mb is UIPopupList));
+			float number;
+			if (target is UIInput) {
+				((UIInput)target).value = value;
+			} else if (target is UISlider && float.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number)) {
+				((UISlider)target).value = number;
+			} else if (target is UIPopupList && ((UIPopupList)target).items.Contains(value)) {
+				((UIPopupList)target).value = value;
+			} else {
+				return false;
+			}
+			return true;
 		}
 
 		// the scenes' list items: the gallery's pictures, the save slots, the endings, the flowchart's nodes

@@ -32,7 +32,7 @@ namespace Example
 			scene.Flowchart.titleAtlas = atlases.ToArray();
 		}
 
-		// DebugScene: the chapter and scenario lists and the buttons, each calling its method of the scene.
+		// DebugScene: the chapter list (a pick changes the scenario list), the scenario list and the buttons, each calling its method of the scene.
 		static void WireDebugSceneManager(DebugSceneManager debug)
 		{
 			var chapters = (UIPopupList)FieldOf(debug, "ChapterPopupList");
@@ -40,6 +40,7 @@ namespace Example
 				chapters.items.Add("cp" + i);
 			}
 			chapters.value = "cp0";
+			chapters.onChange.Add(new EventDelegate(debug.OnChangeChapter));
 			var buttons = new Dictionary<string, EventDelegate.Callback> {
 				{ "ChangeChapter", debug.OnChangeChapter }, { "FlagSet", debug.OnFlgSet }, { "FlagClear", debug.OnFlgClear },
 				{ "CP1Clear", debug.OnCP1ClearButton }, { "CP2Clear", debug.OnCP2ClearButton }, { "CP3Clear", debug.OnCP3ClearButton },

@@ -22,7 +22,7 @@ namespace Example
 			AddButton(option, "AgreementButton", option.OnAgreementButton);
 			AddButton(option, "OfficialSiteButton", option.OnOfficialSiteButton);
 
-			// text settings: two sliders, a preview text layer on its background, a close button
+			// text settings: two sliders (each calling its change handler), a preview text layer on its background, a close button
 			var panel = new GameObject("ConfigPopup");
 			panel.SetActive(false);
 			panel.transform.parent = option.transform;
@@ -34,6 +34,8 @@ namespace Example
 			var textLayer = Child(background.gameObject, "TextLayer").AddComponent<ScenarioEngine.ContinuousTextLayer>();
 			SetField(config, "FontSizeSlider", sizeSlider);
 			SetField(config, "FontIntervalSlider", intervalSlider);
+			sizeSlider.onChange.Add(new EventDelegate(config.OnFontSizeChange));
+			intervalSlider.onChange.Add(new EventDelegate(config.OnFontIntervalChange));
 			SetField(config, "textLayer", textLayer);
 			AddButton(config, "ConfigCloseButton", config.OnClose);
 			panel.SetActive(true);

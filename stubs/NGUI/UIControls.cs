@@ -39,17 +39,22 @@ public class UIDragScrollView : MonoBehaviour
 	public UIScrollView scrollView;
 }
 
+// A list's new selection and a slider's new value run their onChange list.
 public class UIPopupList : MonoBehaviour
 {
 	public List<string> items = new List<string>();
-	public string value;
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+	[SerializeField] string mValue;
+
+	public string value { get { return mValue; } set { if (mValue != value) { mValue = value; EventDelegate.Execute(onChange); } } }
 }
 
 public class UISlider : MonoBehaviour
 {
 	[SerializeField] float mValue = 1f;
+	public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	public float value { get { return mValue; } set { mValue = Mathf.Clamp01(value); } }
+	public float value { get { return mValue; } set { if (mValue != Mathf.Clamp01(value)) { mValue = Mathf.Clamp01(value); EventDelegate.Execute(onChange); } } }
 }
 
 // Runs its onClick list when the object is clicked (the host sends it "OnClick").

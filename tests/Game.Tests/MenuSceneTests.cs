@@ -305,6 +305,9 @@ namespace Game.Tests
 				Assert.True(flags.IsFlagExist("clear_cp01"));
 				Host.Click("FlagClear");
 				Assert.False(flags.IsFlagExist("clear_cp01"));
+				Assert.True(Example.Program.Set("ChapterPopupList cp1"));
+				Host.Click("FlagSet");
+				Assert.True(flags.IsFlagExist("ps_cp1/1001"));
 
 				Host.Click("CP2Clear");
 				Host.Click("EndingClear");

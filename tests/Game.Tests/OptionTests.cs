@@ -69,7 +69,7 @@ namespace Game.Tests
 			world.Load("Title");
 			Click("TouchArea");
 			var input = Popup<HandOverInputFirstPopup>();
-			input.GetComponentInChildren<UIInput>().value = code;
+			Assert.True(Example.Program.Set("codeInput " + code));
 			input.OnTwoButton();
 			Host.Frames(120);
 			return input;
@@ -196,10 +196,8 @@ namespace Game.Tests
 				var config = world.Find<ConfigPopup>();
 				var sliders = config.GetComponentsInChildren<UISlider>();
 				Assert.Equal(7f / 9, sliders[0].value, 3);
-				sliders[0].value = 0f;
-				config.OnFontSizeChange();
-				sliders[1].value = 1f;
-				config.OnFontIntervalChange();
+				Assert.True(Example.Program.Set("FontSizeSlider 0"));
+				Assert.True(Example.Program.Set("FontIntervalSlider 1"));
 				Host.Frames(600);
 				Assert.Equal(25, ScenarioEngine.Setting.text.numOfLine);
 				Assert.Equal(0.001f, ScenarioEngine.Setting.text.interval, 4);
