@@ -40,7 +40,7 @@ namespace Example
 			scene.Flowchart.titleAtlas = atlases.ToArray();
 		}
 
-		// DebugScene: the chapter and scenario lists and the buttons, each calling its method of the scene.
+		// DebugScene: the chapter list (a pick changes the scenario list), the scenario list and the buttons, each calling its method of the scene.
 		static void WireDebugSceneManager(DebugSceneManager debug)
 		{
 			var chapters = (UIPopupList)FieldOf(debug, "ChapterPopupList");
@@ -48,6 +48,7 @@ namespace Example
 				chapters.items.Add("cp" + i);
 			}
 			chapters.value = "cp0";
+			chapters.onChange.Add(new EventDelegate(debug.OnChangeChapter));
 			var buttons = new Dictionary<string, EventDelegate.Callback> {
 				{ "ChangeChapter", debug.OnChangeChapter }, { "FlagSet", debug.OnFlgSet }, { "FlagClear", debug.OnFlgClear },
 				{ "CP1Clear", debug.OnCP1ClearButton }, { "CP2Clear", debug.OnCP2ClearButton }, { "CP3Clear", debug.OnCP3ClearButton },
@@ -57,14 +58,14 @@ namespace Example
 				{ "CCallOpen", debug.OnCCallOpen }, { "Return", debug.OnRetuenButton },
 			};
 			foreach (var button in buttons) {
-				Child(debug.gameObject, button.Key).AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(button.Value));
+				AddButton(debug, button.Key, button.Value);
 			}
 		}
 
 		// Debug (resources check): its return button.
 		static void WireDebugSceneManager2(DebugSceneManager2 debug)
 		{
-			Child(debug.gameObject, "Return").AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(debug.OnReturn));
+			AddButton(debug, "Return", debug.OnReturn);
 		}
 
 		static GameObject Child(GameObject parent, string name)

@@ -96,6 +96,7 @@ namespace Game.Tests
 				Assert.Equal(4, All<FlowButton>().Length);
 				Assert.Single(All<FlowLine>());
 				Assert.Equal("selected_flowchart_button", Node("cp1_01").GetComponent<UISprite>().spriteName);
+				Assert.Equal("cp1_01", ((UISprite)Field(Node("cp1_01"), "titleSprite")).spriteName);
 				Assert.Equal("selected_nomalend_flowchart_button", Node("cp1_02").GetComponent<UISprite>().spriteName);
 				Assert.Equal("cp_hatena", ((UISprite)Field(Node("cp1_03"), "titleSprite")).spriteName);
 				Assert.Equal(new Vector3(200, 390, 0), Node("cp1_01").transform.localPosition);
@@ -117,6 +118,28 @@ namespace Game.Tests
 				Assert.Equal(4, data.autoSaveData.Page);
 				Assert.Equal("穴の底", data.autoSaveData.LastText);
 				FramesUntil("GameMain");
+			}
+		}
+
+		[Fact]
+		public void TheHostStartsTheFlowchartOnTheGivenChapterWithTheDownloadedAtlasAndClicksANode()
+		{
+			using (var world = new World()) {
+				string bundle = Path.Combine(world.dir, "userdata/cache/GameData/jp/flowchart/flowchart1titleatlas.unity3d");
+				Directory.CreateDirectory(Path.GetDirectoryName(bundle));
+				ZipFile.Open(bundle, ZipArchiveMode.Create).Dispose();
+				System.Console.SetIn(new StringReader("frames 300\n"));
+				Example.Program.Main(new[] { "--scene", "Flowchart", "--param", "chapter_id=0" });
+
+				Assert.Equal("Flowchart", Application.loadedLevelName);
+				Assert.NotNull(world.Find<Flowchart>().TitleAtlas);
+				Assert.Same(world.Find<Flowchart>().TitleAtlas, ((UISprite)Field(Node("cp1_end"), "titleSprite")).atlas);
+
+				// the click fallback reaches a node's handler, not a manager's method
+				Assert.False(Example.Program.Click("initParameters"));
+				Assert.True(Example.Program.Click("OnFrame 1"));
+				Host.Frames(60);
+				Assert.NotNull(world.Find<NoReadScenarioPopup>());
 			}
 		}
 
@@ -266,6 +289,9 @@ namespace Game.Tests
 				Assert.True(flags.IsFlagExist("clear_cp01"));
 				Host.Click("FlagClear");
 				Assert.False(flags.IsFlagExist("clear_cp01"));
+				Assert.True(Example.Program.Set("ChapterPopupList cp1"));
+				Host.Click("FlagSet");
+				Assert.True(flags.IsFlagExist("ps_cp1/1001"));
 
 				Host.Click("CP2Clear");
 				Host.Click("EndingClear");
