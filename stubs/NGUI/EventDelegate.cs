@@ -5,15 +5,15 @@ public class EventDelegate
 {
 	public delegate void Callback();
 
-	Callback mCallback;
+	Callback action;
 	public bool oneShot = false;
 
-	public EventDelegate(Callback call) { mCallback = call; }
+	public EventDelegate(Callback call) { action = call; }
 
 	public bool Execute()
 	{
-		if (mCallback == null) return false;
-		mCallback();
+		if (action == null) return false;
+		action();
 		return true;
 	}
 
@@ -48,7 +48,7 @@ public class EventDelegate
 	{
 		if (list == null) return null;
 		foreach (EventDelegate d in list)
-			if (d != null && d.mCallback == callback) return d;
+			if (d != null && d.action == callback) return d;
 		EventDelegate del = new EventDelegate(callback);
 		del.oneShot = oneShot;
 		list.Add(del);

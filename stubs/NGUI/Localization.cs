@@ -5,27 +5,27 @@ using UnityEngine;
 
 public static class Localization
 {
-	static Dictionary<string, string> mDictionary;
+	static Dictionary<string, string> entries;
 
 	public static string language { get; set; }
 
 	// Value of the key from the second column of Localization.csv, or the key itself.
 	public static string Get(string key)
 	{
-		if (mDictionary == null) Load();
+		if (entries == null) Load();
 		string val;
-		if (key != null && mDictionary.TryGetValue(key, out val)) return val;
+		if (key != null && entries.TryGetValue(key, out val)) return val;
 		return key;
 	}
 
 	static void Load()
 	{
-		mDictionary = new Dictionary<string, string>();
+		entries = new Dictionary<string, string>();
 		TextAsset asset = Resources.Load("Localization") as TextAsset;
 		if (asset == null) return;
 		foreach (List<string> row in ReadCSV(asset.text))
 			if (row.Count > 1 && row[0].Length > 0)
-				mDictionary[row[0]] = row[1].Replace("\\n", "\n");
+				entries[row[0]] = row[1].Replace("\\n", "\n");
 	}
 
 	// Rows of comma-separated fields; quoted fields may hold commas, newlines and doubled quotes.

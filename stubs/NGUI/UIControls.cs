@@ -34,17 +34,17 @@ public class UIPopupList : MonoBehaviour
 {
 	public List<string> items = new List<string>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
-	[SerializeField] string mValue;
+	[SerializeField] string current;
 
-	public string value { get { return mValue; } set { if (mValue != value) { mValue = value; EventDelegate.Execute(onChange); } } }
+	public string value { get { return current; } set { if (current != value) { current = value; EventDelegate.Execute(onChange); } } }
 }
 
 public class UISlider : MonoBehaviour
 {
-	[SerializeField] float mValue = 1f;
+	[SerializeField] float current = 1f;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	public float value { get { return mValue; } set { if (mValue != Mathf.Clamp01(value)) { mValue = Mathf.Clamp01(value); EventDelegate.Execute(onChange); } } }
+	public float value { get { return current; } set { if (current != Mathf.Clamp01(value)) { current = Mathf.Clamp01(value); EventDelegate.Execute(onChange); } } }
 }
 
 // Runs its onClick list when the object is clicked (the host sends it "OnClick").
@@ -60,10 +60,10 @@ public class UILocalize : MonoBehaviour
 {
 	public string key;
 
-	bool mStarted = false;
+	bool started = false;
 
-	protected void Start() { mStarted = true; OnLocalize(); }
-	protected void OnEnable() { if (mStarted) OnLocalize(); }
+	protected void Start() { started = true; OnLocalize(); }
+	protected void OnEnable() { if (started) OnLocalize(); }
 
 	void OnLocalize()
 	{

@@ -6,9 +6,9 @@ public class UIPanel : MonoBehaviour
 {
 	public static List<UIPanel> list = new List<UIPanel>();
 
-	[SerializeField] float mAlpha = 1f;
+	[SerializeField] float panelAlpha = 1f;
 
-	public float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
+	public float alpha { get { return panelAlpha; } set { panelAlpha = Mathf.Clamp01(value); } }
 
 	protected void OnEnable() { if (!list.Contains(this)) list.Add(this); }
 	protected void OnDisable() { list.Remove(this); }

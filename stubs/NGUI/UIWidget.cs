@@ -11,7 +11,7 @@ public class UIWidget : MonoBehaviour
 	public int depth = 0;
 	public int width = 100;
 	public int height = 100;
-	[SerializeField] protected Material mMat;
+	[SerializeField] protected Material assignedMaterial;
 
 	public float alpha
 	{
@@ -19,7 +19,7 @@ public class UIWidget : MonoBehaviour
 		set { Color c = color; c.a = value; color = c; }
 	}
 
-	public Material material { get { return mMat; } set { mMat = value; } }
+	public Material material { get { return assignedMaterial; } set { assignedMaterial = value; } }
 
 	// NGUI rebuilds its draw calls here; the stand-in draws nothing, so there is nothing to rebuild.
 	public void MarkAsChanged() { }
@@ -35,9 +35,9 @@ public class UILabel : UIWidget
 	public enum Overflow { ShrinkContent, ClampContent, ResizeFreely }
 	public enum Effect { None, Outline8 }
 
-	[SerializeField] string mText = "";
-	[SerializeField] int mFontSize = 16;
-	[SerializeField] Overflow mOverflow = Overflow.ShrinkContent;
+	[SerializeField] string shownText = "";
+	[SerializeField] int emSize = 16;
+	[SerializeField] Overflow overflow = Overflow.ShrinkContent;
 
 	public FontStyle fontStyle;
 	public Font trueTypeFont;
@@ -45,19 +45,19 @@ public class UILabel : UIWidget
 	public Color effectColor = new Color(0f, 0f, 0f, 1f);
 	public Vector2 effectDistance = new Vector2(1f, 1f);
 
-	public string text { get { return mText; } set { mText = value ?? ""; Resize(); } }
-	public int fontSize { get { return mFontSize; } set { mFontSize = value; Resize(); } }
-	public Overflow overflowMethod { get { return mOverflow; } set { mOverflow = value; Resize(); } }
+	public string text { get { return shownText; } set { shownText = value ?? ""; Resize(); } }
+	public int fontSize { get { return emSize; } set { emSize = value; Resize(); } }
+	public Overflow overflowMethod { get { return overflow; } set { overflow = value; Resize(); } }
 
 	// Without glyph data every character counts as one em of fontSize.
 	void Resize()
 	{
-		if (mOverflow != Overflow.ResizeFreely) return;
-		string[] lines = mText.Split('\n');
+		if (overflow != Overflow.ResizeFreely) return;
+		string[] lines = shownText.Split('\n');
 		int longest = 0;
 		foreach (string line in lines) longest = Math.Max(longest, line.Length);
-		width = Math.Max(2, longest * mFontSize);
-		height = Math.Max(2, lines.Length * mFontSize);
+		width = Math.Max(2, longest * emSize);
+		height = Math.Max(2, lines.Length * emSize);
 	}
 }
 
@@ -73,7 +73,7 @@ public class UITexture : UIWidget
 
 	public Texture mainTexture { get { return mTexture; } set { mTexture = value; } }
 
-	public Shader shader { get { return mMat != null ? mMat.shader : null; } }
+	public Shader shader { get { return assignedMaterial != null ? assignedMaterial.shader : null; } }
 
 	public override void MakePixelPerfect()
 	{

@@ -41,7 +41,7 @@ namespace UnityEngine
 		public static void LoadLevel(int index)
 		{
 			if (index >= 0 && index < Host.levelNames.Length) Host.RequestLevel(Host.levelNames[index]);
-			else Debug.LogError("Scene with build index " + index + " couldn't be loaded");
+			else Debug.LogError("no scene stands at index " + index + " of the level list");
 		}
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 		public static void Quit() { Host.quitRequested = true; Debug.Log("Application.Quit"); }
