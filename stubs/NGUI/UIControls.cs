@@ -60,10 +60,10 @@ public class UILocalize : MonoBehaviour
 {
 	public string key;
 
-	bool started = false;
+	bool ready = false;
 
-	protected void Start() { started = true; OnLocalize(); }
-	protected void OnEnable() { if (started) OnLocalize(); }
+	protected void Start() { ready = true; OnLocalize(); }
+	protected void OnEnable() { if (ready) OnLocalize(); }
 
 	void OnLocalize()
 	{
