@@ -14,8 +14,6 @@ namespace GameServer
 	{
 		/// <summary>The request code (f=CODE).</summary>
 		public string Code;
-		/// <summary>GET or POST.</summary>
-		public string Method;
 		/// <summary>Query string fields of the URL.</summary>
 		public Dictionary<string, string> Query;
 		/// <summary>Form fields of the posted body (empty for GET).</summary>
@@ -131,7 +129,6 @@ namespace GameServer
 
 			var record = new GameServerRequest();
 			record.Code = code;
-			record.Method = req.HttpMethod;
 			record.Query = new Dictionary<string, string>();
 			foreach (string key in req.QueryString.AllKeys) {
 				if (key != null) {

@@ -38,11 +38,11 @@ public abstract class UITweener : MonoBehaviour
 	// Puts the value where the given point of the run has it, eased by the method and the curve.
 	public void Sample(float factor, bool isFinished)
 	{
-		float t = Mathf.Clamp01(factor);
-		if (method == Method.EaseIn) t = t * t;
-		else if (method == Method.EaseOut) t = t * (2f - t);
-		if (animationCurve != null) t = animationCurve.Evaluate(t);
-		OnUpdate(t, isFinished);
+		float eased = Mathf.Clamp01(factor);
+		if (method == Method.EaseIn) eased = eased * eased;
+		else if (method == Method.EaseOut) eased = eased * (2f - eased);
+		if (animationCurve != null) eased = animationCurve.Evaluate(eased);
+		OnUpdate(eased, isFinished);
 	}
 
 	// Starts the run towards the end (or back towards the start), taking its first step at once.
@@ -91,19 +91,19 @@ public class TweenAlpha : UITweener
 	{
 		get
 		{
-			UIWidget w = GetComponent<UIWidget>();
-			UIPanel p = w == null ? GetComponent<UIPanel>() : null;
-			if (p != null) return p.alpha;
-			if (w == null) w = GetComponentInChildren<UIWidget>();
-			return w != null ? w.alpha : 1f;
+			UIWidget widget = GetComponent<UIWidget>();
+			UIPanel panel = widget == null ? GetComponent<UIPanel>() : null;
+			if (panel != null) return panel.alpha;
+			if (widget == null) widget = GetComponentInChildren<UIWidget>();
+			return widget != null ? widget.alpha : 1f;
 		}
 		set
 		{
-			UIWidget w = GetComponent<UIWidget>();
-			UIPanel p = w == null ? GetComponent<UIPanel>() : null;
-			if (p != null) { p.alpha = value; return; }
-			if (w == null) w = GetComponentInChildren<UIWidget>();
-			if (w != null) w.alpha = value;
+			UIWidget widget = GetComponent<UIWidget>();
+			UIPanel panel = widget == null ? GetComponent<UIPanel>() : null;
+			if (panel != null) { panel.alpha = value; return; }
+			if (widget == null) widget = GetComponentInChildren<UIWidget>();
+			if (widget != null) widget.alpha = value;
 		}
 	}
 

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class UIWidget : MonoBehaviour
 {
-	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+	public enum Pivot { TopLeft, Top, Center, Bottom }
 
 	public Color color = new Color(1f, 1f, 1f, 1f);
 	public Pivot pivot = Pivot.Center;
@@ -69,17 +69,17 @@ public class UISprite : UIWidget
 
 public class UITexture : UIWidget
 {
-	[SerializeField] Texture mTexture;
+	[SerializeField] Texture shownTexture;
 
-	public Texture mainTexture { get { return mTexture; } set { mTexture = value; } }
+	public Texture mainTexture { get { return shownTexture; } set { shownTexture = value; } }
 
 	public Shader shader { get { return assignedMaterial != null ? assignedMaterial.shader : null; } }
 
 	public override void MakePixelPerfect()
 	{
-		if (mTexture == null) return;
-		width = mTexture.width;
-		height = mTexture.height;
+		if (shownTexture == null) return;
+		width = shownTexture.width;
+		height = shownTexture.height;
 	}
 }
 

@@ -6,11 +6,11 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { ARGB32 = 5, RGBA32 = 4 }
-	public enum FilterMode { Point = 0, Bilinear = 1 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-	public enum FontStyle { Normal = 0, Bold = 1 }
-	public enum CameraClearFlags { Depth = 3, Nothing = 4 }
+	public enum TextureFormat { ARGB32, RGBA32 }
+	public enum FilterMode { Point, Bilinear }
+	public enum TextureWrapMode { Repeat, Clamp }
+	public enum FontStyle { Normal, Bold }
+	public enum CameraClearFlags { Depth, Nothing }
 
 	public class Texture : Object
 	{
@@ -174,7 +174,7 @@ namespace UnityEngine
 					tex.name = name;
 					return tex;
 				}
-				if (type == typeof(TextAsset) || (type == typeof(Object) && !image)) return new TextAsset(name, pair.Value);
+				if (type == typeof(TextAsset)) return new TextAsset(name, pair.Value);
 			}
 			return type == typeof(GameObject) ? new GameObject(name, true) { isPlaceholder = true } : null;   // a prefab: a placeholder
 		}

@@ -15,7 +15,7 @@ namespace Game.Tests
 
 		static GalleryButtonFrame[] Buttons()
 		{
-			return Object.FindObjectsOfType(typeof(GalleryButtonFrame)).Cast<GalleryButtonFrame>().OrderBy(b => b.name.Length).ThenBy(b => b.GetInstanceID()).ToArray();
+			return Object.FindObjectsOfType(typeof(GalleryButtonFrame)).Cast<GalleryButtonFrame>().OrderBy(b => b.name.Length).ToArray();
 		}
 
 		static string PopupTitle()
@@ -44,7 +44,7 @@ namespace Game.Tests
 				}
 				StartGallery(world, "badend_01");
 
-				Assert.Contains(server.Requests, r => r.Code == "gallery_list");
+				Assert.Contains("gallery_list", world.Codes());
 				Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "thumb/g3.png")));
 				Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "gallery.dat")));
 				var buttons = Buttons();

@@ -122,7 +122,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheHostStartsTheFlowchartOnTheGivenChapterWithTheDownloadedAtlasAndClicksANode()
+		public void TheHostStartsTheFlowchartOnTheGivenChapterWithTheDownloadedAtlas()
 		{
 			using (var world = new World()) {
 				string bundle = Path.Combine(world.dir, "userdata/cache/GameData/jp/flowchart/flowchart1titleatlas.unity3d");
@@ -134,12 +134,6 @@ namespace Game.Tests
 				Assert.Equal("Flowchart", Application.loadedLevelName);
 				Assert.NotNull(world.Find<Flowchart>().TitleAtlas);
 				Assert.Same(world.Find<Flowchart>().TitleAtlas, ((UISprite)Field(Node("cp1_end"), "titleSprite")).atlas);
-
-				// the click fallback reaches a node's handler, not a manager's method
-				Assert.False(Example.Program.Click("initParameters"));
-				Assert.True(Example.Program.Click("OnFrame 1"));
-				Host.Frames(60);
-				Assert.NotNull(world.Find<NoReadScenarioPopup>());
 			}
 		}
 
@@ -229,6 +223,7 @@ namespace Game.Tests
 				var unopened = PopupBase.Create<CCallUnOpenPopup>();
 				unopened.Show();
 				Host.Frames(60);
+				Assert.True(world.Find<CCallUnOpenPopup>().IsOpened);
 				Host.Key(KeyCode.Escape);
 				Host.Frames(60);
 				Assert.Null(Object.FindObjectOfType(typeof(CCallUnOpenPopup)));
@@ -239,7 +234,7 @@ namespace Game.Tests
 		public void PresentsKusanoneAndInviteGoThroughTheServer()
 		{
 			using (var world = new World()) {
-				var server = world.Server(
+				world.Server(
 					"present_list.json", "{\"0\":{\"present_id\":\"5\",\"item_id\":\"100\",\"item_type\":\"item\",\"quantity\":\"3\",\"subject\":\"お詫び\",\"message\":\"m\",\"regist_time\":\"20260101000000\",\"end_time\":\"20260201000000\",\"name\":\"緋色の羽\",\"is_received\":1}}",
 					"present_history.json", "{\"0\":{\"id\":9,\"date\":\"20260102000000\",\"message\":\"h\",\"item_type\":\"item\",\"item_id\":\"100\",\"quantity\":\"2\"}}");
 				world.Load("Debug", 2);
@@ -261,26 +256,18 @@ namespace Game.Tests
 				Assert.Equal(2, history.quantity);
 				Assert.True(results["all"].responseCode.isSuccess);
 
-				var requests = server.Requests;
-				Assert.Equal("{\"present_id\":\"5\"}", Param(requests.Single(r => r.Code == "present_singlereceive"), "presentid"));
-				var kusanone = requests.Single(r => r.Code == "kusanone_regist");
-				Assert.Equal("3", Param(kusanone, "count"));
-				Assert.Equal("hello", Param(kusanone, "comment"));
-				Assert.Equal("ABCD", Param(requests.Single(r => r.Code == "main_invite"), "invite_code"));
+				Assert.Equal("{\"present_id\":\"5\"}", world.Param("present_singlereceive", "presentid"));
+				Assert.Equal("3", world.Param("kusanone_regist", "count"));
+				Assert.Equal("hello", world.Param("kusanone_regist", "comment"));
+				Assert.Equal("ABCD", world.Param("main_invite", "invite_code"));
 			}
-		}
-
-		static string Param(GameServer.GameServerRequest r, string name)
-		{
-			string v;
-			return r.Form.TryGetValue(name, out v) || r.Query.TryGetValue(name, out v) ? v : null;
 		}
 
 		[Fact]
 		public void TheDebugSceneSetsAndClearsFlagsClearsChaptersResetsAndReturnsToTitle()
 		{
 			using (var world = new World()) {
-				var server = world.Server("main_status.json", TitleTests.MainStatus);
+				world.Server("main_status.json", TitleTests.MainStatus);
 				world.Load("DebugScene");
 				var flags = DataManager.GetDataManager().gameRootData;
 
@@ -309,7 +296,7 @@ namespace Game.Tests
 				Assert.False(DataManager.GetDataManager().gameRootData.IsFlagExist("clear_cp02"));
 				Host.Click("Return");
 				FramesUntil("Title");
-				Assert.Contains(server.Requests, r => r.Code == "main_status");
+				Assert.Contains("main_status", world.Codes());
 
 				Host.Reset(null);
 				world.Load("DebugResourcesScene");

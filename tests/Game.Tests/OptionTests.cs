@@ -16,28 +16,16 @@ namespace Game.Tests
 			return Object.FindObjectsOfType(typeof(T)).Cast<T>().LastOrDefault(p => p.GetType() == typeof(T));
 		}
 
-		static string[] Requests(GameServer.GameServerStandIn server)
-		{
-			return server.Requests.Select(r => r.Code).ToArray();
-		}
-
-		static string Param(GameServer.GameServerStandIn server, string code, string name)
-		{
-			var r = server.Requests.Last(q => q.Code == code);
-			string v;
-			return r.Form != null && r.Form.TryGetValue(name, out v) ? v : r.Query[name];
-		}
-
 		static void Click(string name, int frames = 60)
 		{
 			Assert.True(Host.Click(name), name);
 			Host.Frames(frames);
 		}
 
-		static World Option(out GameServer.GameServerStandIn server, params string[] files)
+		static World Option(params string[] files)
 		{
 			var world = new World();
-			server = world.Server(new[] { "main_status.json", TitleTests.MainStatus }.Concat(files).ToArray());
+			world.Server(new[] { "main_status.json", TitleTests.MainStatus }.Concat(files).ToArray());
 			world.Load("Option", 60);
 			return world;
 		}
@@ -45,13 +33,12 @@ namespace Game.Tests
 		[Fact]
 		public void PublishingAHandoverCodeSavesAndShowsIt()
 		{
-			GameServer.GameServerStandIn server;
-			using (var world = Option(out server, "handover_code.json", "{\"handover_code\":\"1234-5678\"}")) {
+			using (var world = Option("handover_code.json", "{\"handover_code\":\"1234-5678\"}")) {
 				Click("HandoverButton");
 				Popup<HandOverPopup>().OnPublishButton();
 				Host.Frames(120);
 
-				Assert.Equal(new[] { "main_status", "handover_code" }, Requests(server));
+				Assert.Equal(new[] { "main_status", "handover_code" }, world.Codes());
 				var popup = Popup<HandOveringPopup>();
 				Assert.Equal("1234-5678", popup.GetComponentsInChildren<UILabel>().Single(l => l.name == "codeLabel").text);
 
@@ -79,13 +66,13 @@ namespace Game.Tests
 		public void EnteringAHandoverCodeWipesLocalDataAndReturnsToTitle()
 		{
 			using (var world = new World()) {
-				var server = world.Server("main_status.json", TitleTests.MainStatus, "handover_regist.json", TitleTests.MainStatus);
+				world.Server("main_status.json", TitleTests.MainStatus, "handover_regist.json", TitleTests.MainStatus);
 				world.Load("Title", 2);
 				DataManager.GetDataManager().systemSaveData.SetFontNumOfLine(20);
 				var title = world.Find<TitleSceneManager>();
 				EnterCode(world, "1111-2222");
 
-				Assert.Equal("1111-2222", Param(server, "handover_regist", "handover_code"));
+				Assert.Equal("1111-2222", world.Param("handover_regist", "handover_code"));
 				var data = DataManager.GetDataManager();
 				Assert.Equal(18, data.systemSaveData.FontNumOfLine);
 				Assert.True(data.nextSceneParam.ContainsKey("IsContinueGame"));
@@ -103,7 +90,7 @@ namespace Game.Tests
 		public void AnUnknownHandoverCodeReopensTheInputAndAConnectionErrorResendsTheSameCode()
 		{
 			using (var world = new World()) {
-				var server = world.Server("main_status.json", TitleTests.MainStatus,
+				world.Server("main_status.json", TitleTests.MainStatus,
 					"handover_regist.envelope.json", "{\"response\":\"4141\",\"data\":\"no such code\"}");
 				EnterCode(world, "0000-0000");
 				var error = Popup<AliceBasePopup>();
@@ -123,8 +110,8 @@ namespace Game.Tests
 				world.Write("server/handover_regist.json", TitleTests.MainStatus);
 				retry.OnTwoButton();
 				Host.Frames(120);
-				Assert.Equal(new[] { "handover_regist", "handover_regist", "handover_regist" }, Requests(server).Where(c => c.StartsWith("handover")).ToArray());
-				Assert.Equal("3333-4444", Param(server, "handover_regist", "handover_code"));
+				Assert.Equal(new[] { "handover_regist", "handover_regist", "handover_regist" }, world.Codes().Where(c => c.StartsWith("handover")).ToArray());
+				Assert.Equal("3333-4444", world.Param("handover_regist", "handover_code"));
 				Assert.Equal("handover", Popup<AliceBasePopup>().Title);
 			}
 		}
@@ -132,14 +119,13 @@ namespace Game.Tests
 		[Fact]
 		public void ASerialCodeIsRegisteredForTheOpenCampaignAndItsErrorsShowInPlace()
 		{
-			GameServer.GameServerStandIn server;
-			using (var world = Option(out server, "present_campaignlist.json", Campaigns, "present_registcode.json", TitleTests.MainStatus)) {
+			using (var world = Option("present_campaignlist.json", Campaigns, "present_registcode.json", TitleTests.MainStatus)) {
 				Click("SerialCodeButton", 120);
 				var popup = Popup<SerialCodePopup>();
 				popup.GetComponentInChildren<UIInput>().value = "SERIAL-1";
 				popup.OnTwoButton();
 				Host.Frames(60);
-				Assert.Equal("{\"campaign\":\"c1\",\"code\":\"SERIAL-1\"}", Param(server, "present_registcode", "presentcode"));
+				Assert.Equal("{\"campaign\":\"c1\",\"code\":\"SERIAL-1\"}", world.Param("present_registcode", "presentcode"));
 				Assert.Equal("popup_success_present_code_title", Popup<AliceBasePopup>().Title);
 				Popup<AliceBasePopup>().OnClose();
 				Host.Frames(60);
@@ -150,15 +136,14 @@ namespace Game.Tests
 				Host.Frames(60);
 				Assert.Equal("error", Popup<AliceBasePopup>().Title);
 				Assert.Equal("Option", Application.loadedLevelName);
-				Assert.Equal(new[] { "present_campaignlist", "present_registcode", "present_campaignlist", "present_registcode" }, Requests(server));
+				Assert.Equal(new[] { "present_campaignlist", "present_registcode", "present_campaignlist", "present_registcode" }, world.Codes());
 			}
 		}
 
 		[Fact]
 		public void TheInquiryCodeOpensTheHelpPageAndLinksOpenTheirPages()
 		{
-			GameServer.GameServerStandIn server;
-			using (Option(out server, "user_inquirycode.json", "{\"inquirycode\":\"Q-77\"}")) {
+			using (Option("user_inquirycode.json", "{\"inquirycode\":\"Q-77\"}")) {
 				Click("InquiryButton");
 				Click("OperationButton");
 				Click("AgreementButton");
@@ -175,11 +160,10 @@ namespace Game.Tests
 		[Fact]
 		public void RestoringPurchasesAndBackReturnToTheMainMenu()
 		{
-			GameServer.GameServerStandIn server;
-			using (var world = Option(out server)) {
+			using (var world = Option()) {
 				Click("RestoreItemButton", 600);
 				Assert.Equal("MainMenu", Application.loadedLevelName);
-				Assert.All(server.Requests, r => Assert.Equal("shop_list", r.Code));
+				Assert.All(world.Codes(), c => Assert.Equal("shop_list", c));
 
 				world.Load("Option", 60);
 				Host.Key(KeyCode.Escape);
@@ -191,8 +175,7 @@ namespace Game.Tests
 		[Fact]
 		public void TextSettingsArePreviewedAndSavedForTheGame()
 		{
-			GameServer.GameServerStandIn server;
-			using (var world = Option(out server)) {
+			using (var world = Option()) {
 				var config = world.Find<ConfigPopup>();
 				var sliders = config.GetComponentsInChildren<UISlider>();
 				Assert.Equal(7f / 9, sliders[0].value, 3);

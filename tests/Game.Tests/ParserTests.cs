@@ -49,7 +49,7 @@ namespace Game.Tests
 		{
 			using (var world = new World()) {
 				LoadDefines(world, "");
-				var tokens = new OreParser().Analyze("<キャラ左=アリス_笑>\nアリス「やあ@元気」\n<音楽=なし>\n");
+				var tokens = new OreParser().Analyze("<キャラ左=アリス_笑>\nアリス「やあ@元気」\n<音楽=なし>\n<暗転=白>\n");
 				var classes = tokens.Select(t => t.className).ToList();
 
 				var chara = tokens.First(t => t.className == "SetImageList" && t.option["sourceCommand"] == "e2").option;
@@ -61,6 +61,7 @@ namespace Game.Tests
 				Assert.Contains("LineBreak", classes);
 				Assert.Contains(tokens, t => t.className == "BGM" && t.option["sourceCommand"] == "/bgm");
 				Assert.Contains(tokens, t => t.className == "ChapterController" && t.option["auto"] == "filename");
+				Assert.Equal("0", tokens.Single(t => t.className == "FadeOut").option["c"]);
 				Assert.Equal(Parser.TokenType.End, tokens.Last().type);
 			}
 		}

@@ -23,9 +23,9 @@ namespace Game.Tests
 		readonly ITestOutputHelper output;
 		public ShopTests(ITestOutputHelper output) { this.output = output; }
 
-		static GameServer.GameServerStandIn ShopServer(World world)
+		static void ShopServer(World world)
 		{
-			return world.Server("main_status.json", TitleTests.MainStatus, "main_news.json", "{}",
+			world.Server("main_status.json", TitleTests.MainStatus, "main_news.json", "{}",
 				"shop_list.json", ShopListAnswer, "shop_ispurchase.json", "{\"is_purchase\":1}");
 		}
 
@@ -51,19 +51,14 @@ namespace Game.Tests
 				+ (consumeQueue == null ? "" : ",\"consume_queue\":" + consumeQueue));
 		}
 
-		static string[] Codes(GameServer.GameServerStandIn server)
-		{
-			return server.Requests.Select(r => r.Code).ToArray();
-		}
-
 		[Fact]
 		public void TheShopOffersOnlyWhatTheStoreKnowsWithTheStoresPriceAndTitle()
 		{
 			using (var world = new World()) {
-				var server = ShopServer(world);
+				ShopServer(world);
 				ShopObject shop = OpenShop(world);
 
-				Assert.Equal(new[] { "main_status", "main_news", "shop_list", "shop_list" }, Codes(server));
+				Assert.Equal(new[] { "main_status", "main_news", "shop_list", "shop_list" }, world.Codes());
 				Assert.Equal(new[] { Feather, Platinum }, Object.FindObjectsOfType(typeof(MainMenuShopFrame)).Select(f => f.name).OrderBy(n => n));
 				StoreData feather = shop.GetItemParameterByItemID("100");
 				Assert.Equal("¥120", feather.price);
@@ -84,7 +79,7 @@ namespace Game.Tests
 		public void ABuyIsCancelledByTheStoreAndNothingIsGranted()
 		{
 			using (var world = new World()) {
-				var server = ShopServer(world);
+				ShopServer(world);
 				OpenShop(world);
 				DetailItemPopup detail = OpenDetail(world, Feather);
 				// had the client asked, the server would now answer 4 more stock feathers
@@ -95,8 +90,8 @@ namespace Game.Tests
 				string screen = Example.Show.Scene();
 				output.WriteLine(screen);
 
-				Assert.Equal(new[] { "main_status", "main_news", "shop_list", "shop_list", "shop_ispurchase" }, Codes(server));
-				Assert.Equal("100", server.Requests.Last().Form["item_id"]);
+				Assert.Equal(new[] { "main_status", "main_news", "shop_list", "shop_list", "shop_ispurchase" }, world.Codes());
+				Assert.Equal("100", world.Param("shop_ispurchase", "item_id"));
 				Assert.Contains("bodyLabel: payment_text_on_payment_transaction_cancel", screen);
 				Assert.Contains("popup TwoButtonPopup", screen);
 				Assert.Equal(2, DataManager.GetDataManager().limiterItems.StockFeatherNum);
@@ -108,7 +103,7 @@ namespace Game.Tests
 		{
 			try {
 				using (var world = new World()) {
-					var server = ShopServer(world);
+					ShopServer(world);
 					OpenShop(world);
 					DetailItemPopup detail = OpenDetail(world, Feather);
 					MobaFramework.TestPurchaseSucceeds = true;
@@ -122,11 +117,11 @@ namespace Game.Tests
 					var success = Object.FindObjectsOfType(typeof(AliceBasePopup)).Cast<AliceBasePopup>().Single(p => p.Title == "buy_success");
 					Assert.Equal("payment_text_buy_success_feather", success.Body);
 					Assert.Equal(2, DataManager.GetDataManager().limiterItems.StockFeatherNum);
-					Assert.Equal("shop_ispurchase", Codes(server).Last());
+					Assert.Equal("shop_ispurchase", world.Codes().Last());
 
 					success.OnClose();
 					Host.Frames(120);
-					Assert.Equal("main_status", Codes(server).Last());
+					Assert.Equal("main_status", world.Codes().Last());
 					Assert.Equal(6, DataManager.GetDataManager().limiterItems.StockFeatherNum);
 					Assert.Null(Object.FindObjectOfType(typeof(PopupBase)));
 				}
@@ -139,7 +134,7 @@ namespace Game.Tests
 		public void UsingAFeatherQueuesItAndTheServersAnswerClearsIt()
 		{
 			using (var world = new World()) {
-				var server = world.Server("main_status.json", TitleTests.MainStatus, "main_news.json", "{}");
+				world.Server("main_status.json", TitleTests.MainStatus, "main_news.json", "{}");
 				world.Load("Title");
 				DataManager data = DataManager.GetDataManager();
 
@@ -150,7 +145,7 @@ namespace Game.Tests
 
 				Application.LoadLevel("Title");
 				Host.Frames(200);
-				Assert.Contains("\"transaction_id\":\"" + id + "\"", server.Requests.Last(r => r.Code == "main_status").Form["queue"]);
+				Assert.Contains("\"transaction_id\":\"" + id + "\"", world.Param("main_status", "queue"));
 				Assert.Empty(data.itemConsumeData);
 				Assert.Equal(2, data.limiterItems.FeatherNum);
 			}
@@ -162,7 +157,7 @@ namespace Game.Tests
 		public void AnItemTheServerSaysIsBoughtAlreadyNeverReachesTheStore()
 		{
 			using (var world = new World()) {
-				var server = ShopServer(world);
+				ShopServer(world);
 				ShopObject shop = OpenShop(world);
 				world.Server("shop_ispurchase.json", "{\"is_purchase\":0}");
 

@@ -28,13 +28,13 @@ namespace Game.Tests
 		public void TitleStartsAndANewPlayerIsAskedForAHandoverCode()
 		{
 			using (var world = new World()) {
-				var server = world.Server("main_status.json", MainStatus, "main_news.json", News);
+				world.Server("main_status.json", MainStatus, "main_news.json", News);
 				world.Load("Title");
 
 				var common = CommonManager.GetInstance();
 				Assert.NotNull(common.GetOptionManager<TouchEffectManager>());
 				Assert.True(common.bgmManager.GetComponent<AudioSource>().isPlaying);
-				Assert.Equal(new[] { "main_status", "main_news" }, server.Requests.Select(r => r.Code).ToArray());
+				Assert.Equal(new[] { "main_status", "main_news" }, world.Codes());
 				Assert.Equal(3, DataManager.GetDataManager().limiterItems.FeatherNum);
 				Assert.Contains("配信開始", Labels());
 				Assert.Contains("ver." + ApplicationInfo.AppVersion, Labels());

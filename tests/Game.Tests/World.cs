@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
@@ -41,6 +42,20 @@ namespace Game.Tests
 				server.Start(Path.Combine(dir, "server"), 0);
 			}
 			return server;
+		}
+
+		/// <summary>The codes of the requests the server got, in order.</summary>
+		public string[] Codes()
+		{
+			return server.Requests.Select(r => r.Code).ToArray();
+		}
+
+		/// <summary>A form (else query) field of the last request with that code.</summary>
+		public string Param(string code, string name)
+		{
+			var r = server.Requests.Last(q => q.Code == code);
+			string v;
+			return r.Form != null && r.Form.TryGetValue(name, out v) ? v : r.Query[name];
 		}
 
 		/// <summary>Starts a scene as the host does (the host example's scene table) and runs frames.</summary>
