@@ -91,20 +91,28 @@ public class TweenAlpha : UITweener
 	{
 		get
 		{
-			UIWidget widget = GetComponent<UIWidget>();
-			UIPanel panel = widget == null ? GetComponent<UIPanel>() : null;
+			UIWidget widget;
+			UIPanel panel;
+			Faded(out widget, out panel);
 			if (panel != null) return panel.alpha;
-			if (widget == null) widget = GetComponentInChildren<UIWidget>();
 			return widget != null ? widget.alpha : 1f;
 		}
 		set
 		{
-			UIWidget widget = GetComponent<UIWidget>();
-			UIPanel panel = widget == null ? GetComponent<UIPanel>() : null;
-			if (panel != null) { panel.alpha = value; return; }
-			if (widget == null) widget = GetComponentInChildren<UIWidget>();
-			if (widget != null) widget.alpha = value;
+			UIWidget widget;
+			UIPanel panel;
+			Faded(out widget, out panel);
+			if (panel != null) panel.alpha = value;
+			else if (widget != null) widget.alpha = value;
 		}
+	}
+
+	// The object's widget, else its panel, else the first widget below it.
+	void Faded(out UIWidget widget, out UIPanel panel)
+	{
+		widget = GetComponent<UIWidget>();
+		panel = widget == null ? GetComponent<UIPanel>() : null;
+		if (widget == null && panel == null) widget = GetComponentInChildren<UIWidget>();
 	}
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = Mathf.Lerp(from, to, factor); }

@@ -6,8 +6,6 @@ namespace UnityEngine
 {
 	public class Object
 	{
-		static int nextId = 1;
-		int instanceId = nextId++;
 		internal bool destroyed;
 		string objName = "";
 
@@ -28,7 +26,7 @@ namespace UnityEngine
 			if (o != null && !(o is Object)) return false;
 			return this == (Object)o;
 		}
-		public override int GetHashCode() { return instanceId; }
+		public override int GetHashCode() { return base.GetHashCode(); }
 
 		// ---- Instantiate ----
 		public static Object Instantiate(Object original)
@@ -41,9 +39,7 @@ namespace UnityEngine
 				Cloner.CloneGameObject(c.gameObject, map);
 				return map[c];
 			}
-			Object copy = (Object)original.MemberwiseClone();
-			copy.instanceId = nextId++;
-			return copy;
+			return (Object)original.MemberwiseClone();
 		}
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 

@@ -55,7 +55,7 @@ namespace Game.Tests
 		{
 			var r = server.Requests.Last(q => q.Code == code);
 			string v;
-			return r.Form != null && r.Form.TryGetValue(name, out v) ? v : r.Query[name];
+			return r.Form.TryGetValue(name, out v) ? v : r.Query[name];
 		}
 
 		/// <summary>Starts a scene as the host does (the host example's scene table) and runs frames.</summary>
