@@ -216,6 +216,37 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheCommentaryPopupTakesTapsAgainAfterAPageWithTheSameTextOrPicture()
+		{
+			using (var world = new World()) {
+				world.Load("Debug", 2);
+				var picture = new Texture2D(4, 4);
+				int turns = 0;
+				CCommentaryPopup popup = PopupBase.Create<CCommentaryPopup>();
+				CCallButtonFrame.OnTapDelegate turn = (index, view) => {
+					turns++;
+					CCommentaryPopup.popup.Change(index, "アリス", "", picture);
+				};
+				popup.SetUp(0, "アリス", "", picture, turn, turn);
+				popup.Show();
+				Host.Frames(60);
+				popup.OnRightArrow();
+				Host.Frames(120);
+				popup.OnRightArrow();
+				Host.Frames(120);
+				Assert.Equal(2, turns);
+
+				popup.OnShowImageButton();
+				Host.Frames(120);
+				Assert.Equal(CCommentaryPopup.ViewType.ImageView, Field(popup, "view"));
+				popup.OnLeftArrow();
+				Host.Frames(120);
+				popup.OnLeftArrow();
+				Assert.Equal(4, turns);
+			}
+		}
+
+		[Fact]
 		public void TheUnopenedPopupOpensAndClosesWithEscape()
 		{
 			using (var world = new World()) {

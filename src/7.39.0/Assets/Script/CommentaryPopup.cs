@@ -302,7 +302,7 @@ public class CCommentaryPopup : AliceBasePopup {
 	}
 
 	private IEnumerator changeBodyText(string newText, System.Action onFinished = null){
-		if(Body == newText) yield break;
+		if(body == newText){ if(onFinished != null) onFinished(); yield break; }
 
 		closeEnabled = false;
 		var finish = false;
@@ -330,7 +330,7 @@ public class CCommentaryPopup : AliceBasePopup {
 	}
 
 	private IEnumerator changeTitleText(string newText, System.Action onFinished = null){
-		if(Title == newText) yield break;
+		if(title == newText){ if(onFinished != null) onFinished(); yield break; }
 
 		closeEnabled = false;
 		var finish = false;
@@ -364,7 +364,7 @@ public class CCommentaryPopup : AliceBasePopup {
 	}
 
 	private IEnumerator changeCharacterImage(Texture newTexture, System.Action onFinished = null){
-		if(characterImage.mainTexture == newTexture) yield break;
+		if(characterImage.mainTexture == newTexture){ if(onFinished != null) onFinished(); yield break; }
 
 		closeEnabled = false;
 		var finish = false;
