@@ -208,10 +208,12 @@ namespace Game.Tests
 				world.Load("Title");
 				world.Find<TitleSceneManager>().SendMessage("OpenAgreementPopup");
 				Host.Frames(60);
+				Assert.Equal("", Popup<AgreementPopup>().Body);
+				Popup<AgreementPopup>().OnTwoButton();
 				Popup<AgreementPopup>().OnTwoButton();
 				Host.Frames(60);
 				Assert.True(DataManager.GetDataManager().systemSaveData.IsContinueGame);
-				Assert.NotNull(Popup<HandOverInputFirstPopup>());
+				Assert.Single(Object.FindObjectsOfType(typeof(HandOverInputFirstPopup)));
 
 				world.Find<TitleSceneManager>().SendMessage("OpenAgreementPopup");
 				Host.Frames(60);

@@ -22,11 +22,6 @@ public class AgreementPopup : AliceBasePopup
 	{
 		oneButtonView.SetActive(!isFirst);
 		twoButtonView.SetActive(isFirst);
-
-		for( int i = 0; i < 20; ++i )
-		{
-			Body += "test\n";
-		}
 	}
 
 	public override void OnTwoButton()

@@ -197,6 +197,7 @@ public class AliceBasePopup : PopupBase
 		{
 			return;
 		}
+		IsOpened = false;
 		
 		if( OnTwoCloseStart == null )
 		{
@@ -227,6 +228,7 @@ public class AliceBasePopup : PopupBase
 		{
 			return;
 		}
+		IsOpened = false;
 		
 		if( OnCloseStart == null )
 		{
