@@ -46,7 +46,7 @@ public sealed class PopupUtil
         catch(System.NullReferenceException)
         {
             // エラーメッセージの取得
-            message = CommunicationUtil.GetErrorMessage(result.errorType);
+            if (result != null) message = CommunicationUtil.GetErrorMessage(result.errorType);
         }
 
         // 生成

@@ -203,7 +203,7 @@ public class UICustomFontLabel : MonoBehaviour {
 					spriteEnumerator.Current.spriteName = spriteName;
 					spriteEnumerator.Current.MakePixelPerfect();
 				} else {
-					Debug.LogError( "[UICustomFontLabel] Not find Character:" + this.gameObject.name + string.Format( " char:{0}{1:x}" , text[i] , (byte)text[i] ) );
+					Debug.LogError( "[UICustomFontLabel] Not find Character:" + this.gameObject.name + string.Format( " char:{0}{1:x}" , text[i] , (int)text[i] ) );
 				}
 			}
 			

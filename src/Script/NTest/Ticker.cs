@@ -154,7 +154,7 @@ public class Ticker : MonoBehaviour
 			endEsIndex -= 1;
 			
 			int start = 0;
-			int.TryParse(text.Substring(startScIndex, endEsIndex - startScIndex + 1), out start);
+			int.TryParse(text.Substring(startScIndex, System.Math.Max(0, endEsIndex - startScIndex + 1)), out start);
 			text = text.Replace(string.Format("(s{0})", start), string.Empty );
 
 			string space = string.Empty;

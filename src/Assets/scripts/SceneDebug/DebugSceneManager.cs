@@ -213,7 +213,7 @@ public class DebugSceneManager : AliceSceneBase
                  "scp5$ps_cp5/5002-a02",
                  "scp5$ps_cp5/5002-b02",
 
-                 "scp5$ps_cp5/cp5002-s2-03",
+                 "scp5$ps_cp5/5002-s2-03",
                  "scp5$ps_cp5/5002-a03",
 
                  "scp5$ps_cp5/5002-s1-x",

@@ -255,6 +255,7 @@ public partial class TitleSceneManager : AliceSceneBase
 			SystemSaveData systemData = manager.systemSaveData;
 			systemData.SetContinueGameFlg(true);
 			manager.nextSceneParam.Remove("IsContinueGame");
+			UpdateView();
 		}
 	}
 

@@ -205,6 +205,7 @@ public class OptionSceneManager : MainMenuSceneBase
 				else{
 					retryCnt--;
 				}
+				www.Dispose();
 			}
 		}
 		Indicator.Stop();

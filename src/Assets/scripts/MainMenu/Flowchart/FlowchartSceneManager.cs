@@ -57,6 +57,7 @@ public class FlowchartSceneManager : MainMenuSceneBase {
 		} else {
 			//章IDを持っていないということは、フローチャートを出していない状態で呼ばれているということ
 			OnBack();
+			return;
 		} 
 
 		// ビュー更新

@@ -487,7 +487,7 @@ public class GallerySceneManager : GallerySceneManagerBase {
 	//シリアライズ
 	public static object LoadFromBinaryFile( string path ){
 
-		var file = new FileStream(path, FileMode.Open, FileAccess.Read);
+		using var file = new FileStream(path, FileMode.Open, FileAccess.Read);
 		
 		var binaryFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 		binaryFormatter.Binder = new GallerySavedataBinder();

@@ -47,6 +47,8 @@ public class GalleryView : GalleryMenuViewBase {
 				} else {
 					item.setLockIconActive(false);
 				}
+			} else {
+				item.setLockIconActive(false);
 			}
 			item.setMenuButtonActive(true);
 	
