@@ -185,6 +185,7 @@ public class AliceMiddleBasePopup : PopupBase
 		{
 			return;
 		}
+		IsOpened = false;
 		
 		if( OnTwoCloseStart == null )
 		{
@@ -214,6 +215,7 @@ public class AliceMiddleBasePopup : PopupBase
 		{
 			return;
 		}
+		IsOpened = false;
 		
 		if( OnCloseStart == null )
 		{
