@@ -271,5 +271,22 @@ namespace Game.Tests
 				Assert.Equal("三", Line("Text"));
 			}
 		}
+
+		/// <summary>A list set without a file shows the hidden list again where p says; a resume after it and after an erase of 200 ms gives the same.</summary>
+		[Fact]
+		public void AnEmptyListNameShowsTheListAgainAndAResumeAfterALongEraseMatches()
+		{
+			using (Play("<p><e2=chara/a1.png,chara/a2.png l=CharaL p=10,20><e=chara/alice.png p=100,50>一<cr>"
+				+ "<p></e2 l=CharaL></e=200>二<cr><p><e2=\"\" l=CharaL p=c,b>三<cr>", Pictures)) {
+				Tap();
+				Tap();
+				Assert.Equal(new[] { "chara/a1.png 300x600 at 490,-120 depth 11 alpha 1", "chara/a2.png 100x100 at 490,-120 depth 12 alpha 1" }, Lines("CharaL"));
+				string three = Show.Scene();
+				Assert.Contains("layer Chara: chara/alice.png 400x700 at 100,-50 depth 14 alpha 0", three);
+
+				Restart();
+				Assert.Equal(three, Show.Scene());
+			}
+		}
 	}
 }

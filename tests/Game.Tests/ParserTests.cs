@@ -74,5 +74,21 @@ namespace Game.Tests
 				Assert.Equal(new[] { "PageClear", "Text", "SetImage", "" }, new SampleParser().Analyze("<PageClear>やあ<SetImage=a.png>").Select(t => t.className));
 			}
 		}
+
+		/// <summary>Spaces kept inside quotes, a repeated key (last wins), a define line without a comma, a comment on the last line.</summary>
+		[Fact]
+		public void DoubleSpacesInQuotesRepeatedKeysAndALastLineCommentParse()
+		{
+			using (var world = new World()) {
+				LoadDefines(world, "@A,<na=\"ア  リス\">\n説明だけの行\n@B,一\n@B,二\n");
+				var tokens = new NightmareParser().Analyze("@A<e2='a  b.png' l=X l=Y>@B// 終");
+
+				Assert.Equal(new[] { "SetName", "SetImageList", "Text", "" }, tokens.Select(t => t.className).ToArray());
+				Assert.Equal("ア  リス", tokens[0].option["def"]);
+				Assert.Equal("a  b.png", tokens[1].option["def"]);
+				Assert.Equal("Y", tokens[1].option["l"]);
+				Assert.Equal("二", tokens[2].option["def"]);
+			}
+		}
 	}
 }

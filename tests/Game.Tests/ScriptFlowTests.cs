@@ -194,5 +194,29 @@ namespace Game.Tests
 				Assert.DoesNotContain("choice", Show.Scene());
 			}
 		}
+
+		/// <summary>An if inside an if (with or without its own else) leaves the outer else to the outer if.</summary>
+		[Fact]
+		public void AnInnerIfLeavesTheOuterElseToTheOuterIf()
+		{
+			const string Block = "真<if=b op=equal v=1>入</if><if=b op=equal v=0>零<else>非</if><else>偽</if><cr>";
+			using (Play("<p><f=a op=equal v=1><if=a op=equal v=1>" + Block + "<p><if=a op=equal v=2>" + Block)) {
+				Assert.Contains("layer Text: 真零\n", Show.Scene().Replace("\r", ""));
+				Tap();
+				Assert.Contains("layer Text: 偽\n", Show.Scene().Replace("\r", ""));
+			}
+		}
+
+		[Fact]
+		public void StartSkipUndoesStopSkip()
+		{
+			using (Play("<p>一<cr><p>二<cr>")) {
+				var actor = ScenarioEngine.ScenarioEngine.instance.actor;
+				actor.StopSkip();
+				actor.StartSkip();
+				Tap();
+				Assert.Contains("layer Text: 二", Show.Scene());
+			}
+		}
 	}
 }

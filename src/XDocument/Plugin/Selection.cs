@@ -133,7 +133,8 @@ namespace ScenarioEngine.Plugin
 			item.color = Color.white;
 			
 			if (!string.IsNullOrEmpty(item.nextFile)) {
-				string scName = PREFFIX + item.nextFile.Substring(0, item.nextFile.LastIndexOf("."));
+				int sep = item.nextFile.LastIndexOf(".");
+				string scName = PREFFIX + (sep < 0 ? item.nextFile : item.nextFile.Substring(0, sep));
 				if (SaveData.system.flags.ContainsKey(scName)) {
 					if (int.Parse(SaveData.system.flags[scName]) > 0) {
 						item.color = Color.yellow;
@@ -156,7 +157,7 @@ namespace ScenarioEngine.Plugin
 			int colCount = selectionInfo.numOfColumn;
 			int rowCount = maxSelectionCount / selectionInfo.numOfColumn;
 			if (selectionInfo.numOfColumn != 1) {
-				rowCount += (maxSelectionCount % 2) > 0 ? 1: 0;
+				rowCount += (maxSelectionCount % colCount) > 0 ? 1: 0;
 			}
 			
 			float left = -1.0f;

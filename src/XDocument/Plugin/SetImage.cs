@@ -73,7 +73,7 @@ namespace ScenarioEngine.Plugin
 				layername = option["l"];;
 			}
 			
-			if (!option.ContainsKey("def") || string.IsNullOrEmpty(option["def"]) || option["def"].Length == 1) {
+			if (!active || !option.ContainsKey("def") || string.IsNullOrEmpty(option["def"]) || option["def"].Length == 1) {
 				skipExItems[layername] = option;
 				if (active) {
 					SkipHelper.ActivateTexture(layername);
@@ -400,7 +400,6 @@ namespace ScenarioEngine.Plugin
 					// 位置の設定を行った結果同じ位置にいる場合処理をスキップ出来る
 					Vector3 myPosition = LayerManager.GetLayer<Layer>(Layer).gameObject.transform.localPosition;
 					if (posX == (int)myPosition.x && posY == (int)myPosition.y * -1) {
-						SetAlphaAndAnimation();
 						return;
 					}
 				}
@@ -413,7 +412,7 @@ namespace ScenarioEngine.Plugin
 					bPlaneTexture = true;
 				}
 				// 特殊な色「#123456」みたいなのが来た場合
-				else if (Regex.IsMatch(filename, "#[0-9a-fA-f]{6}")) {
+				else if (Regex.IsMatch(filename, "^#[0-9a-fA-F]{6}")) {
 					float r = int.Parse(filename.Substring(1, 2), NumberStyles.HexNumber) / 255f;
 					float g = int.Parse(filename.Substring(3, 2), NumberStyles.HexNumber) / 255f;
 					float b = int.Parse(filename.Substring(5, 2), NumberStyles.HexNumber) / 255f;

@@ -210,9 +210,9 @@ namespace ScenarioEngine.Plugin {
 				del [4] = new Action<Texture> (CallBack4);
 				
 //Read
-				texture = new Texture[filenames.Length];
+				texture = new Texture[Math.Min(filenames.Length, del.Length)];
 				
-				for (i = 0; i < filenames.Length; i++) {
+				for (i = 0; i < texture.Length; i++) {
 					texture [i] = null;
 					ResourceManager.LoadTextureQueue (filenames [i], del [i]);
 				}
@@ -221,6 +221,10 @@ namespace ScenarioEngine.Plugin {
 				return;
 			}
 //In the callBack if material already exists
+			texture = Array.ConvertAll(Array.FindAll(trgt, t => t.mainTexture != null), t => t.mainTexture);
+			if (texture.Length == 0) {
+				return;
+			}
 			SetPosition ();
 //Since the texture already exists, SetImageList CallBack not call pass directly set the texture
 			ToDrawAction ();
@@ -312,7 +316,7 @@ namespace ScenarioEngine.Plugin {
 			}
 		}
 		public void ToDrawAction() {
-			if (!bOnlyOn) {
+			if (texture != null) {
 				trgt[0].transform.parent.transform.localPosition = new Vector3(posX, -posY, trgt[0].transform.parent.transform.localPosition.z);
 				
 				int i;
@@ -323,6 +327,7 @@ namespace ScenarioEngine.Plugin {
 						trgt[i].color = sp.GetColor (ScriptsParameter.Col.white);
 						ActorUtility.ScaleTexture(trgt[i]);
 					} else {
+						trgt[i].mainTexture = null;
 						trgt[i].gameObject.SetActive(false);
 					}
 				}

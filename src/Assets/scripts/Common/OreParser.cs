@@ -277,7 +277,7 @@ public class OreParser : NightmareParser
 					// 選択肢
 					}else if( lines[i].StartsWith( "<選択肢>" ) ){
 						strs = new string[3];
-						for( k = 0; k < 3; k++ ){
+						for( k = 0; k < 3 && i + 1 + k < lines.Length; k++ ){
 							j = i + 1 + k;
 							if( lines[j].StartsWith( "<選択肢終>" ) ){
 								break;
@@ -289,7 +289,7 @@ public class OreParser : NightmareParser
 						}
 						lines[i] = "</ex=0 l=\"TextBack\">" + "<b=" + k + ">";
 						j = i + 1 + k;
-						lines[j] = string.Empty;
+						if( j < lines.Length ) lines[j] = string.Empty;
 					// フラグ
 					}else if( lines[i].StartsWith( "<フラグ=" ) ){
 						lines[i] = string.Empty;

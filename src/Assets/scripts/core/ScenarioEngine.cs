@@ -98,6 +98,7 @@ public class ScenarioEngine : Singleton<ScenarioEngine>{
         _externalCommandListener = GetComponent<ExternalCommandListener>();
         _exceptionListener = GetComponent<ExceptionListener>();
         _fileWriteControlListener = GetComponent<FileWriteControlListener>();
+        _saveFinishedListener = GetComponent<SaveFinishedListener>();
         actor = new Actor();
     }
 
@@ -150,8 +151,8 @@ public class ScenarioEngine : Singleton<ScenarioEngine>{
 
     public static bool IsResourcePoolPossible() {
         uint memused = Profiler.usedHeapSize;
-        uint memtotal = (uint)(SystemInfo.systemMemorySize * 1024 * 1024);
-        uint memavail = memtotal - memused;
+        long memtotal = (long)SystemInfo.systemMemorySize * 1024 * 1024;
+        long memavail = memtotal - memused;
         if (memavail < 134217728f) {
             return false;
         } 

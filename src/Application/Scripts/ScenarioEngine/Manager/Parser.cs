@@ -74,7 +74,7 @@ namespace ScenarioEngine
         protected string script = string.Empty;
 
 		protected Regex trimBlockCommentRegex = new Regex(BLOCK_COMMENT_PATTERN, RegexOptions.Singleline);
-		protected Regex trimCommentRegex = new Regex(@"//.*?\n", RegexOptions.Singleline);
+		protected Regex trimCommentRegex = new Regex(@"//.*?(\n|$)", RegexOptions.Singleline);
 
         public Parser()
         {
@@ -285,9 +285,9 @@ namespace ScenarioEngine
 				if(index == -1)
 				{
 					// normal option
-					option.Add(t, string.Empty);
+					option[t] = string.Empty;
 				}else{
-					option.Add(t.Substring(0, index), t.Substring(index+1));
+					option[t.Substring(0, index)] = t.Substring(index+1);
 				}
 			}
 			return new Token(TokenType.Command, layerName, option);
@@ -324,7 +324,7 @@ namespace ScenarioEngine
 				if(doubleKackoFlag)
 				{
 					int quaterEnd = word.LastIndexOf("'");
-					if(quaterEnd == word.Length - 1)
+					if(quaterEnd != -1 && quaterEnd == word.Length - 1)
 					{
 						string newWord = multiWord.Remove(singleKackoIndex, 1) + word.Remove(quaterEnd, 1);
 						commandItems.Add(newWord);
@@ -341,7 +341,7 @@ namespace ScenarioEngine
 				else if(singleKackoFlag)
 				{
 					int kackoEnd = word.LastIndexOf("\"");
-					if(kackoEnd == word.Length-1)
+					if(kackoEnd != -1 && kackoEnd == word.Length-1)
 					{
 						string newWord = multiWord.Remove(kackoIndex, 1) + word.Remove(kackoEnd, 1);
 						commandItems.Add(newWord.Replace("^[\"]",string.Empty).Replace("[\"]$",string.Empty));
@@ -437,14 +437,14 @@ namespace ScenarioEngine
 			string[] records = resourceText.Split('\n');
 			foreach(string r in records)
 			{
-				if (string.IsNullOrEmpty(r) || r.IndexOf("//") == 0)
+				if (string.IsNullOrEmpty(r) || r.IndexOf("//") == 0 || r.IndexOf(",") == -1)
 				{
 					continue;
 				}
 				int index = r.IndexOf(",");
 				var searchStr = r.Substring(0, index);
 				var newStr = r.Substring(index+1);
-				dic.Add(searchStr, newStr);
+				dic[searchStr] = newStr;
 			}
 			Debugger.Log("define list is", dic);
 			return dic;

@@ -86,7 +86,9 @@ namespace ScenarioEngine.Plugin{
 			Token token = tokens [i];
 			if (IsFlagCheckerClass (token)) {
 				countOfChecker2++;
-			} else if (IsFlagElseClass (token)) {
+			} else if (IsFlagEndClass (token)) {
+				countOfChecker2--;
+			} else if (IsFlagElseClass (token) && countOfChecker2 == 1) {
 				countOfChecker2--;
 			}
 

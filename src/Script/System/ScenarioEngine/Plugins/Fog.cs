@@ -51,7 +51,7 @@ namespace ScenarioEngine.Plugin
 			}
 
 			if (!target.ContainsKey (fogName)) {
-				GameObject fogObj = LayerManager.GetLayer<Layer> (fogName).gameObject;
+				GameObject fogObj = LayerManager.GetLayer<Layer> (fogName)?.gameObject;
 				if (fogObj == null) {
 					target [fogName] = null;
 				} else {
@@ -76,7 +76,7 @@ namespace ScenarioEngine.Plugin
 
 			if (fog.alpha == 0) {
 				//色情報が#付き6桁16進数のとき
-				if (Regex.IsMatch (color, "#[0-9a-fA-f]{6}")) {
+				if (Regex.IsMatch (color, "^#[0-9a-fA-F]{6}")) {
 					float r = (float)int.Parse (color.Substring (1, 2), NumberStyles.HexNumber) / (float)255;
 					float g = (float)int.Parse (color.Substring (3, 2), NumberStyles.HexNumber) / (float)255;
 					float b = (float)int.Parse (color.Substring (5, 2), NumberStyles.HexNumber) / (float)255;

@@ -182,7 +182,7 @@ namespace ScenarioEngine {
         }
 
         public void StartSkip() {
-            state.Stop();
+            state.Start();
         }
 
         public void StopSkip() {
@@ -574,6 +574,9 @@ namespace ScenarioEngine {
                 // Sort WarpingEffect to the top. This make other effect become side-effect.
                 // In another word, final effect become before bevore skip effect.
                 actor.SkipCallbackPlugins.Sort((A, B) => {
+                    if(A.GetType() == B.GetType()) {
+                        return 0;
+                    }
                     if(A.GetType() == typeof(WarpingEffect)) {
                         return -1;
                     }

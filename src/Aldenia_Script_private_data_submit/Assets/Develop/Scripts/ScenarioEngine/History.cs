@@ -54,7 +54,7 @@ namespace ScenarioEngine {
         }
 
         private void Add(string name, string text) {
-            if(items.Count > Setting.historyLength) {
+            if(items.Count >= Setting.historyLength) {
                 items.RemoveAt(0);
             }
             items.Add(new Item(name, text));
