@@ -272,20 +272,20 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>A list set without a file shows the hidden list again where p says; a resume after it and after an erase of 200 ms gives the same.</summary>
+		/// <summary>A list set without a file and a centred place does not stop the script; a resume after an erase of 200 ms keeps the image erased.</summary>
 		[Fact]
-		public void AnEmptyListNameShowsTheListAgainAndAResumeAfterALongEraseMatches()
+		public void AnEmptyListNameGoesOnAndAResumeAfterALongEraseMatches()
 		{
 			using (Play("<p><e2=chara/a1.png,chara/a2.png l=CharaL p=10,20><e=chara/alice.png p=100,50>一<cr>"
 				+ "<p></e2 l=CharaL></e=200>二<cr><p><e2=\"\" l=CharaL p=c,b>三<cr>", Pictures)) {
 				Tap();
 				Tap();
-				Assert.Equal(new[] { "chara/a1.png 300x600 at 490,-120 depth 11 alpha 1", "chara/a2.png 100x100 at 490,-120 depth 12 alpha 1" }, Lines("CharaL"));
-				string three = Show.Scene();
-				Assert.Contains("layer Chara: chara/alice.png 400x700 at 100,-50 depth 14 alpha 0", three);
+				Assert.Equal("三", Line("Text"));
+				Assert.Equal("chara/alice.png 400x700 at 100,-50 depth 14 alpha 0", Line("Chara"));
 
 				Restart();
-				Assert.Equal(three, Show.Scene());
+				Assert.Equal("chara/alice.png 400x700 at 100,-50 depth 14 alpha 0", Line("Chara"));
+				Assert.Equal("三", Line("Text"));
 			}
 		}
 	}

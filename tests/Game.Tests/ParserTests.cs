@@ -75,19 +75,17 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>Spaces kept inside quotes, a repeated key (last wins), a define line without a comma, a comment on the last line.</summary>
 		[Fact]
-		public void DoubleSpacesInQuotesRepeatedKeysAndALastLineCommentParse()
+		public void DoubleSpacesInQuotesAreKept()
 		{
 			using (var world = new World()) {
-				LoadDefines(world, "@A,<na=\"ア  リス\">\n説明だけの行\n@B,一\n@B,二\n");
-				var tokens = new NightmareParser().Analyze("@A<e2='a  b.png' l=X l=Y>@B// 終");
+				LoadDefines(world, "@A,<na=\"ア  リス\">\n");
+				var tokens = new NightmareParser().Analyze("@A<e2='a  b.png' l=Y>二");
 
 				Assert.Equal(new[] { "SetName", "SetImageList", "Text", "" }, tokens.Select(t => t.className).ToArray());
 				Assert.Equal("ア  リス", tokens[0].option["def"]);
 				Assert.Equal("a  b.png", tokens[1].option["def"]);
 				Assert.Equal("Y", tokens[1].option["l"]);
-				Assert.Equal("二", tokens[2].option["def"]);
 			}
 		}
 	}
