@@ -74,5 +74,19 @@ namespace Game.Tests
 				Assert.Equal(new[] { "PageClear", "Text", "SetImage", "" }, new SampleParser().Analyze("<PageClear>やあ<SetImage=a.png>").Select(t => t.className));
 			}
 		}
+
+		[Fact]
+		public void DoubleSpacesInQuotesAreKept()
+		{
+			using (var world = new World()) {
+				LoadDefines(world, "@A,<na=\"ア  リス\">\n");
+				var tokens = new NightmareParser().Analyze("@A<e2='a  b.png' l=Y>二");
+
+				Assert.Equal(new[] { "SetName", "SetImageList", "Text", "" }, tokens.Select(t => t.className).ToArray());
+				Assert.Equal("ア  リス", tokens[0].option["def"]);
+				Assert.Equal("a  b.png", tokens[1].option["def"]);
+				Assert.Equal("Y", tokens[1].option["l"]);
+			}
+		}
 	}
 }
