@@ -92,5 +92,98 @@ namespace Game.Tests
 				Assert.DoesNotContain(Host.Log, l => l.StartsWith("Exception"));
 			}
 		}
+
+		[Fact]
+		public void AScriptMakesTextCursorAndTextureListLayers()
+		{
+			using (Play("<p><lc c=Extra t=Text><lc c=Cur t=PageCursor><lc c=List t=TextureList>作った<cr>")) {
+				Assert.Contains("layer Text: 作った", Show.Scene());
+				Assert.NotNull(LayerManager.GetLayer<ContinuousTextLayer>("Extra"));
+				Assert.NotNull(LayerManager.GetLayer<CursorLayer>("Cur"));
+				Assert.Equal(5, LayerManager.GetLayer<Layer>("List").GetComponentsInChildren<UITexture>(true).Length);
+			}
+		}
+
+		[Fact]
+		public void TheStripFadeInRunsUntilItsLastStripHasClosed()
+		{
+			using (Play("<p>前<cr><p><g2 op=6 m=0 c=1 s=1>開<cr>")) {
+				// two seconds (s=1) and the strips' stagger: the last strip closes after about 150 frames
+				Tap(135);
+				Assert.Contains("layer FadeIn:", Show.Scene());
+				Host.Frames(60);
+				Assert.DoesNotContain("layer FadeIn:", Show.Scene());
+				Assert.Contains("layer Text: 開", Show.Scene());
+			}
+		}
+
+		[Fact]
+		public void TextSetupKeepsFontsAndSizesAndTheAutomaticOneReadsTheScreen()
+		{
+			using (Play("<p>一<cr>")) {
+				// 1280 pixels at 160 dpi: a screen of 8 inches takes the most lines
+				Setting.text.numOfLine = 0;
+				Setting.text.ResetSetting();
+				Assert.Equal(25, Setting.text.numOfLine);
+
+				Setting.InitializeTextSetting(20);
+				Assert.Equal(20, Setting.text.numOfLine);
+				Assert.Equal(25, Setting.text.size);
+				Assert.Equal(50f, Setting.text.cellWidth);
+				Assert.Equal("jp/", Setting.text.languagePath);
+			}
+		}
+
+		[Fact]
+		public void APooledCharacterOnceBoldIsDrawnNormalAgain()
+		{
+			using (Play("<p>一<cr>")) {
+				var bold = Character.Create("太", 30, 50, 55, true, Color.white);
+				bold.Release();
+				var reused = Enumerable.Range(0, 500).Select(i => Character.Create("細", 30, 50, 55, false, Color.white)).First(c => c == bold);
+				Assert.Equal(FontStyle.Normal, reused.uiLabel.fontStyle);
+			}
+		}
+
+		[Fact]
+		public void ContinuousTextChainsFromItsFinishAndDrawsAgainAfterAClearMidway()
+		{
+			using (Play("<p>一<cr>")) {
+				var layer = LayerManager.GetCurrentTextLayer<ContinuousTextLayer>();
+				layer.Clear();
+				bool chained = false;
+				layer.AppendLeftContinuously(StateController.CreateCharacters("あい"), 0.05f, () => {
+					layer.AppendLeftContinuously(StateController.CreateCharacters("う"), 0.05f, () => chained = true);
+				});
+				Host.Frames(30);
+				Assert.True(chained);
+				Assert.Contains("layer Text: あいう", Show.Scene());
+
+				layer.Clear();
+				layer.AppendLeftContinuously(StateController.CreateCharacters("かきくけこ"), 0.5f, null);
+				Host.Frames(10);
+				layer.Clear();
+				bool drawn = false;
+				layer.AppendLeftContinuously(StateController.CreateCharacters("さ"), 0.05f, () => drawn = true);
+				Assert.False(drawn);
+				Host.Frames(10);
+				Assert.True(drawn);
+				Assert.Contains("layer Text: さ", Show.Scene());
+			}
+		}
+
+		[Fact]
+		public void ANextLineAfterTextNarrowerThanTheBaseStartsANewLine()
+		{
+			using (Play("<p>一<cr>")) {
+				var layer = LayerManager.GetCurrentTextLayer<ContinuousTextLayer>();
+				layer.Clear();
+				layer.SetBaseX(200);
+				layer.AppendLeft(StateController.CreateCharacters("あ"));
+				layer.NextLine();
+				layer.AppendLeft(StateController.CreateCharacters("い"));
+				Assert.Contains("layer Text: あ\\nい", Show.Scene());
+			}
+		}
 	}
 }

@@ -55,7 +55,7 @@ namespace ScenarioEngine
             {
                 mActor.StartWaitLoop(Deray+Duration);
                 // ディレイ開始
-                Utility.DelayUpdate(twtTime, () =>
+                Utility.DelayUpdate(Deray+Duration, () =>
                 {
                     Destroy(gameObject);
                 });

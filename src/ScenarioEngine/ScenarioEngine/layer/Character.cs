@@ -393,6 +393,10 @@ namespace ScenarioEngine
             {
                 uiLabel.fontStyle = FontStyle.Bold;
             }
+            else
+            {
+                uiLabel.fontStyle = FontStyle.Normal;
+            }
             uiLabel.text = chara;
 
             labelLayer.x = cellWidth / 2;

@@ -76,6 +76,7 @@ namespace ScenarioEngine
             onAddChara = null;
             previousIndex = 0;
             deltaTime = 0;
+            isProcessing = false;
         }
 
         /// <summary>
@@ -185,12 +186,12 @@ namespace ScenarioEngine
                 previousIndex = 0;
                 continuousCharacters.Clear();
 
-                if (onFinish != null)
-                {
-                    onFinish();
-                }
-
+                var finish = onFinish;
                 onFinish = null;
+                if (finish != null)
+                {
+                    finish();
+                }
             }
         }
 

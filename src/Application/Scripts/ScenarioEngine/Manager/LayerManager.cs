@@ -456,6 +456,27 @@ namespace ScenarioEngine
 				case Setting.LayerType.Normal:
 					newLayer = _CreateLayer();
 					break;
+				case Setting.LayerType.Text:
+					newLayer = CreateContinuousTextLayer();
+					break;
+				case Setting.LayerType.LineCursor:
+				case Setting.LayerType.PageCursor:
+					newLayer = _CreateCursorLayer();
+					break;
+				case Setting.LayerType.TextureList:
+				{
+					newLayer = _CreateLayer();
+					for (int i = 0; i < 5; ++i)
+					{
+						var widget = NGUITools.AddWidget<UITexture>(newLayer.gameObject);
+						UITexture uiTexture = widget.GetComponent<UITexture>();
+						uiTexture.pivot = UIWidget.Pivot.TopLeft;
+						uiTexture.material = new Material(uiTexture.shader);
+						uiTexture.width = uiTexture.height = 0; // bug fix NGUI
+						uiTexture.transform.localPosition = new Vector3(0.0f, 0.0f, -i);
+					}
+					break;
+				}
 				case Setting.LayerType.Texture:
 				{
 					newLayer = _CreateLayer();

@@ -167,7 +167,7 @@ namespace ScenarioEngine
 
 		public void NextLine() 
 		{
-			if(this.nextX > this.baseX) {
+			if(this.nextX > 0) {
 				this.ForceNextLine();
 			}
 		}

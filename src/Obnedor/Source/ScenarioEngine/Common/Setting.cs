@@ -187,7 +187,7 @@ namespace ScenarioEngine
 			[SerializeField]
 			public int baseLayerWidth = 440;	// テキストレイヤーの横サイズの基準値
 
-			private int previousNumOfLine = -1;
+			internal int previousNumOfLine = -1;
 			public float cellToFontSize = 0.9f;
 			public float heightToWidth = 1.1f;
 
@@ -268,11 +268,9 @@ namespace ScenarioEngine
 				float heightToWidth = info.minHeightToWidth;
 				float cellToFontSize = info.minCellToFontSize;
 				float dpi = Screen.dpi;
-				dpi=1;
 				if(dpi > 0f)
 				{
 					float screenWidthInch = Screen.currentResolution.width / dpi;
-					screenWidthInch = 4.5f;
 					if(screenWidthInch >= info.maxScreenInch)
 					{
 						numOfLine = info.maxNumOfLine;
@@ -316,7 +314,7 @@ namespace ScenarioEngine
 			private void ResetSetting(int numOfLine, float heightToWidth, float cellToFontSize)
 			{
 				this._numOfLine = numOfLine;
-				cellWidth = baseLayerWidth / numOfLine;
+				cellWidth = (float)baseLayerWidth / numOfLine;
 				cellHeight = cellWidth * heightToWidth;
 				size = Mathf.CeilToInt(cellWidth * cellToFontSize);
 				previousNumOfLine = numOfLine;
@@ -687,7 +685,7 @@ namespace ScenarioEngine
 			}
 
 			List<Layer> list = _layer.ToList();
-			list.Sort(delegate(Layer A, Layer B) { return  - (int)A.z -(- (int)B.z);});
+			list.Sort(delegate(Layer A, Layer B) { return B.z.CompareTo(A.z);});
 			_layer = list.ToArray();
 			list.Clear();
 			list = null;
@@ -913,9 +911,15 @@ namespace ScenarioEngine
 					break;
 				}
 			}
-			float cellWidth = width / line;
+			float cellWidth = (float)width / line;
 			float cellHeight = cellWidth * (1.1f * (((float)line+16.0f)/32.0f));	// 横と縦の大きさの差を滑らかにする
-			Text text = new Text(size, cellWidth, cellHeight, 0.04f, line);
+			Text text = instance._text;	// フォントや自動設定の情報はそのまま使う
+			text.size = size;
+			text.cellWidth = cellWidth;
+			text.cellHeight = cellHeight;
+			text.interval = 0.04f;
+			text.numOfLine = line;
+			text.previousNumOfLine = line;
 			text.notPermittedAtStartCharacters = ",)]｝、〕〉》」』】〙〗〟’”｠»ゝゞァィゥェォッャュョヵヶぁぃぅぇぉっゃゅょゕゖ　‐゠–〜～?!‼⁇⁈⁉・:;/。.";		// 行頭禁則文字（長音記号を除く）
 			text.notPermittedAtEndCharacters =   "([｛〔〈《「『【〘〖〝‘“｟«";													// 行末禁則文字
 
