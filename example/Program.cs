@@ -54,7 +54,10 @@ namespace Example
 				}
 				string arg = words.Length > 1 ? words[1] : "";
 				switch (words[0]) {
-					case "frames": Host.Frames(int.Parse(arg)); break;
+					case "frames":
+						if (int.TryParse(arg, out int count)) Host.Frames(count);
+						else Console.WriteLine("frames takes a number: frames N");
+						break;
 					case "tap":
 						if (!Host.Click(SceneTable.TouchArea)) Console.WriteLine("nothing to tap");
 						Host.Frames(2);
@@ -67,7 +70,10 @@ namespace Example
 						if (!Set(arg)) Console.WriteLine("no active input, slider or list item for " + arg);
 						Host.Frames(2);
 						break;
-					case "key": Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), arg)); Host.Frames(2); break;
+					case "key":
+						if (Enum.TryParse(arg, out KeyCode key)) { Host.Key(key); Host.Frames(2); }
+						else Console.WriteLine("no key named " + arg);
+						break;
 					case "show": Console.Write(Show.Scene()); break;
 					case "quit": Host.quitRequested = true; break;
 					default: Console.WriteLine("commands: frames N, tap, click NAME, set NAME VALUE, key NAME, show, quit"); break;

@@ -123,7 +123,7 @@ namespace ScenarioEngine
 			Texture tex = null;
 			string text = string.Empty;
 			UIAtlas atlas = null;
-			Texture2D texture2d = new Texture2D(0, 0);
+			Texture2D texture2d = null;
 			
 			//アセットバンドルのファイルを読む
 			string filepath = ResourceManager.AbsoluteResourceRootPath + "/" + name + ".unity3d";
@@ -142,9 +142,11 @@ namespace ScenarioEngine
 					string TexObjectName = Path.GetFileNameWithoutExtension(name);
 					if (bytes) {
 						TextAsset TA = assetBundle.LoadAsset(TexObjectName, typeof(TextAsset)) as TextAsset;
-						texture2d = new Texture2D(0, 0, TextureFormat.ARGB32, false);
-						texture2d.LoadImage(TA.bytes);
-						tex = texture2d;
+						if (TA != null) {
+							texture2d = new Texture2D(0, 0, TextureFormat.ARGB32, false);
+							texture2d.LoadImage(TA.bytes);
+							tex = texture2d;
+						}
 					}
 					else {
 						tex = assetBundle.LoadAsset(TexObjectName, typeof(Texture)) as Texture;
@@ -154,13 +156,17 @@ namespace ScenarioEngine
 				else if (textCallback != null) {
 					string TexObjectName = Path.GetFileNameWithoutExtension(name);
 					TextAsset TA = assetBundle.LoadAsset(TexObjectName, typeof(TextAsset)) as TextAsset;
-					text = TA.text;
+					if (TA != null) {
+						text = TA.text;
+					}
 				} 
 				//アトラス成功時のコールバックから呼ばれた
 				else if (atlasCallback != null) {
 					string atlasName = Path.GetFileNameWithoutExtension(name);
 					GameObject go = assetBundle.LoadAsset(atlasName + ".prefab", typeof(GameObject)) as GameObject;
-					atlas = go.GetComponent<UIAtlas>();
+					if (go != null) {
+						atlas = go.GetComponent<UIAtlas>();
+					}
 				}
 				//破棄する
 				assetBundle.Unload(false);

@@ -223,8 +223,8 @@ namespace ScenarioEngine
 		/// </summary>
 		private class PlayState : State {
 			public PlayState(BGMHelper helper) : base(helper) {
+				helper.audioSource.volume = 1.0f;
 				if (!helper.audioSource.isPlaying) {
-					helper.audioSource.volume = 1.0f;
 					helper.audioSource.Play();
 				}
 			}
@@ -313,6 +313,10 @@ namespace ScenarioEngine
 
 			internal override void Play(float fadeTime) {
 				helper.state = new FadeInState(helper, fadeTime);
+			}
+
+			internal override void Stop() {
+				helper.state = new WaitState(helper);
 			}
 
 			internal override void Pause() {

@@ -306,5 +306,19 @@ namespace Game.Tests
 				Assert.NotNull(Object.FindObjectOfType(typeof(DebugSceneManager)));
 			}
 		}
+
+		[Fact]
+		public void ADownloadedBundleWithoutTheEndingListFallsBackToTheBuiltInOne()
+		{
+			using (var world = new World()) {
+				string bundle = Path.Combine(world.dir, "userdata/cache/GameData/jp/scriptutility/ending_list.unity3d");
+				Directory.CreateDirectory(Path.GetDirectoryName(bundle));
+				using (var zip = ZipFile.Open(bundle, ZipArchiveMode.Create)) {
+					zip.CreateEntry("other.txt");
+				}
+				Start(world, "Endlist");
+				Assert.Equal(3, All<MainMenuEndListFrame>().Length);
+			}
+		}
 	}
 }

@@ -230,5 +230,34 @@ namespace Game.Tests
 				Assert.True(Host.quitRequested);
 			}
 		}
+
+		[Fact]
+		public void TheLanguageIsReadBackFromTheSaveAndAnEmptySaveFileStartsFresh()
+		{
+			using (var world = Option()) {
+				DataManager.GetDataManager().systemSaveData.SetLanguage("English");
+				Host.Reset(null);
+				world.Load("Option", 2);
+				Assert.Equal("English", DataManager.GetDataManager().systemSaveData.Language);
+				Assert.Equal("English", Localization.language);
+
+				// the placeholder a failed first save leaves behind
+				System.IO.File.WriteAllBytes(System.IO.Path.Combine(Application.persistentDataPath, "aliceHD_savedata.dat"), new byte[0]);
+				Host.Reset(null);
+				world.Load("Option", 2);
+				Assert.Equal("Japanese", DataManager.GetDataManager().systemSaveData.Language);
+				Assert.DoesNotContain(Host.Log, l => l.StartsWith("Exception"));
+			}
+		}
+
+		[Fact]
+		public void ACommentReachesTheServerWhole()
+		{
+			using (var world = Option()) {
+				CommunicationUtil.KusanoneRegist(1, "Tom & Jerry", null);
+				Host.Frames(60);
+				Assert.Equal("Tom & Jerry", world.Param("kusanone_regist", "comment"));
+			}
+		}
 	}
 }

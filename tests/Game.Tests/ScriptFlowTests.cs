@@ -194,5 +194,15 @@ namespace Game.Tests
 				Assert.DoesNotContain("choice", Show.Scene());
 			}
 		}
+
+		[Fact]
+		public void TheSameBgmPlayedAgainDuringItsFadeOutIsBackAtFullVolume()
+		{
+			using (Play("<p><bgm=bgm01.wav>一<cr><p></bgm fade>二<cr><p><bgm=bgm01.wav>三<cr>", w => w.Write("common/sound/bgm01.wav", ""))) {
+				Tap(60);
+				Tap(60);
+				Assert.Contains("audio BGMPlayer: bgm01 volume 1 loop", Show.Scene());
+			}
+		}
 	}
 }

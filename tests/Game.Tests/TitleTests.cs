@@ -113,5 +113,38 @@ namespace Game.Tests
 				Assert.DoesNotContain(Host.Log, l => l.StartsWith("Exception"));
 			}
 		}
+
+		[Fact]
+		public void AMissingAnswerGivesTheConnectionMessageAndComparesUnequal()
+		{
+			Assert.Equal("error_text_network_connection_2", CommunicationUtil.GetConnectionErrorMessage(null));
+			Assert.False(new MFResponseCode("2000") == (MFResponseCode)null);
+			Assert.True(new MFResponseCode("2000") != (MFResponseCode)null);
+		}
+
+		[Fact]
+		public void AJsonArrayOfObjectsIsReadAsAListOfDictionaries()
+		{
+			var list = EtcFunctions.JSON_DeserializeL("[{\"id\":1},{\"id\":2}]");
+			Assert.Equal(new long[] { 1, 2 }, list.Select(d => System.Convert.ToInt64(d["id"])).ToArray());
+		}
+
+		[Fact]
+		public void AMistypedFramesOrKeyCommandKeepsTheHostRunning()
+		{
+			using (new World()) {
+				var output = new StringWriter();
+				var oldOut = System.Console.Out;
+				System.Console.SetIn(new StringReader("frames x\nkey Nope\nkey\nframes 2\nshow\n"));
+				System.Console.SetOut(output);
+				try {
+					Assert.Equal(0, Example.Program.Main(new[] { "--scene", "Debug" }));
+				} finally {
+					System.Console.SetOut(oldOut);
+				}
+				Assert.Contains("no key named Nope", output.ToString());
+				Assert.Contains("scene: Debug", output.ToString());
+			}
+		}
 	}
 }

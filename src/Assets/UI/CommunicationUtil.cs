@@ -67,7 +67,7 @@ public sealed class CommunicationUtil : MonoBehaviour
 			}
 		}
 		catch (NullReferenceException) {
-			body = GetErrorMessage(result.errorType);
+			body = GetErrorMessage(result != null ? result.errorType : MFRequestErrorType.NotConnect);
 		}
 		return string.Format(isHandoverError ? Localization.Get ("error_text_handover") : Localization.Get ("error_text_network_connection_2"), StringUtil.HalfToFullWidthNumberChar(code), body);
 	}
@@ -163,6 +163,7 @@ public sealed class CommunicationUtil : MonoBehaviour
 		}
 		catch(Exception e)
 		{
+			Destroy(instance.gameObject);
 			throw e;
 		}
 
@@ -177,7 +178,7 @@ public sealed class CommunicationUtil : MonoBehaviour
 	{
 		var instance = CreateInstanceObject("_MainInvite");
 
-		instance.StartCoroutine(instance.Communication(instance, callback, "main_invite", string.Format("&invite_code={0}", invite_code),
+		instance.StartCoroutine(instance.Communication(instance, callback, "main_invite", string.Format("&invite_code={0}", WWW.EscapeURL(invite_code)),
 		                                               MFRequest.ConnectionMode.Normal, MFRequestErrorType.Non));
 	}
 
@@ -211,7 +212,7 @@ public sealed class CommunicationUtil : MonoBehaviour
 		var instance = CreateInstanceObject("_KusanoneRegist");
 		
 		var data = DataManager.GetDataManager();
-		var param = String.Format("&count={0}&comment={1}", count, comment);
+		var param = String.Format("&count={0}&comment={1}", count, WWW.EscapeURL(comment));
 
 		if(data.systemSaveData.isDebugKusanoneLimitOff == true)
 		{
@@ -240,7 +241,7 @@ public sealed class CommunicationUtil : MonoBehaviour
 	{
 		var instance = CreateInstanceObject("_HandoverRegist");
 
-		instance.StartCoroutine(instance.Communication(instance, callback, "handover_regist", string.Format("&handover_code={0}", handOverCode),
+		instance.StartCoroutine(instance.Communication(instance, callback, "handover_regist", string.Format("&handover_code={0}", WWW.EscapeURL(handOverCode)),
 		                                               MFRequest.ConnectionMode.Normal, MFRequestErrorType.Non));
 	}
 
@@ -288,7 +289,7 @@ public sealed class CommunicationUtil : MonoBehaviour
 		dic.Add ("campaign", campaignCode);
 		dic.Add ("code", serialCode);
 
-		var param =  string.Format("&presentcode={0}", Json.Serialize(dic));
+		var param =  string.Format("&presentcode={0}", WWW.EscapeURL(Json.Serialize(dic)));
 
 		instance.StartCoroutine(instance.Communication(instance, callback, "present_registcode", param,
 		                                               MFRequest.ConnectionMode.Normal, MFRequestErrorType.Non));
@@ -302,7 +303,7 @@ public sealed class CommunicationUtil : MonoBehaviour
 		var instance = CreateInstanceObject("_PresentSinglereceive");
 
 		instance.StartCoroutine(instance.Communication(instance, callback, "present_singlereceive",
-		                                               string.Format("&presentid={0}", Json.Serialize(param)),
+		                                               string.Format("&presentid={0}", WWW.EscapeURL(Json.Serialize(param))),
 		                                               MFRequest.ConnectionMode.Normal, MFRequestErrorType.Non));
 	}
 
@@ -382,7 +383,7 @@ public sealed class CommunicationUtil : MonoBehaviour
 		string paramStr = string.Empty;
 		if(param!=null)
 		{
-			paramStr = string.Format("&{0}={1}", method, Json.Serialize(param));
+			paramStr = string.Format("&{0}={1}", method, WWW.EscapeURL(Json.Serialize(param)));
 		}
 		instance.StartCoroutine(instance.Communication(instance, callback, "application_debug", paramStr,
 		                                               MFRequest.ConnectionMode.Normal, MFRequestErrorType.Non));

@@ -204,6 +204,11 @@ namespace Obnedor{
 
 					fs.Close();
 
+					// バージョンの4バイトに満たなければ null を返す
+					if(aBytes.Length < 4){
+						return null;
+					}
+
 					// バージョンチェック
 					var version = ((int)aBytes[0] << 24)+ ((int)aBytes[1] << 16)+ ((int)aBytes[2] << 8) + (int)aBytes[3];
 					// バージョンが異なったら null を返す
@@ -387,7 +392,7 @@ namespace Obnedor{
 					}
 				}
 
-				var nowDate = new DateTime();
+				var nowDate = DateTime.Now;
 				var temporary = path + "_temp" + nowDate.ToUnixTime() + nowDate.Millisecond;
 
 				using (FileStream fs = new FileStream(temporary, FileMode.Create)) {

@@ -138,7 +138,9 @@ namespace Obnedor {
 	            while( times>0 ){
 	                bool	succeed = true;
 	                try{
-	                    dic = MiniJSON.Json.Deserialize( str ) as List<Dictionary<string, object>>;
+	                    // 配列の要素は object で返るので辞書に変換する
+	                    var list = MiniJSON.Json.Deserialize( str ) as List<object>;
+	                    dic = list == null ? null : list.ConvertAll( o => o as Dictionary<string, object> );
 	                }catch(System.Exception) {
 	                    // 失敗だったらループ回る。
 	                    // 失敗するのは一時的にデータの着脱が行われている時なので、

@@ -82,6 +82,10 @@ public class ResourcePoolManager
         if (string.IsNullOrEmpty(reservName)) { 
             return false;
         }
+        if (dic.ContainsKey(reservName)) {
+            reservName = null;
+            return false;
+        }
         dic.Add(reservName, texture);
         reservName = null;
         return true;

@@ -250,6 +250,10 @@ namespace Obnedor
 			if (dic.ContainsKey ("FontInterval")) {
 				FontInterval = ObnedorTools.ToFloat (dic ["FontInterval"]);
 			}
+			if (dic.ContainsKey ("Language")) {
+				Language = dic ["Language"] as string;
+				Localization.language = Language;
+			}
 
 			if (dic.ContainsKey ("KusanoneRankDataList")
 			    && dic ["KusanoneRankDataList"] != null) {

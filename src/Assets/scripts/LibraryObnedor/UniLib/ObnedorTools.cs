@@ -284,9 +284,11 @@ namespace Obnedor.UniLib
 			{
 				return string.Empty;
 			}
-			AndroidJavaClass environment = new AndroidJavaClass("android.os.Environment");
-			AndroidJavaObject directory = environment.CallStatic<AndroidJavaObject>("getExternalStorageDirectory");
-			return directory.Call<string>("getAbsolutePath");
+			using(AndroidJavaClass environment = new AndroidJavaClass("android.os.Environment"))
+			using(AndroidJavaObject directory = environment.CallStatic<AndroidJavaObject>("getExternalStorageDirectory"))
+			{
+				return directory.Call<string>("getAbsolutePath");
+			}
 		}
 
 		/// <summary>

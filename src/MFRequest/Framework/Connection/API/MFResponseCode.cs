@@ -29,15 +29,15 @@ namespace Obnedor
 		}
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return (code != null ? code.GetHashCode() : 0);
 		}
 		public static bool operator ==(MFResponseCode rc1, MFResponseCode rc2)
 		{
-			return rc1.code == rc2.code;
+			return ((object)rc1 != null && (object)rc2 != null) ? rc1.code == rc2.code : (object)rc1 == (object)rc2;
 		}
 		public static bool operator !=(MFResponseCode rc1, MFResponseCode rc2)
 		{
-			return rc1.code != rc2.code;
+			return ((object)rc1 != null && (object)rc2 != null) ? rc1.code != rc2.code : (object)rc1 != (object)rc2;
 		}
 		public static bool operator ==(MFResponseCode rc, string str)
 		{

@@ -496,6 +496,9 @@ public class MFRequest : MonoBehaviour
 		
 		//送信用WWW情報作成
 		DeviceConsole.Log("-AliceHD-:SendRequestInternal createWWW");
+		if (www != null) {
+			www.Dispose();
+		}
 		www = createWWW(request_code, request_parm, mode);
 		if (!debugLogSkipCode.Contains (request_code)) 
 		{

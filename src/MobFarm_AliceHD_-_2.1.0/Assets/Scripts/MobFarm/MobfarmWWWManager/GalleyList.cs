@@ -102,7 +102,7 @@ namespace Obnedor
 
 			public void Init()
 			{
-				gallery_id = thumbnail_file = sample_file = openflg = url = title = text =
+				gallery_id = thumbnail_file = sample_file = openflg = dlflg = url = title = text =
 					opentext = string.Empty;
 			}
 		}
