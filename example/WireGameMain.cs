@@ -17,7 +17,7 @@ namespace Example
 			Listen(engine.GetComponent<ExternalCommandListener>(), game, "OnExternalCommand");
 			Listen(engine.GetComponent<ExceptionListener>(), game, "OnException");
 			Listen(engine.GetComponent<FileWriteControlListener>(), game, "OnFileWriteChange");
-			Listen(engine.gameObject.AddComponent<SaveFinishedListener>(), game, "OnAutoSaveFinished");
+			Listen(engine.GetComponent<SaveFinishedListener>(), game, "OnAutoSaveFinished");
 
 			var flicker = game.gameObject.AddComponent<Flicker>();
 			AddTouchArea(game).onClick.Add(new EventDelegate(() => { flicker.MouseDown(); flicker.MouseUp(); }));
