@@ -272,12 +272,12 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>A list set without a file and a centred place does not stop the script; a resume after an erase of 200 ms keeps the image erased.</summary>
+		/// <summary>A list set without a file (no value) and a centred place does not stop the script; a resume after an erase of 200 ms keeps the image erased.</summary>
 		[Fact]
 		public void AnEmptyListNameGoesOnAndAResumeAfterALongEraseMatches()
 		{
 			using (Play("<p><e2=chara/a1.png,chara/a2.png l=CharaL p=10,20><e=chara/alice.png p=100,50>一<cr>"
-				+ "<p></e2 l=CharaL></e=200>二<cr><p><e2=\"\" l=CharaL p=c,b>三<cr>", Pictures)) {
+				+ "<p></e2 l=CharaL></e=200>二<cr><p><e2 l=CharaL p=c,b>三<cr>", Pictures)) {
 				Tap();
 				Tap();
 				Assert.Equal("三", Line("Text"));

@@ -136,7 +136,7 @@ namespace ScenarioEngine.Plugin {
 			this.isOnSkipFinish = isOnSkipFinish;
 
 			int i;
-			string name = OPTION["def"];
+			string name = OPTION.ContainsKey("def") ? OPTION["def"] : string.Empty;
 			
 			layerName = "BackGround";
 			posX = 0;
