@@ -344,9 +344,7 @@ namespace Game.Tests
 			using (var world = new World()) {
 				string bundle = Path.Combine(world.dir, "userdata/cache/GameData/jp/scriptutility/ending_list.unity3d");
 				Directory.CreateDirectory(Path.GetDirectoryName(bundle));
-				using (var zip = ZipFile.Open(bundle, ZipArchiveMode.Create)) {
-					zip.CreateEntry("other.txt");
-				}
+				ZipFile.Open(bundle, ZipArchiveMode.Create).Dispose();
 				Start(world, "Endlist");
 				Assert.Equal(3, All<MainMenuEndListFrame>().Length);
 			}

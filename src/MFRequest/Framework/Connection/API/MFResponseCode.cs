@@ -37,7 +37,7 @@ namespace Obnedor
 		}
 		public static bool operator !=(MFResponseCode rc1, MFResponseCode rc2)
 		{
-			return ((object)rc1 != null && (object)rc2 != null) ? rc1.code != rc2.code : (object)rc1 != (object)rc2;
+			return !(rc1 == rc2);
 		}
 		public static bool operator ==(MFResponseCode rc, string str)
 		{
