@@ -54,8 +54,8 @@ namespace Obnedor
 			lengthNumOfLine = 9;
 			lengthInterval = 0.099f;
 
-		    FontSizeSlider.value = (float)(lengthNumOfLine - (currentTextLayerNumOfLine - 16)) / lengthNumOfLine;
-		    FontIntervalSlider.value = 1 - (currentTextLayerInterval - 0.001f) / lengthInterval;
+		    FontSizeSlider.value = (float)(lengthNumOfLine - (currentTextLayerNumOfLine - Setting.Text.MIN_LINE)) / lengthNumOfLine;
+		    FontIntervalSlider.value = 1 - (currentTextLayerInterval - Setting.Text.MIN_INTERVAL) / lengthInterval;
 
 			SetTextSetting(currentTextLayerNumOfLine, currentTextLayerInterval);
 
@@ -77,11 +77,11 @@ namespace Obnedor
 		}
 
 		public void OnFontSizeChange(){
-		    currentTextLayerNumOfLine = 16 + lengthNumOfLine - (int)(lengthNumOfLine * FontSizeSlider.value);
+		    currentTextLayerNumOfLine = Setting.Text.MIN_LINE + lengthNumOfLine - (int)(lengthNumOfLine * FontSizeSlider.value);
 		}
 
 		public void OnFontIntervalChange(){
-		    currentTextLayerInterval = 0.001f + lengthInterval * (1 - FontIntervalSlider.value);
+		    currentTextLayerInterval = Setting.Text.MIN_INTERVAL + lengthInterval * (1 - FontIntervalSlider.value);
 		}
 
 		public virtual void OnClose(){
