@@ -8,7 +8,7 @@ using ScenarioEngine;
 /// ダウンロードリソースの状態管理クラス（CommonManager にアタッチされる）
 /// </summary>
 /// <remarks>
-/// ダウンロード自体は Loading シーンで行う。このプロジェクトには Loading シーンが無いので、
+/// ダウンロード自体は Loading シーンで行い、このクラスはその状態を持たない。
 /// ダウンロード中・ダウンロード済みになることは無い。
 /// </remarks>
 public class BackDL : MonoBehaviour
@@ -37,7 +37,7 @@ public class BackDL : MonoBehaviour
 	}
 
 	/// <summary>
-	/// 新しいリソースのダウンロードが済んでいるか（Loading シーンが無いので済むことは無い）
+	/// 新しいリソースのダウンロードが済んでいるか（常に false）
 	/// </summary>
 	public static bool IsDownloaded()
 	{
@@ -45,7 +45,7 @@ public class BackDL : MonoBehaviour
 	}
 
 	/// <summary>
-	/// ダウンロード中か（Loading シーンが無いのでダウンロード中になることは無い）
+	/// ダウンロード中か（常に false）
 	/// </summary>
 	public static bool IsLoading()
 	{
