@@ -34,7 +34,7 @@ public class FadeManager : SingletonBehaviourBase<FadeManager> {
 	/// クリア処理
 	/// </summary>
 	public static void Clear() {
-		FadeManager fadeManager = FadeManager.GetInstance() as FadeManager;
+		FadeManager fadeManager = FadeManager.GetInstance();
 		fadeManager.panelData = new RootPanelData("fadeInOutRootPanel");
 	}
 	
@@ -45,7 +45,7 @@ public class FadeManager : SingletonBehaviourBase<FadeManager> {
 			yield break; 
 		}
 		
-		FadeManager fadeManager = FadeManager.GetInstance() as FadeManager;
+		FadeManager fadeManager = FadeManager.GetInstance();
 		
 		GameObject root = fadeManager.GetFadeInOutRoot();
 		root.SetActive(true);
@@ -70,7 +70,7 @@ public class FadeManager : SingletonBehaviourBase<FadeManager> {
 			yield break; 
 		}
 		
-		FadeManager fadeManager = FadeManager.GetInstance() as FadeManager;
+		FadeManager fadeManager = FadeManager.GetInstance();
 		
 		GameObject root = fadeManager.GetFadeInOutRoot();
 		root.SetActive(true);
