@@ -53,9 +53,7 @@ public class AliceSceneBase : SceneManagerBase
 		
 		yield return StartCoroutine(FadeManager.FadeOut(type));
 
-		var scene_params_temp = scene_params;
-
-		SceneLoader.StartSceneChange(next_scene, SceneLoader.LoadType.Change, scene_params_temp);
+		SceneLoader.StartSceneChange(next_scene, SceneLoader.LoadType.Change, scene_params);
 		
 		yield return null;
 	}
@@ -64,9 +62,7 @@ public class AliceSceneBase : SceneManagerBase
 	{
 		yield return obj.StartCoroutine(FadeManager.FadeOut(type));
 		
-		var scene_params_temp = scene_params;
-
-		SceneLoader.StartSceneChange(next_scene, SceneLoader.LoadType.Change, scene_params_temp);
+		SceneLoader.StartSceneChange(next_scene, SceneLoader.LoadType.Change, scene_params);
 
 		yield return null;
 	}
