@@ -39,7 +39,7 @@ public class GallerySceneManagerBase : MainMenuSceneBase {
 		
 		if (source == null) { return null; }
 		
-		var obj = GameObject.Instantiate( source ) as GameObject;
+		var obj = GameObject.Instantiate( source );
 		
 		if (parent != null) {
 			
@@ -58,7 +58,7 @@ public class GallerySceneManagerBase : MainMenuSceneBase {
 	public static T Duplicate<T>( GameObject source, GameObject parent ) where T : Component {
 		
 		var obj = Duplicate( source , parent );
-		if (obj == null) { return (T)(Component)null; }
+		if (obj == null) { return null; }
 		return obj.GetComponent<T>();
 	}
 
