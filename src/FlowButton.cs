@@ -56,25 +56,25 @@ public class FlowButton : FlowObject
 	/// </summary>
 	private void SetTitle() {
 		//シーン取得
-		Flowchart sceneManager = FindObjectOfType<Flowchart>();
+		Flowchart flowchart = FindObjectOfType<Flowchart>();
 		//シーンを取得したかどうか
 		titleSprite.gameObject.SetActive (true);
 		bool isChapterScene = IsOpenedChapter(chapterData.flag);
 		if (isChapterScene) {
 			//アトラスの読み込み
-			if (sceneManager.TitleAtlas != null) {
-				titleSprite.atlas = sceneManager.TitleAtlas;
+			if (flowchart.TitleAtlas != null) {
+				titleSprite.atlas = flowchart.TitleAtlas;
 			} else {
-				titleSprite.atlas = sceneManager.titleAtlas[sceneManager.FlowchartData.ChapterId - 1];
+				titleSprite.atlas = flowchart.titleAtlas[flowchart.FlowchartData.ChapterId - 1];
 			}
 			titleSprite.spriteName = id;
 		} else {
 			if(string.IsNullOrEmpty(chapterData.filename)) {
 				//アトラスの読み込み
-				if (sceneManager.TitleAtlas != null) {
-					titleSprite.atlas = sceneManager.TitleAtlas;
+				if (flowchart.TitleAtlas != null) {
+					titleSprite.atlas = flowchart.TitleAtlas;
 				} else {
-					titleSprite.atlas = sceneManager.titleAtlas[sceneManager.FlowchartData.ChapterId - 1];
+					titleSprite.atlas = flowchart.titleAtlas[flowchart.FlowchartData.ChapterId - 1];
 				}
 				titleSprite.spriteName = id;
 			} else {
@@ -91,7 +91,7 @@ public class FlowButton : FlowObject
 		//章クリアフラグ
 		bool isChapterClear = IsOpenedChapter(chapterData.flag);
 		if(isChapterClear) {
-			UISprite sprite = GetComponent<UISprite>() as UISprite;
+			UISprite sprite = GetComponent<UISprite>();
 			bool isEnd = IsLast() && !string.IsNullOrEmpty(chapterData.filename);
 			bool isTrueEnd = id.IndexOf(TRUE_END_CHAPTER_NAME) != -1;
 			if(isTrueEnd) {
