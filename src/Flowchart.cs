@@ -61,12 +61,11 @@ public class Flowchart : MonoBehaviour {
 		// DL版かどうかを判定する。
 		string rvForNewDirectory = Obnedor.ApplicationInfo.ResourceVersion;
 		string arvForNewDirectory = "0.0.3.j";
-		int resultLength = string.Compare(arvForNewDirectory, rvForNewDirectory);
+		int compareResult = string.Compare(arvForNewDirectory, rvForNewDirectory);
 		// ２重実装しないように分岐
-		if (resultLength >= 0) {
+		if (compareResult >= 0) {
 			// Resourceからロードする
-			string resultText = LoadFlowChartInfoFromResources(chapterId);
-			flowchartInfo = resultText;
+			flowchartInfo = LoadFlowChartInfoFromResources(chapterId);
 			Dictionary<string, object> info = (Json.Deserialize(flowchartInfo) as Dictionary<string, object>);
 			FlowchartData = new Obnedor.FlowchartData(chapterId, info);
 			LoadTitle(chapterId);
@@ -155,10 +154,10 @@ public class Flowchart : MonoBehaviour {
 				}
 				int posX = START_POSITION_X + (i * INTERVAL_X);
 				if (id != "null") {
-					if (id.ToString().IndexOf("cp") >= 0) {
+					if (id.IndexOf("cp") >= 0) {
 						CreateFlowObject<FlowButton>(flowButtonPrefab, id, FlowchartData.chapter[id], new Vector3(posX, posY, 0));
 						yield return null;
-					} else if (id.ToString().IndexOf("li") >= 0) {
+					} else if (id.IndexOf("li") >= 0) {
 						CreateFlowObject<FlowLine>(flowLinePrefab, id, FlowchartData.chapter[id], new Vector3(posX, posY, 0));
 						yield return null;
 					}
@@ -194,8 +193,7 @@ public class Flowchart : MonoBehaviour {
 		string ffPath = string.Format("GameData/{0}/{1}", GetLocalizeDirectoryName(), (string.Format(FLOWCHART_TEXT_PATH, chapterId)));
 		
 		TextAsset ta = Resources.Load(ffPath, typeof(TextAsset)) as TextAsset;
-		string resultText = ta.ToString();
-		return resultText;
+		return ta.ToString();
 	}
 
 	/// <summary>
@@ -205,8 +203,7 @@ public class Flowchart : MonoBehaviour {
 	private UIAtlas LoadFlowChartTitleFromResources(int chapterId) {
 		string ffPath = string.Format("GameData/{0}/{1}", GetLocalizeDirectoryName(), (string.Format(FLOWCHART_TITLE_PATH, chapterId)));
 		
-		GameObject mainMenu = Resources.Load(ffPath, typeof(GameObject)) as GameObject;
-		UIAtlas getAtlas = mainMenu.GetComponent<UIAtlas>();
-		return getAtlas;
+		GameObject atlasObject = Resources.Load(ffPath, typeof(GameObject)) as GameObject;
+		return atlasObject.GetComponent<UIAtlas>();
 	}
 }
