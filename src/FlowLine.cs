@@ -70,10 +70,10 @@ public class FlowLine : FlowObject
 			}
 
 			// ChapterIndex が2ならライン表示処理へ
-			Obnedor.DataManager gameState = Obnedor.DataManager.GetDataManager();
-			Obnedor.GameRootData data2 = gameState.gameRootData;
+			Obnedor.DataManager dataManager = Obnedor.DataManager.GetDataManager();
+			Obnedor.GameRootData gameRootData = dataManager.gameRootData;
 			bool isDummyLine = !string.IsNullOrEmpty(chapterData.dummyFlag);
-			bool isShow = !isDummyLine || (isDummyLine && data2.IsFlagExist(chapterData.dummyFlag));
+			bool isShow = !isDummyLine || (isDummyLine && gameRootData.IsFlagExist(chapterData.dummyFlag));
 			if(chapterIndex == 2 && isShow) {
 				// クリアしたラインを格納
 				for (int i = 0; i < 2; ++i) {
