@@ -584,10 +584,10 @@ public abstract class FlowObject : MonoBehaviour
 					Obnedor.DataManager dataManager = Obnedor.DataManager.GetDataManager();
 					Obnedor.GameRootData gameRootData = dataManager.gameRootData;
 
-					Obnedor.FlowchartData.Chapter chapter2 = data.chapter[chapter.link[0]];
+					Obnedor.FlowchartData.Chapter linkedChapter = data.chapter[chapter.link[0]];
 
 					// ロック解除状態を判定
-					bool clear = IsOpenedChapter(chapter2.flag) && gameRootData.IsFlagExist(chapter.dummyFlag);
+					bool clear = IsOpenedChapter(linkedChapter.flag) && gameRootData.IsFlagExist(chapter.dummyFlag);
 					if (clear) {
 						clearLine.Add(chapterData.line[i]);
 					}
