@@ -18,7 +18,7 @@ public class GalleryButtonFrame : MonoBehaviour {
 
 	public bool isEnable { get { return buttonEnable; } }
 
-	public Texture SetMainTexture {
+	public Texture mainTexture {
 		get {
 			if (thumTexture == null) { return null; }
 

@@ -22,7 +22,7 @@ public class GalleryView : GalleryMenuViewBase {
 				menuButtons.Add(item);
 			}
 
-			item.SetMainTexture = texList[i];
+			item.mainTexture = texList[i];
 			item.lpos = lpos;
 			
 			int mod = i % 3;

@@ -48,7 +48,7 @@ namespace Game.Tests
 				Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "thumb/g3.png")));
 				Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "gallery.dat")));
 				var buttons = Buttons();
-				Assert.Equal(new[] { 10, 20, 30 }, buttons.Select(b => b.SetMainTexture.width).ToArray());
+				Assert.Equal(new[] { 10, 20, 30 }, buttons.Select(b => b.mainTexture.width).ToArray());
 				// no flag: open; its flag set: open; galleryflg001 wants a true end: locked
 				Assert.Equal(new[] { false, false, true }, buttons.Select(b => b.LockIcon.activeSelf).ToArray());
 
@@ -70,7 +70,7 @@ namespace Game.Tests
 				StartGallery(world, "badend_01");
 				buttons = Buttons();
 				Assert.Equal(new[] { false, false, true }, buttons.Select(b => b.LockIcon.activeSelf).ToArray());
-				Assert.Equal(30, buttons[2].SetMainTexture.width);
+				Assert.Equal(30, buttons[2].mainTexture.width);
 				buttons[0].OnSelected();
 				Host.Frames(60);
 				Assert.Equal("お茶会", PopupTitle());
