@@ -50,14 +50,14 @@ public class ChapterData
         string flgValue = string.Empty;
         for (int i = 0; i < Lists.Count; i++)
         {
-            Data Chapter = Lists[i];
+            Data chapter = Lists[i];
             flgValue = CLEARFLGBASE + string.Format("{0:00}", i + 1);
 
             if (dataManager.gameRootData.Flags.ContainsKey(flgValue) && int.Parse(dataManager.gameRootData.Flags[flgValue]) > 0)
             {
-                Chapter.isCleared = true;
+                chapter.isCleared = true;
             }
-            Lists[i] = Chapter;
+            Lists[i] = chapter;
         }
     }
     public class Data
