@@ -69,8 +69,7 @@ public abstract class GalleryMenuViewBase : MonoBehaviour {
 	protected virtual void OnMenuButton( object param ) {
 		if (onSelected == null) { return; }
 
-		var param1 = new object[] { onSelectedParameter, param };
-		onSelected(param1);
+		onSelected(new object[] { onSelectedParameter, param });
 	}
 
 	public void Show() {
