@@ -35,17 +35,17 @@ public class GalleryScrollViewButton : MonoBehaviour {
 
 		var v = UICamera.lastTouchPosition;
 		v -= pressPos;
-		var s = false;
+		var isClicked = false;
 		if (v.x >= -8.0f && v.x <= 8.0f && v.y >= -8.0f && v.y <= 8.0f) {
 			col.enabled = true;
 			RaycastHit hit;
 			var p3 = new Vector3(UICamera.lastTouchPosition.x, UICamera.lastTouchPosition.y, 0.0f);
 			if (Physics.Raycast(UICamera.currentCamera.ScreenPointToRay(p3), out hit) && hit.collider == col) {
 				eventTrigger.onClick[0].Execute();
-				s = true;
+				isClicked = true;
 			}
 			col.enabled = false;
 		}
-		return s;
+		return isClicked;
 	}
 }
