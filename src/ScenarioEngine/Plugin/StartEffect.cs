@@ -105,14 +105,14 @@ namespace ScenarioEngine.Plugin {
 		private void StartFlash(Dictionary<string, string> option, Actor.SystemOption systemOption) {
 			int sLp = System.Convert.ToInt32(option["op"]);
 			
-			int fDepth = 0;
+			int colorNumber = 0;
 			if (option.ContainsKey("c"))
 			{
 				//<cs command="StartEffect" def="1" <c に"0"から"4"までの白、黒、赤、青、黄色>
-				fDepth = System.Convert.ToInt32(option["c"]);
+				colorNumber = System.Convert.ToInt32(option["c"]);
 			}
 			//Calc color
-			Color color = ColorFromNumber(fDepth);
+			Color color = ColorFromNumber(colorNumber);
 			
 			bool flashWithdraw = false;
 			if(option.ContainsKey("w")){
@@ -137,11 +137,11 @@ namespace ScenarioEngine.Plugin {
 			if (systemOption.isSkipToSavePage && sLp > 0) return;
 			
 			//---Effects Layer Creation settings
-			Layer ActorLayer = LayerManager.GetLayer<Layer>("Effect");
+			Layer ParentLayer = LayerManager.GetLayer<Layer>("Effect");
 			
 			//---Settings Layer
 			Layer EffectLayer = Layer.CreateLayer<Layer>();
-			EffectLayer.depth = ActorLayer.depth;
+			EffectLayer.depth = ParentLayer.depth;
 			EffectLayer.name = "Effect_mode1";
 			
 			Effect_mode1 effect = EffectLayer.gameObject.AddComponent<Effect_mode1>();
@@ -152,9 +152,9 @@ namespace ScenarioEngine.Plugin {
 			sprite.pivot = UIWidget.Pivot.TopLeft;
 			sprite.width = 960;
 			sprite.height = 1280;
-			sprite.depth = ActorLayer.depth;
+			sprite.depth = ParentLayer.depth;
 			
-			ActorLayer.AddChild(EffectLayer);
+			ParentLayer.AddChild(EffectLayer);
 			
 			//If you rewrite the front in the name, it will make it appear in front of the Name Only
 			if (flashdepth == 1) 
