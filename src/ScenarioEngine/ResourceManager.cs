@@ -62,12 +62,12 @@ public class ResourceManager : Singleton<ResourceManager> {
     public static string AbsoluteResourceRootPath {
         get {
             if( string.IsNullOrEmpty(instance._absoluteResourceRootPath) ) {
-                string a = PlayerPrefs.GetString( "scenarioengine.resourcemanager.AbsoluteResourceRootPath" );
-                if( string.IsNullOrEmpty(a) ) {
-                    a = STORAGE_TYPE_CACHE;
+                string storageType = PlayerPrefs.GetString( "scenarioengine.resourcemanager.AbsoluteResourceRootPath" );
+                if( string.IsNullOrEmpty(storageType) ) {
+                    storageType = STORAGE_TYPE_CACHE;
                 }
 
-                SetAbsoluteResourceRootPathStorageType( a );
+                SetAbsoluteResourceRootPathStorageType( storageType );
             }
             return instance._absoluteResourceRootPath;
         }
@@ -81,10 +81,10 @@ public class ResourceManager : Singleton<ResourceManager> {
             instance._absoluteResourceRootPath = Application.temporaryCachePath;
             Debug.Log( "ResourceManager: change download resource[cache]: " + instance._absoluteResourceRootPath );
         } else if(type == STORAGE_TYPE_SHARED_EXTERNAL) {
-            string a = ObnedorTools.GetExternalStorageDirectory();
-            if( !string.IsNullOrEmpty(a) ) {
-                a = a + "/" + UniLibSettings.GetInstance().AndroidPackageName;
-                instance._absoluteResourceRootPath = a;
+            string path = ObnedorTools.GetExternalStorageDirectory();
+            if( !string.IsNullOrEmpty(path) ) {
+                path = path + "/" + UniLibSettings.GetInstance().AndroidPackageName;
+                instance._absoluteResourceRootPath = path;
             } else {
                 Debug.Log( "ResourceManager: exteral storage dir failed" );
                 return false;
