@@ -314,23 +314,23 @@ namespace ScenarioEngine
             var words = str.Split(' ');
 
             var commandItems = new List<string>();
-            bool singleKackoFlag = false;
-            bool doubleKackoFlag = false;
+            bool kackoFlag = false;
+            bool quaterFlag = false;
 			string multiWord = string.Empty;
 			int kackoIndex = 0;
-			int singleKackoIndex = 0;
+			int quaterIndex = 0;
 			foreach (var word  in words)
 			{
-				if(doubleKackoFlag)
+				if(quaterFlag)
 				{
 					int quaterEnd = word.LastIndexOf("'");
 					if(quaterEnd != -1 && quaterEnd == word.Length - 1)
 					{
-						string newWord = multiWord.Remove(singleKackoIndex, 1) + word.Remove(quaterEnd, 1);
+						string newWord = multiWord.Remove(quaterIndex, 1) + word.Remove(quaterEnd, 1);
 						commandItems.Add(newWord);
 						multiWord = string.Empty;
 						quaterEnd = 0;
-						doubleKackoFlag = false;
+						quaterFlag = false;
 					}
 					else
 					{
@@ -338,7 +338,7 @@ namespace ScenarioEngine
 					}
 					
 				}
-				else if(singleKackoFlag)
+				else if(kackoFlag)
 				{
 					int kackoEnd = word.LastIndexOf("\"");
 					if(kackoEnd != -1 && kackoEnd == word.Length-1)
@@ -346,7 +346,7 @@ namespace ScenarioEngine
 						string newWord = multiWord.Remove(kackoIndex, 1) + word.Remove(kackoEnd, 1);
 						commandItems.Add(newWord.Replace("^[\"]",string.Empty).Replace("[\"]$",string.Empty));
 						multiWord = string.Empty;
-						singleKackoFlag = false;
+						kackoFlag = false;
 					}
 					else
 					{
@@ -373,9 +373,9 @@ namespace ScenarioEngine
 							}
 							else
 							{
-								doubleKackoFlag = true;
+								quaterFlag = true;
 								multiWord = multiWord + word + " ";
-								singleKackoIndex = firstQuater;
+								quaterIndex = firstQuater;
 							}
 							continue;
 						}						
@@ -388,7 +388,7 @@ namespace ScenarioEngine
 							}
 							else
 							{
-								singleKackoFlag = true;
+								kackoFlag = true;
 								multiWord = multiWord + word + " ";
 								kackoIndex = firstKacko;
 							}
