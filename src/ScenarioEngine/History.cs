@@ -66,7 +66,7 @@ namespace ScenarioEngine {
             }
 
             var result = string.Empty;
-            var fontLeft = Setting.text.numOfLine;
+            var fontPerLine = Setting.text.numOfLine;
             var fontFilled = 0;
             var nowY = (int)layer.characters[0].y;
             foreach(var chara in layer.characters) {
@@ -77,7 +77,7 @@ namespace ScenarioEngine {
                     nowY = lineY;
                 }
                 else {
-                    if(fontFilled > fontLeft) {
+                    if(fontFilled > fontPerLine) {
                         result += "\n" + chara.chara;
                         fontFilled = 1;
                         nowY = lineY;
