@@ -70,7 +70,7 @@ namespace ScenarioEngine.Plugin
 				active = true;
 			}
 			if (option.ContainsKey("l")) {
-				layername = option["l"];;
+				layername = option["l"];
 			}
 			
 			if (!active || !option.ContainsKey("def") || string.IsNullOrEmpty(option["def"]) || option["def"].Length == 1) {
@@ -87,8 +87,8 @@ namespace ScenarioEngine.Plugin
 			if (skipItems.ContainsKey(layername)) {
 				Dictionary<string, string> oldOption = skipItems[layername];
 				if (oldOption.ContainsKey("p") && option.ContainsKey("p")) {
-					string[] oldPositions = (oldOption["p"] as string).Split(',');
-					string[] newPositions = (option["p"] as string).Split(',');
+					string[] oldPositions = oldOption["p"].Split(',');
+					string[] newPositions = option["p"].Split(',');
 					if (oldPositions != null && 2 <= oldPositions.Length && newPositions != null && 2 <= newPositions.Length) {
 						if (newPositions[0].Equals("n")) {
 							newPositions[0] = oldPositions[0];
@@ -374,7 +374,7 @@ namespace ScenarioEngine.Plugin
 			}
 			
 			if (OPTION.ContainsKey("op")) {
-				opt = Convert.ToInt32(OPTION["op"]);;
+				opt = Convert.ToInt32(OPTION["op"]);
 			}
 			
 			if (!target.ContainsKey(Layer)) {
