@@ -18,12 +18,11 @@ namespace ScenarioEngine {
             }
 
             public SystemOption Clone() {
-                var op = new SystemOption(
+                return new SystemOption(
                     isSkipToSavePage,
                     isAutoSave,
                     isAlreadyRead
                 );
-                return op;
             }
         }
 
