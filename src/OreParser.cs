@@ -47,8 +47,7 @@ public class OreParser : NightmareParser
 	// トークンに分解
 	override protected List<string> _StringToToken_TokenItemList(string str)
 	{
-		List<string> ret = base._StringToToken_TokenItemList(str);
-		return ret;
+		return base._StringToToken_TokenItemList(str);
 	}
 /*==========================================================================*/
 	// シナリオスクリプト変換処理
