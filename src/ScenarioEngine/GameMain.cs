@@ -227,8 +227,6 @@ namespace ScenarioEngine
 		}
 		private void Update()
 		{
-			var systemSaveData = dataManager.systemSaveData;
-
 			//FadeOut処理
 			if ( onFadeOutBGM ) {
 				FadeOutBGM();
