@@ -9,7 +9,7 @@ namespace ScenarioEngine.Plugin {
 
 	
 	/// <summary>
-	/// Start Effect
+	/// Text Effect
 	/// </summary>
 	public class TextEffect : Plugin {
 		public TextEffect(Actor actor) : base(actor) {
