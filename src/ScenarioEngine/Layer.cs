@@ -291,7 +291,7 @@ namespace ScenarioEngine
 			layers.Sort(delegate(Layer A, Layer B) {
 				return A.depth - B.depth;
 			});
-			this._SetFromt(layers);
+			this._SetFront(layers);
 		}
 
 		public void SetRear()
@@ -304,10 +304,10 @@ namespace ScenarioEngine
 			list.Sort(delegate(Layer A, Layer B) {
 				return B.depth - A.depth;
 			});
-			this._SetFromt(list);
+			this._SetFront(list);
 		}
 
-		protected void _SetFromt(List<Layer> list)
+		protected void _SetFront(List<Layer> list)
 		{
 			var toSet = false;
 			var depth = this._depth;
