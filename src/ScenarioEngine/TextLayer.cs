@@ -196,12 +196,12 @@ namespace ScenarioEngine
 			copy.AppendLeft (characters);
 			var width = 0.0F;
 			var height = 0.0F;
-			foreach (Character line in copy.characters) {
-				if (width < line.x + line.cellWidth) {
-					width = line.x + line.cellWidth;
+			foreach (Character character in copy.characters) {
+				if (width < character.x + character.cellWidth) {
+					width = character.x + character.cellWidth;
 				}
-				if (height > line.y - line.cellHeight) {
-					height = line.y - line.cellHeight;
+				if (height > character.y - character.cellHeight) {
+					height = character.y - character.cellHeight;
 				}
 			}
 
