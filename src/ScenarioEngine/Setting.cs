@@ -72,12 +72,12 @@ namespace ScenarioEngine
 			public string image;
 			public string cursorPrefabName;
 
-			public Layer(string name, LayerType type, string gropu, float x, float y, float z, 
+			public Layer(string name, LayerType type, string group, float x, float y, float z, 
 				int width = 0, int height = 0, string image = "", string prefab_name = "", bool is_active = true)
 			{
 				this.name = name;
 				this.type = type;
-				this.group = gropu;
+				this.group = group;
 				this.x = x;
 				this.y = y;
 				this.z = z;
@@ -262,7 +262,7 @@ namespace ScenarioEngine
 				}
 			}	// １画面に表示される行数
 
-			private void AutoRessetSetting()
+			private void AutoResetSetting()
 			{
 				int numOfLine = info.minNumOfLine;
 				float heightToWidth = info.minHeightToWidth;
@@ -298,7 +298,7 @@ namespace ScenarioEngine
 			{
 				if(_numOfLine == 0)
 				{
-					AutoRessetSetting();
+					AutoResetSetting();
 				}
 				else
 				{
@@ -949,10 +949,10 @@ namespace ScenarioEngine
 				}
 				else
 				{
-					float setttingRatio = (screenWidthInch - Text.IPHONE_WIDTH_INCH) / (Text.IPAD_WIDTH_INCH - Text.IPHONE_WIDTH_INCH);
-					int lineDifference = Mathf.FloorToInt((Text.MAX_LINE - Text.MIN_LINE) * setttingRatio);
+					float settingRatio = (screenWidthInch - Text.IPHONE_WIDTH_INCH) / (Text.IPAD_WIDTH_INCH - Text.IPHONE_WIDTH_INCH);
+					int lineDifference = Mathf.FloorToInt((Text.MAX_LINE - Text.MIN_LINE) * settingRatio);
 					line = Text.MIN_LINE + lineDifference;
-					int fontSizeDifference = Mathf.CeilToInt((Text.MIN_LINE_SIZE - Text.MAX_LINE_SIZE) * setttingRatio);	
+					int fontSizeDifference = Mathf.CeilToInt((Text.MIN_LINE_SIZE - Text.MAX_LINE_SIZE) * settingRatio);	
 					size = Text.MIN_LINE_SIZE - fontSizeDifference;
 				}
 			}
