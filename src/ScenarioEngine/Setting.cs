@@ -912,7 +912,7 @@ namespace ScenarioEngine
 				}
 			}
 			float cellWidth = (float)width / line;
-			float cellHeight = cellWidth * (1.1f * (((float)line+16.0f)/32.0f));	// 横と縦の大きさの差を滑らかにする
+			float cellHeight = cellWidth * (Text.WIDTH_TO_HEIGHT * (((float)line+16.0f)/32.0f));	// 横と縦の大きさの差を滑らかにする
 			Text text = instance._text;	// フォントや自動設定の情報はそのまま使う
 			text.size = size;
 			text.cellWidth = cellWidth;
