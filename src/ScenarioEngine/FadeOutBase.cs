@@ -57,7 +57,7 @@ namespace ScenarioEngine
         {
         }
 
-        public void InitParam(Actor act, int wid, int hit, bool bSkip)
+        public void InitParam(Actor act, int width, int height, bool bSkip)
         {
 
             Skip = bSkip;
