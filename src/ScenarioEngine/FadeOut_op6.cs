@@ -15,9 +15,9 @@ namespace ScenarioEngine
 		protected override void OnAwake()
 		{
 			//下準備
-			Layer Layer = Layer.CreateLayer<Layer>();
-			Layer.gameObject.transform.parent = this.transform;
-			tex = Layer.gameObject.AddComponent<UISprite>();
+			Layer layer = Layer.CreateLayer<Layer>();
+			layer.gameObject.transform.parent = this.transform;
+			tex = layer.gameObject.AddComponent<UISprite>();
 			Utility.AddWhiteAtlas(tex);
 
 			//横長にしとく・1小さい
@@ -27,8 +27,8 @@ namespace ScenarioEngine
 
 			speed = new float[] { 1.0f , 2.0f , 4.0f };
 
-			Layer.x = -50;
-			Layer.y = 50;
+			layer.x = -50;
+			layer.y = 50;
 
 			texSample = tex.gameObject;
 		}
@@ -38,7 +38,7 @@ namespace ScenarioEngine
 			int i;
 			float singleTime = this.twtTime / (Height / tex.height);
 			float limitTime = singleTime * 10;
-			float Deray = 0;
+			float delay = 0;
 
 
 
@@ -48,20 +48,20 @@ namespace ScenarioEngine
 			{
 				//分割された個数に応じて調整する
 				//レイヤーのテクスチャの高さ　掛ける　個数
-				this.MakeCopy(i, Deray, limitTime);
-				Deray += singleTime;
+				this.MakeCopy(i, delay, limitTime);
+				delay += singleTime;
 			}
-			Deray -= singleTime;
+			delay -= singleTime;
 
 			if (!Skip)
 			{
-				mActor.StartWaitLoop(Deray + limitTime);
+				mActor.StartWaitLoop(delay + limitTime);
 			}
 			//元となるオブジェは削除
 			GameObject.Destroy(texSample);
 		}
 
-		void MakeCopy(int y, float Deray, float Duration)
+		void MakeCopy(int y, float delay, float Duration)
 		{
 			GameObject obj = GameObject.Instantiate(texSample) as GameObject;
 
@@ -77,7 +77,7 @@ namespace ScenarioEngine
 			else
 			{
 				tw = TweenScale.Begin(obj, Duration, new Vector3(1, 1, 1));
-				tw.delay = Deray;
+				tw.delay = delay;
 				tw.ignoreTimeScale = false;
 			}
 		}
