@@ -35,17 +35,17 @@ namespace ScenarioEngine
         // Actionの処理
         override protected void action()
         {
-            float TotalWaitTime = twtTime / (float)(Height/tex.height); 
-            float Duration = TotalWaitTime *10; 
-            float Deray=0;
+            float singleTime = twtTime / (Height/tex.height); 
+            float Duration = singleTime *10; 
+            float delay=0;
             tex.depth = depth;
 
             for (int i = 0; i < Height; i+=tex.height)
             {
-                 MakeCopy(i, Deray,Duration);
-                 Deray+=TotalWaitTime;
+                 MakeCopy(i, delay,Duration);
+                 delay+=singleTime;
             }
-            Deray-= TotalWaitTime;
+            delay-= singleTime;
 
             if (Skip)
             {
@@ -53,9 +53,9 @@ namespace ScenarioEngine
             }
             else
             {
-                mActor.StartWaitLoop(Deray+Duration);
+                mActor.StartWaitLoop(delay+Duration);
                 // ディレイ開始
-                Utility.DelayUpdate(Deray+Duration, () =>
+                Utility.DelayUpdate(delay+Duration, () =>
                 {
                     Destroy(gameObject);
                 });
@@ -65,7 +65,7 @@ namespace ScenarioEngine
         }
 
         // コピー
-        void MakeCopy(int y, float Deray,float Duration)
+        void MakeCopy(int y, float delay,float Duration)
         {
             GameObject _tex_Add = UnityEngine.Object.Instantiate(texSample) as GameObject;
             _tex_Add.transform.parent = transform;
@@ -79,7 +79,7 @@ namespace ScenarioEngine
             else
             {
                 tw = TweenScale.Begin(_tex_Add, Duration, new Vector3(1, 0, 1));
-                tw.delay = Deray;
+                tw.delay = delay;
                 tw.ignoreTimeScale = false;
             }            
         }
