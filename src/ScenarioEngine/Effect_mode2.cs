@@ -64,7 +64,7 @@ namespace ScenarioEngine
 		/// <summary>
 		/// フェードアウトして終了
 		/// </summary>
-		public void Finish2(int fade)
+		public void FadeOutAndFinish(int fade)
 		{
 			fadeTime = FrameToTime(fade);
 			fadeElapsed = 0;

@@ -216,7 +216,7 @@ namespace ScenarioEngine.Plugin
 				if (isFade)
 				{
 					//エフェクトをフェードアウトして消す
-					effect.Finish2(fade);
+					effect.FadeOutAndFinish(fade);
 				}
 				else
 				{
