@@ -166,12 +166,12 @@ namespace ScenarioEngine.Plugin
 			
 			Layer warpingLayer = LayerManager.GetLayer<Layer>("Warping");
 			warpingLayer.AddChild(playLayer);
-			Vector3 layerScale = new Vector3(
+			Vector3 layerPosition = new Vector3(
 				(Setting.effectwidth - Setting.width) * - 0.5F,
 				(Setting.effectheight - Setting.height) * 0.5F,
 				isBgAndChar ? -25f : -15f);
 			
-			warpingLayer.transform.localPosition = layerScale;
+			warpingLayer.transform.localPosition = layerPosition;
 			
 			innerTexture.depth = warpingLayer.depth;
 
