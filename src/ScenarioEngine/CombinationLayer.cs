@@ -58,7 +58,6 @@ namespace ScenarioEngine
             {
                 childList.Add(child.Value);
             }
-            ;
             return childList;
         }
 
