@@ -5,7 +5,6 @@ using System;
 using System.Text;
 using System.Security.Cryptography;
 using Obnedor.UniLib;
-using Obnedor.UniLib.Audio;
 using System.Collections.Generic;
 using System.Linq;
 #if UNITY_4

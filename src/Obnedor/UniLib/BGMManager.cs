@@ -79,8 +79,3 @@ namespace Obnedor.UniLib
 		}
 	}
 }
-
-// DataManager.cs が using している名前空間（サウンド関連の型は Obnedor.UniLib に置いている）
-namespace Obnedor.UniLib.Audio
-{
-}
