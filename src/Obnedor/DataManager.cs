@@ -215,8 +215,7 @@ namespace Obnedor{
 						var srcBytes = new byte[aBytes.Length-4];
 						Array.Copy( aBytes, 4, srcBytes, 0, srcBytes.Length );
 						srcBytes = jamDecode(srcBytes);
-						string returnValue = System.Text.Encoding.Unicode.GetString(srcBytes);
-						return returnValue;
+						return System.Text.Encoding.Unicode.GetString(srcBytes);
 					}else{
 						return null;
 					}
@@ -337,8 +336,8 @@ namespace Obnedor{
 			//ContinueSave
 			var slot_dic = new Dictionary<string,object>();
 			if(continueData == null){
-				continueData = new List<ContinueData>(5);
-				for(int i=0;i<5;i++) {
+				continueData = new List<ContinueData>(saveSlotNum);
+				for(int i=0;i<saveSlotNum;i++) {
 					continueData.Add(new ContinueData());
 					continueData[i].initParameters();
 				}
