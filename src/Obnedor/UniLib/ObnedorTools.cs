@@ -304,7 +304,7 @@ namespace Obnedor.UniLib
 		/// </summary>
 		public static T CreateFromResourcePrefab<T>(string path) where T : Component
 		{
-			GameObject obj = (GameObject)UnityEngine.Object.Instantiate(LoadResourcePrefab(path));
+			GameObject obj = UnityEngine.Object.Instantiate(LoadResourcePrefab(path));
 			return obj.GetComponent<T>();
 		}
 
@@ -338,7 +338,7 @@ namespace Obnedor.UniLib
 		/// <param name="changeLayer">trueなら親のレイヤーに合わせる</param>
 		public static GameObject AddChild(GameObject parent, GameObject prefab, bool changeLayer = true)
 		{
-			GameObject obj = (GameObject)UnityEngine.Object.Instantiate(prefab);
+			GameObject obj = UnityEngine.Object.Instantiate(prefab);
 			AddChildByInstance(parent, obj);
 			if(changeLayer)
 			{
