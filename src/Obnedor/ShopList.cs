@@ -138,11 +138,11 @@ namespace Obnedor
                     shop.curtaincall = dict["curtaincall"].ToInt(0) == 1;
                 }
 
-                foreach (var data1 in storeList)
+                foreach (var storeData in storeList)
                 {
-                    if (shop.itemID.ToString() == data1.itemID)
+                    if (shop.itemID.ToString() == storeData.itemID)
                     {
-                        shop.storeData = data1;
+                        shop.storeData = storeData;
                         break;
                     }
                 }
