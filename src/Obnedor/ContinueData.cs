@@ -12,7 +12,7 @@ namespace Obnedor
     [System.Serializable]
     public class ContinueData : SaveDataBase
     {
-        private const string TOP_CHARACTER = "chapter";         //チャプター
+        private const string TOP_CHAPTER = "chapter";           //チャプター
         public const string CHAPTER = "chapter";                //チャプター
         public const string SUBCHAPTER = "paragraph";           //節
         public const string FLAGS = "flags";                    //フラグたち

@@ -10,7 +10,7 @@ namespace Obnedor
 	public class GameRootData : SaveDataBase
 	{
 		// About Key-Value 
-		private const string TOP_CHARACTER = "chapter";
+		private const string TOP_CHAPTER = "chapter";
 		private const string TOP_PARAGRAPH = "paragraph";
 		private const string SCRIPT = "script";
 		private const string PAGE = "page";
@@ -67,7 +67,7 @@ namespace Obnedor
 		{
 			Dictionary<string, object> dic = new Dictionary<string, object>();
 			
-			dic[TOP_CHARACTER] = this.TopChapter;
+			dic[TOP_CHAPTER] = this.TopChapter;
 			dic[TOP_PARAGRAPH] = this.TopParagraph;
 
 			dic[SCRIPT] = this.Script;
@@ -79,8 +79,8 @@ namespace Obnedor
 
 		public override void setDictionaryObjects(Dictionary<string, object> dic)
 		{
-			if (dic.ContainsKey(TOP_CHARACTER)) {
-				this.TopChapter = ObnedorTools.ToInt(dic[TOP_CHARACTER], 0);
+			if (dic.ContainsKey(TOP_CHAPTER)) {
+				this.TopChapter = ObnedorTools.ToInt(dic[TOP_CHAPTER], 0);
 			}
 
 			if (dic.ContainsKey(TOP_PARAGRAPH)) {
