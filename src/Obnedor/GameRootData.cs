@@ -218,8 +218,8 @@ namespace Obnedor
 		{
 			int num = 0;
 			
-			Dictionary<string, object> strArray = ObnedorTools.ToSimpleDictionary (dic);
-			foreach (string key in strArray.Values) {
+			Dictionary<string, object> flagNames = ObnedorTools.ToSimpleDictionary (dic);
+			foreach (string key in flagNames.Values) {
 				if (IsFlagExist(key)) {
 					num++;
 				}
