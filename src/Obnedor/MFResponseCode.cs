@@ -17,9 +17,9 @@ namespace Obnedor
 		
 		public override bool Equals(object obj)
 		{
-			var format = obj as MFResponseCode;
-			if ((object)format != null) {
-				return format.code == code;
+			var rc = obj as MFResponseCode;
+			if ((object)rc != null) {
+				return rc.code == code;
 			}
 			var str = obj as string;
 			if (str != null) {
