@@ -10,7 +10,7 @@ public static class NGUITools
 
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
-		return Place(Object.Instantiate(prefab) as GameObject, parent);
+		return Place(Object.Instantiate(prefab), parent);
 	}
 
 	static GameObject Place(GameObject go, GameObject parent)
