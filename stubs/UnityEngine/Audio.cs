@@ -18,16 +18,14 @@ namespace UnityEngine
 		{
 			var clip = new AudioClip();
 			clip.name = name;
+			if (d.Length > 44 && d[0] == 'R' && d[1] == 'I' && d[2] == 'F' && d[3] == 'F')
 			{
-				if (d.Length > 44 && d[0] == 'R' && d[1] == 'I' && d[2] == 'F' && d[3] == 'F')
+				int byteRate = BitConverter.ToInt32(d, 28);
+				for (int i = 12; i + 8 <= d.Length; )
 				{
-					int byteRate = BitConverter.ToInt32(d, 28);
-					for (int i = 12; i + 8 <= d.Length; )
-					{
-						int size = BitConverter.ToInt32(d, i + 4);
-						if (d[i] == 'd' && d[i + 1] == 'a' && d[i + 2] == 't' && d[i + 3] == 'a') { if (byteRate > 0) clip.length = size / (float)byteRate; break; }
-						i += 8 + size + (size & 1);
-					}
+					int size = BitConverter.ToInt32(d, i + 4);
+					if (d[i] == 'd' && d[i + 1] == 'a' && d[i + 2] == 't' && d[i + 3] == 'a') { if (byteRate > 0) clip.length = size / (float)byteRate; break; }
+					i += 8 + size + (size & 1);
 				}
 			}
 			return clip;
