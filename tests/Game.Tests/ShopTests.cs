@@ -151,7 +151,7 @@ namespace Game.Tests
 			}
 		}
 
-		// ---- rules and error paths the jobs rest on ----
+		// ---- rules and error paths of buying and of the feather queue ----
 
 		[Fact]
 		public void AnItemTheServerSaysIsBoughtAlreadyNeverReachesTheStore()
