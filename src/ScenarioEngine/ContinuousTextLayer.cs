@@ -139,7 +139,7 @@ namespace ScenarioEngine
 					var lt = LayerManager.GetCurrentTextLayer<TextLayer>();
 
 					GameObject obj = null;
-					obj = GameObject.Instantiate(c.gameObject) as UnityEngine.GameObject;
+					obj = GameObject.Instantiate(c.gameObject);
 					obj.name = c.gameObject.name + FEAR_FADE_EFFECT_ADD_NAME;
 					obj.transform.parent = lt.transform;
 

@@ -78,7 +78,7 @@ namespace ScenarioEngine
         // コピー
         void MakeCopy1(int y, float Duration)
         {
-            GameObject _tex_Add = UnityEngine.Object.Instantiate(texSample1) as GameObject;
+            GameObject _tex_Add = UnityEngine.Object.Instantiate(texSample1);
             _tex_Add.transform.parent = transform;
             _tex_Add.transform.localRotation = Quaternion.identity;
             _tex_Add.transform.localScale = new Vector3(1, 1, 1);
@@ -97,7 +97,7 @@ namespace ScenarioEngine
         // コピー
         void MakeCopy2(int x, float Duration)
         {
-            GameObject _tex_Add = UnityEngine.Object.Instantiate(texSample2) as GameObject;
+            GameObject _tex_Add = UnityEngine.Object.Instantiate(texSample2);
             _tex_Add.transform.parent = transform;
             _tex_Add.transform.localRotation = Quaternion.identity;
             _tex_Add.transform.localScale = new Vector3(1, 1, 1);

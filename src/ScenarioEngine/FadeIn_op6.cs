@@ -67,7 +67,7 @@ namespace ScenarioEngine
         // コピー
         void MakeCopy(int y, float delay,float Duration)
         {
-            GameObject _tex_Add = UnityEngine.Object.Instantiate(texSample) as GameObject;
+            GameObject _tex_Add = UnityEngine.Object.Instantiate(texSample);
             _tex_Add.transform.parent = transform;
             _tex_Add.transform.localRotation = Quaternion.identity;
             _tex_Add.transform.localScale = new Vector3(1, 1, 1);

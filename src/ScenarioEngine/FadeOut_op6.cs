@@ -63,7 +63,7 @@ namespace ScenarioEngine
 
 		void MakeCopy(int y, float delay, float Duration)
 		{
-			GameObject obj = GameObject.Instantiate(texSample) as GameObject;
+			GameObject obj = GameObject.Instantiate(texSample);
 
 			obj.transform.parent = this.transform;
 			obj.transform.localRotation = Quaternion.identity;

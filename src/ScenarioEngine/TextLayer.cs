@@ -188,7 +188,7 @@ namespace ScenarioEngine
 
 		public Rect CalculateRect(List<Character> characters)
 		{
-			var copy = UnityEngine.Object.Instantiate (this) as TextLayer;
+			var copy = UnityEngine.Object.Instantiate (this);
 			LayerManager.GetRootLayer ().AddChild (copy);
 
 			copy.Initialize (this.maxWidth, this.maxHeight);
